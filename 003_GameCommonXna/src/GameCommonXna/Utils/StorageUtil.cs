@@ -1,0 +1,56 @@
+using System;
+using Microsoft.Xna.Framework.GamerServices;
+
+namespace GameCommonXna.Utils
+{
+	public class StorageUtil
+	{
+		public static readonly int SUCCESS = 0;
+		public static readonly int ERROR = 1;
+
+		public delegate void LoadComplete(int state, byte[] data);
+
+		public delegate void SaveComplete(int state);
+
+		SaveComplete saveComplete;
+		LoadComplete loadComplete;
+
+		String storageName;
+		String fileName;
+		byte[] storageData;
+
+		public StorageUtil()
+		{
+		}
+
+		public void Save(String storageName, String fileName, byte[] storageData, SaveComplete saveComplete)
+		{
+			if (!Guide.IsVisible)
+			{
+				this.storageName = storageName;
+				this.fileName = fileName;
+				this.storageData = storageData;
+				this.saveComplete = saveComplete;
+			}
+		}
+
+		private void SaveDone(IAsyncResult result)
+		{
+		}
+
+		public void Load(String storageName, String fileName, LoadComplete loadComplete)
+		{
+			if (!Guide.IsVisible)
+			{
+				this.storageName = storageName;
+				this.fileName = fileName;
+				this.storageData = null;
+				this.loadComplete = loadComplete;
+			}
+		}
+
+		private void LoadDone(IAsyncResult result)
+		{
+		}
+	}
+}
