@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Microsoft.Xna.Framework.GamerServices;
 
 namespace GameCommonXna.Utils
@@ -31,11 +32,24 @@ namespace GameCommonXna.Utils
 				this.fileName = fileName;
 				this.storageData = storageData;
 				this.saveComplete = saveComplete;
+				SaveDone(null);
 			}
 		}
 
+		// XNA の Storage はないため、storageName のフォルダに fileName として書き込む
 		private void SaveDone(IAsyncResult result)
 		{
+			int state = SUCCESS;
+			try
+			{
+				Directory.CreateDirectory(storageName);
+				File.WriteAllBytes(Path.Combine(storageName, fileName), storageData);
+			}
+			catch (Exception)
+			{
+				state = ERROR;
+			}
+			saveComplete(state);
 		}
 
 		public void Load(String storageName, String fileName, LoadComplete loadComplete)
@@ -46,11 +60,22 @@ namespace GameCommonXna.Utils
 				this.fileName = fileName;
 				this.storageData = null;
 				this.loadComplete = loadComplete;
+				LoadDone(null);
 			}
 		}
 
 		private void LoadDone(IAsyncResult result)
 		{
+			int state = SUCCESS;
+			try
+			{
+				storageData = File.ReadAllBytes(Path.Combine(storageName, fileName));
+			}
+			catch (Exception)
+			{
+				state = ERROR;
+			}
+			loadComplete(state, storageData);
 		}
 	}
 }
