@@ -3,11 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using GameCommon.Entity;
 using MakeDungeon.Character;
-using MakeDungeon.Common;
 using MakeDungeon.Entity;
-using MakeDungeon.Manager;
-using MakeDungeon.Entity.Floor;
-using MakeDungeon.Entity.Map;
 using MakeDungeon.Entity.Room;
 
 namespace MakeDungeon.Controller

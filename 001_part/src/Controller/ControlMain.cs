@@ -1,9 +1,7 @@
 using Microsoft.Xna.Framework;
 using MakeDungeon.Character;
 using MakeDungeon.Entity.Room;
-using MakeDungeon.Entity.Floor;
 using GameCommon.Entity;
-using DangeonPasue.Resource;
 
 namespace MakeDungeon.Controller
 {

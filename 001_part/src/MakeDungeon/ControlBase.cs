@@ -1,7 +1,5 @@
 using GameCommon.Entity;
 using GameCommonXna.Controller;
-using GameCommon.Common;
-using GameCommon.Entity.Actor;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

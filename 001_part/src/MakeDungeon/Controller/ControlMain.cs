@@ -3,10 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using System.Collections;
-using GameManager.Core;
-using GameManagerXna.Device;
-using GameManagerXna.Object;
-using GameManager.System;
 
 namespace MakeDungeon.Controller
 {

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 using GameCommon.Entity;
-using MakeDungeon.Screen;
 using MakeDungeon.Entity;
 
 namespace MakeDungeon.Controller

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
-using GameCommonXna.Texture;
-using MakeDungeon.View;
-using MakeDungeon.View.Battle;
 using MakeDungeon.Character;
 
 namespace MakeDungeon.Controller

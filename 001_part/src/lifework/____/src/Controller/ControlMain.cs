@@ -19,7 +19,7 @@ namespace MakeDungeon.Controller
   /// ●メイン処理を持つ、メインコントローラークラスです。
   ///   (1M0L0)
   /// </summary>
-  public class ControlMain : ControlBase
+  public partial class ControlMain : ControlBase
   {
     private const byte E_SELECT_BUILD   =  3;
     private const byte E_SELECT_WALL    =  5;

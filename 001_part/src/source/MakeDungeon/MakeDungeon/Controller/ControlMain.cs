@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using MakeDungeon;
 using GameCommon.Entity;
-using GameCommon.Utility;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using GameCommon;
