@@ -91,7 +91,7 @@ namespace MakeDungeon.Controller
 
                 if (id == 0)
                 {
-                    SetModeSub1st(SUB1ST_STR);
+                    SetModeSub1st(S1_MAIN);
                     ClearModeSub2nd();
                     blCmd = null;
                 }
@@ -104,7 +104,7 @@ namespace MakeDungeon.Controller
                 if (GetFloorNumber() == 20)
                 {
                     // 設置できない
-                    if (SUB2ND__SET_BUILD.Equals(GetModeSub2nd()) || SUB2ND__SET_MONSTER.Equals(GetModeSub2nd()))
+                    if (S2_CMD_BUILD.Equals(GetModeSub2nd()) || S2_CMD_MONSTER.Equals(GetModeSub2nd()))
                     {
                         SetErrorMessage("この階には設置できません。");
                         ClearModeSub2nd();
@@ -264,16 +264,16 @@ namespace MakeDungeon.Controller
                 ChangeSelectBLCmd();
                 switch (GetModeSub2nd())
                 {
-                    case SUB2ND__SET_BUILD:
+                    case S2_CMD_BUILD:
                         ChangeSelectBLBld();
                         break;
-                    case SUB2ND__MONSTER_INFO:
+                    case S2_CMD_INFO:
                         ChangeSelectBLInf();
                         break;
-                    case SUB2ND__SET_MONSTER:
+                    case S2_CMD_MONSTER:
                         ChangeSelectBLMns();
                         break;
-                    case SUB2ND__OPTION:
+                    case S2_CMD_OPTION:
                         ChangeSelectBLOpt();
                         break;
                 }
@@ -332,9 +332,9 @@ namespace MakeDungeon.Controller
 
         private void ExecEvent(int id)
         {
-            if (GetModeSub1st() != SUB1ST_EVT)
+            if (GetModeSub1st() != S1_EVENT)
             {
-                SetModeSub1st(SUB1ST_EVT);
+                SetModeSub1st(S1_EVENT);
                 eId = id;
                 UpdatePolygon();
             }
@@ -345,24 +345,24 @@ namespace MakeDungeon.Controller
         /////////////////////////////////////////////
         protected override void SetPolygon()
         {
-            if (GetModeSub1st() == SUB1ST_OVR)
+            if (GetModeSub1st() == S1_GAMEOVER)
             {
                 return;
             }
 
             SetPolygonCommon();
 
-            if (GetModeSub1st() == SUB1ST_STR)
+            if (GetModeSub1st() == S1_MAIN)
             {
                 SetPolygonMain();
             }
 
-            if (GetModeSub1st() == SUB1ST_CMD || GetModeSub1st() == SUB1ST_EVT)
+            if (GetModeSub1st() == S1_COMMAND || GetModeSub1st() == S1_EVENT)
             {
                 if (blCmd != null)
                 {
                     SetBox(2, 36, 796, 42, COLOR_BOX__GLAY);
-                    if (GetModeSub2nd() == SUB2ND__SET_MONSTER && IsSelectedModeSub4th())
+                    if (GetModeSub2nd() == S2_CMD_MONSTER && IsSelectedModeSub4th())
                     {
                         SetPolygonButtonWithoutSelecting(blCmd, GetModeSub2nd() == 0 ? -1 : GetModeSub2nd(), COLOR_BOX__GLAY);
                     }
@@ -374,7 +374,7 @@ namespace MakeDungeon.Controller
 
                 switch (GetModeSub2nd())
                 {
-                    case SUB2ND__SET_BUILD:
+                    case S2_CMD_BUILD:
                         if (blBld != null)
                         {
                             SetPolygonButton(blBld, GetModeSub3rd() == 0 ? -1 : GetModeSub3rd(), COLOR_BOX__GLAY);
@@ -384,20 +384,20 @@ namespace MakeDungeon.Controller
                             }
                         }
                         break;
-                    case SUB2ND__SET_MONSTER:
+                    case S2_CMD_MONSTER:
                         SetPolygonMonster();
                         break;
-                    case SUB2ND__MONSTER_INFO:
+                    case S2_CMD_INFO:
                         SetPolygonInfo();
                         break;
-                    case SUB2ND__OPTION:
+                    case S2_CMD_OPTION:
                         SetPolygonOption();
                         break;
                 }
 
             }
 
-            if (GetModeSub1st() == SUB1ST_EVT)
+            if (GetModeSub1st() == S1_EVENT)
             {
                 if (eId == -1)
                 {
@@ -553,7 +553,7 @@ namespace MakeDungeon.Controller
 
                 switch (GetModeSub3rd())
                 {
-                    case MC_MNS_4ND_VENTURERS:
+                    case S3_MNS_SET:
                         SetBox(MNS_START_X, MNS_START_Y, MNS_START_W, 275, COLOR_BOX__GLAY);
 
                         int lvof = 0;
@@ -581,7 +581,7 @@ namespace MakeDungeon.Controller
                             }
                         }
                         break;
-                    case MC_MNS_4ND_BOSS:
+                    case S3_MNS_BOSS:
                         SetBox(MNS_START_X, MNS_START_Y, MNS_START_W, 235, COLOR_BOX__GLAY);
                         for (int i = 0; i < 4; i++)
                         {
@@ -603,7 +603,7 @@ namespace MakeDungeon.Controller
                             }
                         }
                         break;
-                    case MC_MNS_4ND_TRAP:
+                    case S3_MNS_TRAP:
                         SetBox(MNS_START_X, MNS_START_Y, MNS_START_W, 325, COLOR_BOX__GLAY);
                         for (int i = 0; i < GetGameEntity().GetRoomTrapCount(); i++)
                         {
@@ -624,7 +624,7 @@ namespace MakeDungeon.Controller
 
                         }
                         break;
-                    case MC_MNS_4ND_TREASURE:
+                    case S3_MNS_TRESURE:
                         SetBox(MNS_START_X, MNS_START_Y, MNS_START_W, 225, COLOR_BOX__GLAY);
                         for (int i = 0; i < GetGameEntity().GetRoomTreasureCount(); i++)
                         {
@@ -666,12 +666,12 @@ namespace MakeDungeon.Controller
             }
 
             // Floor Info への遷移時は選択しない
-            if (GetModeSub3rd() != SUB3ND__FLR_INFO)
+            if (GetModeSub3rd() != S3_INF_FLOOR)
             {
                 SetPolygonButton(blInf, GetModeSub3rd() == 0 ? -1 : GetModeSub3rd(), COLOR_BOX__GLAY);
             }
 
-            if (GetModeSub3rd() == SUB3ND__FLR_INFO)
+            if (GetModeSub3rd() == S3_INF_FLOOR)
             {
                 //資料表示
                 SetBox(2, 81, 105, 215, COLOR_BOX__GLAY);
@@ -697,7 +697,7 @@ namespace MakeDungeon.Controller
                 SetBox(114, 345, 494, 240, COLOR_BOX__GLAY);
                 SetLine(115, 370, 115 + 493, 370, COLOR_BOX__GLAY);
             }
-            else if (GetModeSub3rd() == SUB3ND__LIST_INFO)
+            else if (GetModeSub3rd() == S3_INF_VENTURER)
             {
                 SetBox(110, 81, 685, 465, COLOR_BOX__GLAY);
                 if (GetGameEntity().GetVenturerCount() > 8)
@@ -716,7 +716,7 @@ namespace MakeDungeon.Controller
             }
             SetPolygonButton(blOpt, GetModeSub3rd() == 0 ? -1 : GetModeSub3rd(), COLOR_BOX__GLAY);
 
-            if (GetModeSub3rd() == SUB3ND__OPTION)
+            if (GetModeSub3rd() == S3_OPT_ALL)
             {
                 SetBox(145, 110, 400, 145, COLOR_BOX__GLAY);
                 for (int i = 0; i < 10; i++)
@@ -753,7 +753,7 @@ namespace MakeDungeon.Controller
 
                 }
             }
-            else if (GetModeSub3rd() == SUB3ND__OPTION_SAVE || GetModeSub3rd() == SUB3ND__OPTION_LOAD)
+            else if (GetModeSub3rd() == S3_OPT_SAVE || GetModeSub3rd() == S3_OPT_LOAD)
             {
                 int svNum = GetSaveDataNumber();
 
@@ -764,7 +764,7 @@ namespace MakeDungeon.Controller
                     // 触れているところ
                     if ((IsDefaultModeSub4th() && i == svNum) || (IsSelectedModeSub4th() && i == sIndex))
                     {
-                        if (GetModeSub3rd() == SUB3ND__OPTION_LOAD && !IsExistSaveNumber(svNum) && i != sIndex)
+                        if (GetModeSub3rd() == S3_OPT_LOAD && !IsExistSaveNumber(svNum) && i != sIndex)
                         {
                             SetColorGray();
                         }
@@ -796,16 +796,16 @@ namespace MakeDungeon.Controller
         {
             switch (GetModeSub1st())
             {
-                case SUB1ST_STR:
+                case S1_MAIN:
                     DrawMain();
                     break;
-                case SUB1ST_CMD:
+                case S1_COMMAND:
                     DrawCommand();
                     break;
-                case SUB1ST_OVR:
+                case S1_GAMEOVER:
                     DrawGameover();
                     break;
-                case SUB1ST_EVT:
+                case S1_EVENT:
                     DrawEvent();
                     break;
                 default:
@@ -823,7 +823,7 @@ namespace MakeDungeon.Controller
         //操作中
         private void DrawCommand()
         {
-            if (GetModeSub2nd() == SUB2ND__SET_MONSTER && IsDefaultModeSub4th())
+            if (GetModeSub2nd() == S2_CMD_MONSTER && IsDefaultModeSub4th())
             {
                 DrawFloor();
             }
@@ -840,7 +840,7 @@ namespace MakeDungeon.Controller
         //対話中
         private void DrawEvent()
         {
-            if (eId == EventEntity.EVENTMESSAGE_ID__EVT05 || eId == EventEntity.EVENTMESSAGE_ID__EVT09)
+            if (eId == E_SELECT_WALL || eId == E_SET_MONSTER)
             {
                 DrawFloorSelect();
             }

@@ -138,7 +138,7 @@ namespace MakeDungeon.Controller {
 					this.DrawString(vt.Name, x + 3, y + 55);
 				}
 			}
-            else if (this.GetModeSub3rd() == MODE_SUB3_INFORMATION_VENTURER) {
+            else if (this.GetModeSub3rd() == S3_INF_VENTURER) {
                 //パラメーター
                 this.DrawString("NAME", 210, 86);
                 this.DrawString("JOB", 380, 86);
@@ -185,7 +185,7 @@ namespace MakeDungeon.Controller {
 				return;
 			}
 
-			if (this.GetModeSub3rd() == MODE_SUB3_OPTION_GAME) {
+			if (this.GetModeSub3rd() == S3_OPT_ALL) {
 				this.DrawString("ゲーム速度", 155, 130);
 				this.DrawString("BGM音量", 155, 170);
 				this.DrawString("SE音量", 155, 210);
@@ -194,7 +194,7 @@ namespace MakeDungeon.Controller {
 				this.DrawString("Max", 490, 170);
 				this.DrawString("Max", 490, 210);
 			}
-			else if (this.GetModeSub3rd() == MODE_SUB3_OPTION_SAVE_OR_LOAD || this.GetModeSub3rd() == MODE_SUB3_OPTION_SAVE) {
+			else if (this.GetModeSub3rd() == S3_OPT_LOAD || this.GetModeSub3rd() == S3_OPT_SAVE) {
 				int svCnt = this.GetSaveDataNumber();
 				for (int i = 0, svDataCnt = 0; i < 10; ++i) {
 					this.SetColorWhite();
@@ -235,7 +235,7 @@ namespace MakeDungeon.Controller {
 				}
 			}
 
-			if (GetModeSub1st() == MODE_SUB1_EVENT) {
+			if (GetModeSub1st() == S1_EVENT) {
 				if (eId == -1) {
 					return;
 				}
