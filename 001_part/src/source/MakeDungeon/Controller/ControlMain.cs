@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using MakeDungeon.Character;
+using MakeDungeon.Const;
 
 namespace MakeDungeon.Controller
 {
@@ -77,7 +78,7 @@ namespace MakeDungeon.Controller
                     {
                         if (v.Status == 1)
                         {
-                            if (!this.UseActionCommand(v, ActionCommand.Poison))
+                            if (!this.UseActionCommand(v, MainConst.ACTION_POIZON))
                             {
                                 short damage = (short)(v.HpMax * 0.02f);
                                 if (damage < 1) damage = 1;
@@ -93,9 +94,9 @@ namespace MakeDungeon.Controller
                         //疲労度が高い場合は帰還行動する
                         if (v.IsTired())
                         {
-                            if (this.UseActionCommand(v, ActionCommand.Appetite))
+                            if (this.UseActionCommand(v, MainConst.ACTION_FATIGUE))
                                 continue;
-                            else if (this.UseActionCommand(v, ActionCommand.Return))
+                            else if (this.UseActionCommand(v, MainConst.ACTION_RETURN))
                             {
                                 j--;
                                 continue;
@@ -103,16 +104,16 @@ namespace MakeDungeon.Controller
                         }
                         if (v.Hp < v.HpMax / 5)
                         {
-                            if (this.UseActionCommand(v, ActionCommand.MagicCure))
+                            if (this.UseActionCommand(v, MainConst.ACTION_HP))
                                 continue;
-                            else if (this.UseActionCommand(v, ActionCommand.Return))
+                            else if (this.UseActionCommand(v, MainConst.ACTION_RETURN))
                             {
                                 j--;
                                 continue;
                             }
                         }
 
-                        if (v.Floor != 0 || !this.UseActionCommand(v, ActionCommand.MagicBarrier))
+                        if (v.Floor != 0 || !this.UseActionCommand(v, MainConst.ACTION_LAST_FLOOR))
                         {
                             for (int k = 0; k < this.GetRoomCount(i); k++)
                             {
