@@ -8,6 +8,7 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using GameCommon.Entity;
 using MakeDungeon.Character;
+using MakeDungeon.Const;
 using MakeDungeon.Entity.Room;
 using MakeDungeon.Entity;
 
@@ -52,17 +53,17 @@ namespace MakeDungeon.Controller {
 						DrawStringMiddle(rb.GetBossData().Name, 701 ,555);
 					} else if (GetRoom(infoFloor, i).IsTrap()) {
 						byte kind = GetRoomTrap(infoFloor, i).TrapKind;
-						if (kind == RoomTrap.TRAP_SONANTTRAP) {
+						if (kind == MainConst.TRAP_POIZON) {
 							tr1++;
-						} else if (kind == RoomTrap.TRAP_HALLUCINATION) {
+						} else if (kind == MainConst.TRAP_PLYZE) {
 							tr2++;
-						} else if (kind == RoomTrap.TRAP_DECOYHAND) {
+						} else if (kind == MainConst.TRAP_STONE) {
 							tr3++;
-						} else if (kind == RoomTrap.TRAP_STEALHAND) {
+						} else if (kind == MainConst.TRAP_SLEEP) {
 							tr4++;
-						} else if (kind == RoomTrap.TRAP_SLOW) {
+						} else if (kind == MainConst.TRAP_PIT) {
 							tr5++;
-						} else if (kind == RoomTrap.TRAP_DAMAGE) {
+						} else if (kind == MainConst.TRAP_DAMAGE) {
 							tr6++;
 						}
 					} else if (GetRoom(infoFloor, i).IsTreasure()) {
@@ -81,28 +82,28 @@ namespace MakeDungeon.Controller {
 				this.DrawString("設置トラップ", 118, 235);
 				for (int i = 0; i < GetGameEntity().GetRoomTrapCount(); ++i) {
 					RoomTrap rt = GetGameEntity().GetRoomTrap(i);
-					if (rt.TrapKind != RoomTrap.TRAP_DAMAGE) {
+					if (rt.TrapKind != MainConst.TRAP_DAMAGE) {
 						DrawPartForList("part", rt.ImageName, 123 + i % 4 * 110, (i > 3 ? 308 : 263));
 					}
 					int count = 0;
 					switch (rt.TrapKind) {
-					case RoomTrap.TRAP_SONANTTRAP:
+					case MainConst.TRAP_POIZON:
 						count = tr1;
 						break;
-					case RoomTrap.TRAP_HALLUCINATION:
+					case MainConst.TRAP_PLYZE:
 						count = tr2;
 						break;
-					case RoomTrap.TRAP_DAMAGE:
+					case MainConst.TRAP_DAMAGE:
 						DrawPartForList("part", rt.ImageName, 333, 257);
 						count = tr6;
 						break;
-					case RoomTrap.TRAP_DECOYHAND:
+					case MainConst.TRAP_STONE:
 						count = tr3;
 						break;
-					case RoomTrap.TRAP_STEALHAND:
+					case MainConst.TRAP_SLEEP:
 						count = tr4;
 						break;
-					case RoomTrap.TRAP_SLOW:
+					case MainConst.TRAP_PIT:
 						count = tr5;
 						break;
 					}
@@ -165,10 +166,10 @@ namespace MakeDungeon.Controller {
                     this.DrawString(vt.Name, 210, y);
                     this.DrawString(vt.Job.Name, 380, y);
                     String st = null;
-                    if (vt.Status == MakeDungeon.Status.REST) {
+                    if (vt.Status == MainConst.STS_REST) {
                         st = "休憩中";
                     }
-                    else if (vt.Status == MakeDungeon.Status.NOMINAL) {
+                    else if (vt.Status == MainConst.STS_WAIT) {
                         st = "待機中";
                     }
                     else {
