@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using GameCommon.Entity;
 using MakeDungeon.Character;
+using MakeDungeon.Const;
 using MakeDungeon.Entity;
 using MakeDungeon.Entity.Room;
 
@@ -286,16 +287,16 @@ namespace MakeDungeon.Controller
                         {
                             switch (GetBossData(i).Status)
                             {
-                                case CHARA_STATUS.COMBAT:
+                                case MainConst.STS_PALYZE:
                                     SetColorYellow();
                                     break;
-                                case CHARA_STATUS.CONFUSE:
+                                case MainConst.STS_POISON:
                                     SetColor(Color.Purple);
                                     break;
-                                case CHARA_STATUS.FEAR:
+                                case MainConst.STS_SLEEP:
                                     SetColorBlue();
                                     break;
-                                case CHARA_STATUS.PANIC:
+                                case MainConst.STS_STONE:
                                     SetColorGray();
                                     break;
                                 default:
@@ -356,16 +357,16 @@ namespace MakeDungeon.Controller
             {
                 switch (bc.Status)
                 {
-                    case CHARA_STATUS.COMBAT:
+                    case MainConst.STS_PALYZE:
                         SetColorYellow();
                         break;
-                    case CHARA_STATUS.CONFUSE:
+                    case MainConst.STS_POISON:
                         SetColor(Color.Purple);
                         break;
-                    case CHARA_STATUS.FEAR:
+                    case MainConst.STS_SLEEP:
                         SetColorBlue();
                         break;
-                    case CHARA_STATUS.PANIC:
+                    case MainConst.STS_STONE:
                         SetColorGray();
                         break;
                     default:
