@@ -37,6 +37,13 @@ namespace MakeDungeon.Controller
     // モンスターのリストの表示数(ボス)(1M0C0)
     private const byte DISP_COUNT_BOSS     =  8;
 
+    // グレー枠の描画レイヤー(DrawEffectで描画)
+    private const byte COLOR_BOX__GLAY  = 0;
+    // 白枠の描画レイヤー(DrawMessageで描画)
+    private const byte COLOR_BOX__WHITE = 1;
+    // メッセージの描画レイヤー(DrawMessageで描画)
+    private const byte OPACITY_HALF     = 1;
+
     // モーダル(1M0C0)
     private const byte S1_MAIN     = 1;  // メイン(1M0C0)
     private const byte S1_COMMAND  = 2;  // コマンド(1M0C0)
