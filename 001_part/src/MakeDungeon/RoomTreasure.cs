@@ -2,6 +2,11 @@ namespace MakeDungeon.Entity.Room
 {
     public class RoomTreasure : RoomBase
     {
+        public const byte RARE1 = 1;				/// ランク1
+        public const byte RARE2 = 2;				/// ランク2
+        public const byte RARE3 = 3;				/// ランク3
+        public const byte RARE4 = 4;				/// ランク4
+
         private byte rank;					/// ランク
 
         public byte Rank { get { return rank; } }
