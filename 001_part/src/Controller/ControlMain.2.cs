@@ -3,11 +3,8 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using GameCommon.Entity;
 using MakeDungeon.Character;
-using MakeDungeon.Common;
+using MakeDungeon.Const;
 using MakeDungeon.Entity;
-using MakeDungeon.Manager;
-using MakeDungeon.Entity.Floor;
-using MakeDungeon.Entity.Map;
 using MakeDungeon.Entity.Room;
 
 namespace MakeDungeon.Controller
@@ -290,16 +287,16 @@ namespace MakeDungeon.Controller
                         {
                             switch (GetBossData(i).Status)
                             {
-                                case CHARA_STATUS.COMBAT:
+                                case MainConst.STS_PALYZE:
                                     SetColorYellow();
                                     break;
-                                case CHARA_STATUS.CONFUSE:
+                                case MainConst.STS_POISON:
                                     SetColor(Color.Purple);
                                     break;
-                                case CHARA_STATUS.FEAR:
+                                case MainConst.STS_SLEEP:
                                     SetColorBlue();
                                     break;
-                                case CHARA_STATUS.PANIC:
+                                case MainConst.STS_STONE:
                                     SetColorGray();
                                     break;
                                 default:
@@ -360,16 +357,16 @@ namespace MakeDungeon.Controller
             {
                 switch (bc.Status)
                 {
-                    case CHARA_STATUS.COMBAT:
+                    case MainConst.STS_PALYZE:
                         SetColorYellow();
                         break;
-                    case CHARA_STATUS.CONFUSE:
+                    case MainConst.STS_POISON:
                         SetColor(Color.Purple);
                         break;
-                    case CHARA_STATUS.FEAR:
+                    case MainConst.STS_SLEEP:
                         SetColorBlue();
                         break;
-                    case CHARA_STATUS.PANIC:
+                    case MainConst.STS_STONE:
                         SetColorGray();
                         break;
                     default:

@@ -19,7 +19,7 @@ namespace MakeDungeon.Controller
   /// ●メイン処理を持つ、メインコントローラークラスです。
   ///   (1M0L0)
   /// </summary>
-  public class ControlMain : ControlBase
+  public partial class ControlMain : ControlBase
   {
     private const byte E_SELECT_BUILD   =  3;
     private const byte E_SELECT_WALL    =  5;
@@ -36,6 +36,13 @@ namespace MakeDungeon.Controller
     private const byte DISP_COUNT_MONSTER  =  8;
     // モンスターのリストの表示数(ボス)(1M0C0)
     private const byte DISP_COUNT_BOSS     =  8;
+
+    // グレー枠の描画レイヤー(DrawEffectで描画)
+    private const byte COLOR_BOX__GLAY  = 0;
+    // 白枠の描画レイヤー(DrawMessageで描画)
+    private const byte COLOR_BOX__WHITE = 1;
+    // メッセージの描画レイヤー(DrawMessageで描画)
+    private const byte OPACITY_HALF     = 1;
 
     // モーダル(1M0C0)
     private const byte S1_MAIN     = 1;  // メイン(1M0C0)
