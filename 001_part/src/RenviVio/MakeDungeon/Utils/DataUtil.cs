@@ -12,15 +12,15 @@ namespace MakeDungeon.Utils {
         private const byte DEFAULT_START_X = 1;
         private const byte DEFAULT_START_Y = 1;
 
-        private const string ACTION_FILE_PATH = ".\\Content\\data\\data.0";
-        private const string MONSTER_FILE_PATH = ".\\Content\\data\\data.1";
-        private const string BOSS_FILE_PATH = ".\\Content\\data\\data.2";
-        private const string VENTURER_FILE_PATH = ".\\Content\\data\\data.3";
-        private const string TREASURE_FILE_PATH = ".\\Content\\data\\data.4";
-        private const string TRAP_FILE_PATH = ".\\Content\\data\\data.5";
-        private const string EVENT_FILE_PATH = ".\\Content\\data\\data.6";
-        private const string SAVE_FILE_PATH = ".\\save\\save.";
-        private const string INIT_FILE_PATH = ".\\save\\game.conf";
+        private const string ACTION_FILE_PATH = "./Content/data/data.0";
+        private const string MONSTER_FILE_PATH = "./Content/data/data.1";
+        private const string BOSS_FILE_PATH = "./Content/data/data.2";
+        private const string VENTURER_FILE_PATH = "./Content/data/data.3";
+        private const string TREASURE_FILE_PATH = "./Content/data/data.4";
+        private const string TRAP_FILE_PATH = "./Content/data/data.5";
+        private const string EVENT_FILE_PATH = "./Content/data/data.6";
+        private const string SAVE_FILE_PATH = "./save/save.";
+        private const string INIT_FILE_PATH = "./save/game.conf";
 
         private const short HEAD_GAME = 183;
         private const short HEAD_FLOOR = 981;
