@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Threading;
 
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Input;
 
 namespace MakeDungeon.Tests
 {
@@ -74,28 +73,6 @@ namespace MakeDungeon.Tests
 	public class GameRunner<T> : IDisposable where T : Game
 	{
 		private ManualResetEvent finished = new ManualResetEvent(false);
-		private MouseRefresh refresh;
-
-		// SDL は XInput2 の raw イベントが来たときだけ X のポインタを読み直すが、Xvfb では
-		// xdotool の操作にそれが来ない。ゲームのスレッドで同じ位置へ warp させて読み直させる
-		private class MouseRefresh : GameComponent
-		{
-			public volatile bool Pending;
-			public int X;
-			public int Y;
-
-			public MouseRefresh(Game game) : base(game) { }
-
-			public override void Update(GameTime gameTime)
-			{
-				if (Pending)
-				{
-					Mouse.SetPosition(X, Y);
-					Pending = false;
-				}
-			}
-		}
-
 		private Exception error;
 		private volatile bool running;
 
@@ -111,8 +88,6 @@ namespace MakeDungeon.Tests
 				{
 					using (Game = create())
 					{
-						refresh = new MouseRefresh(Game);
-						Game.Components.Add(refresh);
 						running = true;
 						created.Set();
 						Game.Run();
@@ -169,20 +144,12 @@ namespace MakeDungeon.Tests
 			}
 		}
 
-		private void Refresh(int x, int y)
-		{
-			refresh.X = x;
-			refresh.Y = y;
-			refresh.Pending = true;
-			WaitUntil(() => !refresh.Pending, "mouse refresh");
-		}
-
 		// ウィンドウ内の座標へマウスを動かす
 		public void Move(int x, int y)
 		{
 			Rectangle b = Game.Window.ClientBounds;
-			XDoTool("mousemove " + (b.X + x) + " " + (b.Y + y));
-			Refresh(x, y);
+			// SDL は XTest の動き (raw イベント) で位置を読み直すので、warp の後に 1 ドット往復させる
+			XDoTool("mousemove " + (b.X + x) + " " + (b.Y + y) + " mousemove_relative 1 0 mousemove_relative -- -1 0");
 			Wait(100);
 		}
 
@@ -191,10 +158,8 @@ namespace MakeDungeon.Tests
 		{
 			Move(x, y);
 			XDoTool("mousedown " + button);
-			Refresh(x, y);
 			Wait(100);
 			XDoTool("mouseup " + button);
-			Refresh(x, y);
 			Wait(250);
 		}
 

@@ -27,6 +27,8 @@ namespace GameCommonXna.Utils
 		ArrayList[] lines = new ArrayList[PRIORITY_COUNT];
 		ArrayList[] triangles = new ArrayList[PRIORITY_COUNT];
 		ArrayList[] texts = new ArrayList[PRIORITY_COUNT];
+		// 文字は画像の上に出るよう、EndSprite でまとめて描く
+		ArrayList strings = new ArrayList();
 
 		Vector3 cameraPosition = new Vector3(0, 0, 100);
 		Vector3 cameraTarget = Vector3.Zero;
@@ -73,6 +75,11 @@ namespace GameCommonXna.Utils
 
 		public void EndSprite()
 		{
+			foreach (TextData td in strings)
+			{
+				sprite.DrawString(font, td.Message, new Vector2(td.X, td.Y), td.Color);
+			}
+			strings.Clear();
 			sprite.End();
 		}
 
@@ -254,7 +261,7 @@ namespace GameCommonXna.Utils
 		#region 文字
 		public void DrawString(String str, int x, int y)
 		{
-			sprite.DrawString(font, str, new Vector2(x, y), color);
+			strings.Add(new TextData(str, color, x, y));
 		}
 
 		public void DrawStringAlignRight(String str, int x, int y)
