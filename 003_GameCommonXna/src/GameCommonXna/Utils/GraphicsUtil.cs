@@ -14,7 +14,7 @@ namespace GameCommonXna.Utils
 	{
 		// 日本語を描ける TrueType フォント (Debian の fonts-ipafont-gothic)
 		private const String FONT_FILE = "/usr/share/fonts/opentype/ipafont-gothic/ipag.ttf";
-		private const int FONT_SIZE = 16;
+		private const int FONT_SIZE = 14;
 		private const int PRIORITY_COUNT = 256;
 
 		Game game;
