@@ -23,7 +23,10 @@ namespace MakeDungeon.Tests
 			public Color[] Frame;
 			public Model Model;
 
-			public TestGame() : base("test", 800, 600) { }
+			public TestGame() : base("test", 800, 600)
+			{
+				WaitTime = 30;
+			}
 
 			protected override void Initialize()
 			{
@@ -89,7 +92,9 @@ namespace MakeDungeon.Tests
 			public int ButtonId = -2;
 			public int Hover = -1;
 			public bool AskRedraw;
-			public bool UseCamera;
+			public bool Key1;
+			public bool KeyUp;
+			public bool Waiting;
 			public ButtonList Buttons;
 
 			public TestControl(GameBase gb) : base(gb) { }
@@ -108,6 +113,9 @@ namespace MakeDungeon.Tests
 				Updated++;
 				ButtonId = GetButtonId(Buttons);
 				Hover = ChangeSelectButton(Buttons, Hover);
+				Waiting = !IsOverWaitTime();
+				KeyUp = GameBase.IsPushKeyUp();
+				Key1 = GameBase.IsPushKey1();
 				if (AskRedraw)
 				{
 					AskRedraw = false;
@@ -231,6 +239,25 @@ namespace MakeDungeon.Tests
 				Assert.True(c.Polygons > before);
 				r.Move(250, 300);
 				r.WaitUntil(() => c.ButtonId == -1 && c.Hover == -1, "no button");
+			}
+		}
+
+		[Fact]
+		public void KeysAreReadWithAndWithoutTheWait()
+		{
+			if (!GameProcess.IsChild())
+			{
+				return;
+			}
+			using (GameRunner<TestGame> r = Start())
+			{
+				TestControl c = r.Game.Control;
+				r.Move(400, 300);
+				r.WaitUntil(() => !c.Waiting, "wait time over");
+				r.Key("Up", () => c.KeyUp);
+				Assert.False(c.Waiting);
+				r.Key("z", () => c.Key1);
+				r.WaitUntil(() => c.Waiting, "wait after a key with wait");
 			}
 		}
 

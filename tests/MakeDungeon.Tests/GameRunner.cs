@@ -163,6 +163,20 @@ namespace MakeDungeon.Tests
 			Wait(250);
 		}
 
+		// キーを押したまま、押されたと読まれるまで待ってから離す
+		public void Key(string key, Func<bool> seen)
+		{
+			XDoTool("keydown " + key);
+			try
+			{
+				WaitUntil(seen, "key " + key);
+			}
+			finally
+			{
+				XDoTool("keyup " + key);
+			}
+		}
+
 		public void Dispose()
 		{
 			if (Game != null)
