@@ -91,5 +91,23 @@ namespace MakeDungeon.Tests
 			WaitUntil(() => Mode == 2, "main screen");
 			Wait(300);
 		}
+
+		// 負荷で 1 フレームが押下より長引くと押下と解放が同じフレームに入り、クリックが消える。
+		// 反応 (done) がなければ押し直す
+		public void ClickUntil(int x, int y, Func<bool> done, string what, int button = 1)
+		{
+			for (int n = 0; n < 3 && !done(); n++)
+			{
+				Click(x, y, button);
+				try
+				{
+					WaitUntil(done, what, 3000);
+				}
+				catch (TimeoutException)
+				{
+				}
+			}
+			WaitUntil(done, what, 1000);
+		}
 	}
 }
