@@ -385,7 +385,7 @@ namespace MakeDungeon.Utils {
                     }
                     break;
                 case HEAD_NEST_MON:
-                    ge.Floor.GetRoomNest(nowRoom).IncreaseMonster(floorLength, GetInt(text, 57, 3));
+                    ge.Floor.GetRoomNest(nowRoom).IncreaseMonster(floorLength, GetInt(text, 54, 3));
                     Monster nmn = ge.Floor.GetRoomNest(nowRoom).GetMonster(GetInt(text, 0, 3));
                     nmn.Direction = GetByte(text, 3, 3);
                     nmn.Hp = GetShort(text, 9, 5);
@@ -395,8 +395,8 @@ namespace MakeDungeon.Utils {
                     nmn.Status = GetByte(text, 44, 3);
                     nmn.AbnormalCount = GetShort(text, 47, 4);
                     nmn.Floor = GetInt(text, 51, 3);
-                    if (GetInt(text, 54, 4) != 9999) {
-                        nmn.BattleIndex = GetInt(text, 54, 4);
+                    if (GetInt(text, 57, 4) != 9999) {
+                        nmn.BattleIndex = GetInt(text, 57, 4);
                     }
                     break;
                 case HEAD_NEST_MST:
