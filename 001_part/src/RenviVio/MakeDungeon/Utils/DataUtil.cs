@@ -377,6 +377,7 @@ namespace MakeDungeon.Utils {
                     break;
                 case HEAD_BOSS_MST:
                     Monster bmn = ge.Floor.GetRoomBoss(nowRoom).GetBossData();
+                    bmn.Lv = GetShort(text, 0, 3);
                     for (int j = 1; j < GetShort(text, 0, 3); j++) {
                         bmn.HpMax += (short)(RandomUtil.GetRandomNumber(num++) % 15);
                         bmn.Agi += (short)(RandomUtil.GetRandomNumber(num++) % 5);
@@ -401,6 +402,7 @@ namespace MakeDungeon.Utils {
                     break;
                 case HEAD_NEST_MST:
                     Monster nmmn = ge.Floor.GetRoomNest(nowRoom).GetMonsterData();
+                    nmmn.Lv = GetShort(text, 0, 3);
                     for (int j = 1; j < GetShort(text, 0, 3); j++) {
                         nmmn.HpMax += (short)(RandomUtil.GetRandomNumber(num++) % 3);
                         nmmn.Agi += (short)(RandomUtil.GetRandomNumber(num++) % 2);
