@@ -528,7 +528,7 @@ namespace MakeDungeon.Character
             int x, int y, int status, int attack, int deffence, long exp)
             : base(id, name)
         {
-            Init(lv, imgName, search, hp, agi, 0, 0, 0,
+            Init(lv, imgName, search, hp, agi, x, y, 0,
                 status, attack, deffence, exp, KIND_VENTURER);
         }
 
