@@ -91,5 +91,15 @@ namespace MakeDungeon.Tests
 			WaitUntil(() => Mode == 2, "main screen");
 			Wait(300);
 		}
+
+		// イベント 0 の選択で「はい」(説明を省略) を押し続け、コマンド待ちになるまで進める
+		public void SkipTutorial()
+		{
+			for (int i = 0; i < 60 && Main.GetModeSub1st() != 2; i++)
+			{
+				Click(330, 577);
+			}
+			WaitUntil(() => Main.GetModeSub1st() == 2, "command mode");
+		}
 	}
 }
