@@ -171,7 +171,7 @@ namespace MakeDungeon.Controller
 								break;
 							case 4:
 								// 宝箱
-								bIndex = GetTrapIndex();
+								bIndex = GetTreasureIndex();
 								if (bIndex == -1)
 								{
 									break;
