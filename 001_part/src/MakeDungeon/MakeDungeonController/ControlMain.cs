@@ -586,7 +586,7 @@ namespace MakeDungeon.Controller
                                                 overX, overY, (short)(this.GetFloorCount() + 2));
 
                                             // コスト減算
-                                            this.GetGameEntity().Mana -= 500 * (this.GetFloorCount() + 1) + 1;
+                                            this.GetGameEntity().Mana -= 500 * this.GetFloorCount() + 1;
 
                                             // 20F ならば
                                             if (this.GetFloorNumber() == 19)
