@@ -749,7 +749,7 @@ namespace MakeDungeon.Controller
         private int GetLastPage(int max, int size)
         {
             int page = max / size;
-            if (max % size == 0)
+            if (max % size == 0 && max > 0)
             {
                 page--;
             }
