@@ -91,5 +91,69 @@ namespace MakeDungeon.Tests
 			WaitUntil(() => Mode == 2, "main screen");
 			Wait(300);
 		}
+
+		// ゲームが押下を読むまで押し続けてから離し、入力待ちが明けるまで待つ
+		// (負荷でフレームが長引いても押下が消えず、押し続けて二度読まれることもない)
+		public void Tap(int x, int y, int button = 1)
+		{
+			Press(x, y, button);
+			XDo("mouseup " + button);
+			WaitUntil(() => Game.IsOverWaitTime(), "input wait");
+		}
+
+		// 押したまま 10 歩で (x2, y2) まで動かしてから離す
+		public void Drag(int x1, int y1, int x2, int y2)
+		{
+			Press(x1, y1, 1);
+			for (int i = 1; i <= 10; i++)
+			{
+				Move(x1 + (x2 - x1) * i / 10, y1 + (y2 - y1) * i / 10);
+			}
+			XDo("mouseup 1");
+			WaitUntil(() => Game.IsOverWaitTime(), "input wait");
+		}
+
+		private void Press(int x, int y, int button)
+		{
+			WaitUntil(() => Game.IsOverWaitTime(), "input wait");
+			Move(x, y);
+			XDo("mousedown " + button);
+			WaitUntil(() => !Game.IsOverWaitTime(), "press read", 5000);
+		}
+
+		private static void XDo(string args)
+		{
+			using (System.Diagnostics.Process p = System.Diagnostics.Process.Start("xdotool", args))
+			{
+				p.WaitForExit();
+			}
+		}
+
+		// 新しいゲームのイベント 0 で説明を省略し (はい)、文字送りしてコマンドモードに入る
+		public void ToCommand()
+		{
+			ControlMain m = Main;
+			WaitUntil(() => m.GetModeSub1st() == 4 || m.GetModeSub1st() == 2, "event 0");
+			while (m.GetModeSub1st() == 4)
+			{
+				WaitUntil(() => Typed(m), "message typed");
+				bool select = Get<int>(m, "eId") == 0 && Get<int>(m, "eLine") == Entity.GetEventMessageLine(0) - 1;
+				Tap(select ? 330 : 400, select ? 577 : 520);
+			}
+			WaitUntil(() => m.GetModeSub1st() == 2 && Get<object>(m, "blCmd") != null, "command mode");
+		}
+
+		private bool Typed(ControlMain m)
+		{
+			try
+			{
+				int id = Get<int>(m, "eId");
+				return m.GetModeSub1st() != 4 || id < 0 || Get<int>(m, "eCount") >= Entity.GetEventMessage(id, Get<int>(m, "eLine")).Length;
+			}
+			catch (ArgumentOutOfRangeException)
+			{
+				return false;
+			}
+		}
 	}
 }
