@@ -113,12 +113,24 @@ namespace MakeDungeon.Tests
 			WaitUntil(() => Game.IsOverWaitTime(), "input wait");
 		}
 
+		// 読まれない押下 (ポインタを他に取られたときなど) は離して押し直す
 		private void Press(int x, int y, int button)
 		{
-			WaitUntil(() => Game.IsOverWaitTime(), "input wait");
-			Move(x, y);
-			XDo("mousedown " + button);
-			WaitUntil(() => !Game.IsOverWaitTime(), "press read", 5000);
+			for (int n = 0; ; n++)
+			{
+				WaitUntil(() => Game.IsOverWaitTime(), "input wait");
+				Move(x, y);
+				XDo("mousedown " + button);
+				try
+				{
+					WaitUntil(() => !Game.IsOverWaitTime(), "press read", 3000);
+					return;
+				}
+				catch (TimeoutException) when (n < 2)
+				{
+					XDo("mouseup " + button);
+				}
+			}
 		}
 
 		private static void XDo(string args)
