@@ -91,5 +91,96 @@ namespace MakeDungeon.Tests
 			WaitUntil(() => Mode == 2, "main screen");
 			Wait(300);
 		}
+
+		// ゲームのスレッドで、フレームの Update の後に実行する (状態を変えるため)
+		public void OnFrame(Action action)
+		{
+			if (frames == null)
+			{
+				frames = new FrameActions(Game);
+				Game.Components.Add(frames);
+			}
+			Exception error = null;
+			System.Threading.ManualResetEventSlim done = new System.Threading.ManualResetEventSlim();
+			frames.Queue.Enqueue(() =>
+			{
+				try
+				{
+					action();
+				}
+				catch (Exception e)
+				{
+					error = e;
+				}
+				done.Set();
+			});
+			WaitUntil(() => done.IsSet, "a frame");
+			if (error != null)
+			{
+				throw new Exception("frame action failed", error);
+			}
+		}
+
+		private FrameActions frames;
+
+		private class FrameActions : Microsoft.Xna.Framework.GameComponent
+		{
+			public System.Collections.Concurrent.ConcurrentQueue<Action> Queue = new System.Collections.Concurrent.ConcurrentQueue<Action>();
+
+			public FrameActions(Microsoft.Xna.Framework.Game game) : base(game)
+			{
+			}
+
+			public override void Update(Microsoft.Xna.Framework.GameTime gameTime)
+			{
+				Action a;
+				while (Queue.TryDequeue(out a))
+				{
+					a();
+				}
+			}
+		}
+
+		// 非公開のメソッドを呼ぶ (名前と引数の数で選ぶ)
+		public static object Call(object o, string name, params object[] args)
+		{
+			for (Type t = o.GetType(); t != null; t = t.BaseType)
+			{
+				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
+				{
+					if (m.Name == name && m.GetParameters().Length == args.Length)
+					{
+						try
+						{
+							return m.Invoke(o, args);
+						}
+						catch (TargetInvocationException e)
+						{
+							throw e.InnerException;
+						}
+					}
+				}
+			}
+			throw new MissingMethodException(o.GetType().Name, name);
+		}
+
+		// クリックして条件を待つ。取りこぼされたら押し直す
+		public void ClickUntil(int x, int y, Func<bool> condition, string what, int button = 1)
+		{
+			for (int i = 0; i < 4; i++)
+			{
+				Click(x, y, button);
+				System.Diagnostics.Stopwatch sw = System.Diagnostics.Stopwatch.StartNew();
+				while (sw.ElapsedMilliseconds < 1500)
+				{
+					if (condition())
+					{
+						return;
+					}
+					Wait(20);
+				}
+			}
+			throw new TimeoutException("clicked for " + what);
+		}
 	}
 }
