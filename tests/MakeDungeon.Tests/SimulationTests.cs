@@ -1,0 +1,236 @@
+using System;
+
+using MakeDungeon.Character;
+using MakeDungeon.Controller;
+using MakeDungeon.Entity;
+using MakeDungeon.Entity.Room;
+using Xunit;
+
+namespace MakeDungeon.Tests
+{
+	// 時間の進行が頼る規則: 戦闘のダメージと死、冒険者の到着、巣の繁殖とマナ、後のイベントの起点
+	// (本物の ControlMain のメソッドを、ゲームのスレッドでコマンド画面のまま呼ぶ)
+	public class SimulationTests
+	{
+		// 新しいゲームをイベント 0 を済ませたコマンド画面にする (時間は止まっている)
+		private static Play CommandScreen()
+		{
+			Play p = Play.Fresh();
+			EventTests.NewGame(p);
+			p.OnFrame(() =>
+			{
+				p.Entity.EventExec(0);
+				Play.Set(p.Main, "eId", -1);
+				p.Main.SetModeSub1st(2);
+			});
+			return p;
+		}
+
+		[Fact]
+		public void BattleTakesAttackLessDefenceAndADeadAdventurerPaysMana()
+		{
+			if (!GameProcess.IsChild())
+			{
+				return;
+			}
+			using (Play p = CommandScreen())
+			{
+				ControlMain cm = p.Main;
+				GameEntity ge = p.Entity;
+				p.OnFrame(() =>
+				{
+					Monster m = new Monster(ge.GetRoomNest(0).GetMonsterData(), 1, 2, 1);
+					ge.AddVenturer("アレン", "ven_f11", 3, 1, 1, 40, 0, 30, 1, 1, 0, 10, 3, 360, 0, ge.GetVenturerJob(0));
+					Venturer v = ge.GetVenturer(0);
+					m.Attack = 10;
+					Play.Call(cm, "Attack", m, v);
+					Assert.Equal(33, v.Hp);
+					v.Deffence = 20;
+					Play.Call(cm, "Attack", m, v);
+					Assert.Equal(32, v.Hp);
+					// 眠っている相手には攻撃力そのまま、相手は目を覚ます
+					v.Status = 4;
+					Play.Call(cm, "Attack", m, v);
+					Assert.Equal(22, v.Hp);
+					Assert.Equal(0, v.Status);
+					// 麻痺した者、倒れた者は攻撃しない
+					m.Status = 2;
+					Play.Call(cm, "Attack", m, v);
+					m.Status = 0;
+					m.Hp = 0;
+					Play.Call(cm, "Attack", m, v);
+					Assert.Equal(22, v.Hp);
+
+					// モンスターが倒れると冒険者に経験値とお金
+					Assert.True((bool)Play.Call(cm, "IsEndBattle", m, v));
+					Assert.Equal(m.Exp, v.TentExp);
+					Assert.Equal(m.Exp * 2, v.Money);
+					// 冒険者が倒れるとモンスターに経験値
+					m.Hp = 5;
+					long exp = m.Exp;
+					v.Hp = 0;
+					Assert.True((bool)Play.Call(cm, "IsEndBattle", m, v));
+					Assert.Equal(1, v.DeadCount);
+					Assert.Equal(exp + 3, m.Exp);
+
+					// 倒れた冒険者はダンジョンから消え、レベル × 50 のマナになる
+					ge.Floor.AddVenturer(v, 0);
+					long mana = ge.Mana;
+					Play.Call(cm, "Move");
+					Assert.Equal(mana + 150, ge.Mana);
+					Assert.Equal(0, ge.Floor.GetVenturerCount(0));
+					Assert.Equal(98, v.Status);
+					Assert.Equal(1, ge.DeadCount);
+				});
+			}
+		}
+
+		[Fact]
+		public void AdventurersArriveAtMidnightWithANameAndJobOfTheData()
+		{
+			if (!GameProcess.IsChild())
+			{
+				return;
+			}
+			using (Play p = CommandScreen())
+			{
+				ControlMain cm = p.Main;
+				GameEntity ge = p.Entity;
+				p.OnFrame(() =>
+				{
+					// 地下2階まである (1 階だけで評判が 1 を超えることはない)
+					ge.Floor.AddFloor(10, 10, 1, 1, 3);
+					ge.Famous = 5;
+					ge.GameTime = 1440 + 1;
+					Play.Call(cm, "ApproachVenturer");
+					Assert.Equal(0, ge.GetVenturerCount());
+
+					// 0:00 に一人来る (評判が人数より多い間)、評判 5 なら 0 時にそのまま入る
+					ge.GameTime = 1440;
+					Play.Call(cm, "ApproachVenturer");
+					Assert.Equal(1, ge.GetVenturerCount());
+					Venturer v = ge.GetVenturer(0);
+					int name = -1;
+					for (int i = 0; i < ge.GetVenturerNameCount(); i++)
+					{
+						if (ge.GetVenturerName(i) == v.Name)
+						{
+							name = i;
+						}
+					}
+					Assert.True(name >= 0 && ge.IsUseVenturerName(name));
+					VenturerJob job = v.Job;
+					Assert.True(job.Id < 4);
+					Assert.Equal(job.ImageName + ge.GetVenturerKind(name) + "1", v.ImageName);
+					Assert.InRange((int)v.HpMax, job.DefaultHp, job.DefaultHp + job.Hp - 1);
+					Assert.InRange((int)v.Attack, job.DefaultAttack, job.DefaultAttack + job.Attack - 1);
+					Assert.Equal(1, v.Lv);
+					Assert.Equal(0, v.Status);
+					Assert.Same(v, ge.Floor.GetVenturer(0, 0));
+					Assert.Equal(1, v.X);
+					Assert.Equal(1, v.Y);
+
+					// 評判が人数を超えなければ来ない
+					ge.Famous = 1;
+					ge.GameTime = 2880;
+					Play.Call(cm, "ApproachVenturer");
+					Assert.Equal(1, ge.GetVenturerCount());
+				});
+			}
+		}
+
+		[Fact]
+		public void NestsBreedUpToTheirMaximumAndEachBirthCostsMana()
+		{
+			if (!GameProcess.IsChild())
+			{
+				return;
+			}
+			using (Play p = CommandScreen())
+			{
+				ControlMain cm = p.Main;
+				GameEntity ge = p.Entity;
+				p.OnFrame(() =>
+				{
+					ge.Floor.AddRoomNest(ge.GetRoomNest(0), 1, 0);
+					RoomNest rn = ge.Floor.GetRoomNest(0, 0);
+					int max = rn.GetMaxCount(1);
+					int cost = rn.Cost * rn.GetMonsterData().Lv * 8;
+					long mana = ge.Mana;
+					int frames = 0;
+					for (; frames < 1000 && rn.GetMonsterCount() == 0; frames++)
+					{
+						Play.Call(cm, "Move");
+					}
+					Assert.Equal(rn.BreedCount, frames);
+					Assert.Equal(mana - cost, ge.Mana);
+					for (int i = 0; i < rn.BreedCount * (max + 3); i++)
+					{
+						Play.Call(cm, "Move");
+					}
+					Assert.Equal(10, max);
+					Assert.Equal(max, rn.GetMonsterCount());
+					Assert.Equal(mana - cost * max, ge.Mana);
+				});
+			}
+		}
+
+		[Fact]
+		public void LaterEventsStartOnTheFourthTheDeepestAndTheTwentiethFloor()
+		{
+			if (!GameProcess.IsChild())
+			{
+				return;
+			}
+			using (Play p = CommandScreen())
+			{
+				ControlMain cm = p.Main;
+				GameEntity ge = p.Entity;
+				p.OnFrame(() =>
+				{
+					for (int f = 1; f < 19; f++)
+					{
+						ge.Floor.AddFloor((byte)(10 + f / 2), (byte)(10 + f / 2), 1, 1, (short)(f + 2));
+					}
+				});
+
+				// 冒険者が最下階 (19 階) に届き、評判が階数を超えると、その階のイベント (19 + 13)
+				p.OnFrame(() =>
+				{
+					ge.Famous = 19;
+					ge.ArrivalFloor = 18;
+					Play.Call(cm, "FloorAddEvent");
+					Assert.Equal(2, cm.GetModeSub1st());
+					ge.Famous = 20;
+					Play.Call(cm, "FloorAddEvent");
+				});
+				EventTests.Read(p, 32);
+				Assert.Equal(2, cm.GetModeSub1st());
+				Assert.True(ge.IsEventExec(32));
+
+				// 地下4階を見ると 34
+				for (int f = 2; f <= 4; f++)
+				{
+					p.ClickUntil(476, 581, () => ge.Floor.GetFloorNumber() == f, "下階");
+				}
+				EventTests.Read(p, 34);
+				Assert.Equal(2, cm.GetModeSub1st());
+
+				// 19 階で下り階段を選ぶと 37、続く 38 はクリックを待って 39
+				p.ClickUntil(612, 581, () => ge.Floor.GetFloorNumber() == 19, "最下階");
+				p.ClickUntil(145, 57, () => cm.GetModeSub2nd() == 1, "建築");
+				p.ClickUntil(42, 222, () => EventId(p) == 37, "下り階段");
+				EventTests.Read(p, 37);
+				p.ClickUntil(400, 530, () => EventId(p) == 39, "event 38");
+				EventTests.Read(p, 39);
+				Assert.Equal(2, cm.GetModeSub1st());
+				Assert.Equal(7, cm.GetModeSub3rd());
+			}
+		}
+
+		private static int EventId(Play p)
+		{
+			return EventTests.EventId(p);
+		}
+	}
+}
