@@ -7,27 +7,12 @@ namespace MakeDungeon.Tests
 	// コマンドモード: 階の表示、建築、施設、情報 (マウスで操作する)
 	public class CommandTests
 	{
-		// New Game から説明を省略してコマンドモードに入る
-		private static Play Start()
-		{
-			Play p = Play.Fresh();
-			p.Tap(400, 462);
-			p.WaitUntil(() => p.Mode == 2, "main screen");
-			p.ToCommand();
-			return p;
-		}
-
 		// マップのマス (x, y) の中央を押す
 		private static void Cell(Play p, int x, int y, int button = 1)
 		{
 			ControlMain m = p.Main;
 			int s = Play.Get<int>(m, "mSize");
 			p.Tap(Play.Get<int>(m, "mapStartX") + s * (x - y), Play.Get<int>(m, "mapStartY") + s / 2 * (x + y + 1), button);
-		}
-
-		private static string Error(Play p)
-		{
-			return Play.Get<string>(p.Main, "errMsg");
 		}
 
 		// 巣の設置に要る 4 割の通路 (3〜6 行目)
@@ -49,7 +34,7 @@ namespace MakeDungeon.Tests
 			{
 				return;
 			}
-			using (Play p = Start())
+			using (Play p = Play.AtCommand())
 			{
 				Floor f = p.Entity.Floor;
 				ControlMain m = p.Main;
@@ -85,7 +70,7 @@ namespace MakeDungeon.Tests
 			{
 				return;
 			}
-			using (Play p = Start())
+			using (Play p = Play.AtCommand())
 			{
 				GameEntity ge = p.Entity;
 				Floor f = ge.Floor;
@@ -103,7 +88,7 @@ namespace MakeDungeon.Tests
 				f.SetFloorPart(5, 6, 1);
 				p.Tap(42, 182);
 				Cell(p, 7, 7);
-				Assert.Equal("そこには設置できません", Error(p));
+				Assert.Equal("そこには設置できません", p.Message);
 				p.Tap(400, 400);
 				Cell(p, 5, 5);
 				Assert.Equal(8, f.GetFloorPart(5, 5));
@@ -111,7 +96,7 @@ namespace MakeDungeon.Tests
 				// 下り階段: 施設のない最下階には置けず、あれば階を足す (500 × 階数 + 1 と階段のマスの 1)
 				p.Tap(42, 222);
 				Cell(p, 5, 4);
-				Assert.Equal("施設が設置されていません", Error(p));
+				Assert.Equal("施設が設置されていません", p.Message);
 				p.Tap(400, 400);
 				f.AddRoomNest(ge.GetRoomNest(0), 5, 6);
 				long mana = ge.Mana;
@@ -134,7 +119,7 @@ namespace MakeDungeon.Tests
 				f.AddRoomNest(ge.GetRoomNest(0), 1, 2);
 				p.Tap(42, 222);
 				Cell(p, 5, 5);
-				Assert.Equal("体験版では、これ以上設置出来ません", Error(p));
+				Assert.Equal("体験版では、これ以上設置出来ません", p.Message);
 				Assert.Equal(3, f.GetCount());
 			}
 		}
@@ -146,7 +131,7 @@ namespace MakeDungeon.Tests
 			{
 				return;
 			}
-			using (Play p = Start())
+			using (Play p = Play.AtCommand())
 			{
 				GameEntity ge = p.Entity;
 				Floor f = ge.Floor;
@@ -205,7 +190,7 @@ namespace MakeDungeon.Tests
 			{
 				return;
 			}
-			using (Play p = Start())
+			using (Play p = Play.AtCommand())
 			{
 				GameEntity ge = p.Entity;
 				Floor f = ge.Floor;
@@ -215,7 +200,7 @@ namespace MakeDungeon.Tests
 				p.Tap(240, 57);
 				p.Tap(50, 102);
 				p.Tap(300, 127);
-				Assert.Equal("マナが不足しています。", Error(p));
+				Assert.Equal("マナが不足しています。", p.Message);
 				Assert.True(m.IsDefaultModeSub4th());
 				p.Tap(400, 400);
 
@@ -224,7 +209,7 @@ namespace MakeDungeon.Tests
 				f.AddRoomNest(ge.GetRoomNest(0), 6, 4);
 				p.Tap(50, 142);
 				p.Tap(300, 115);
-				Assert.Equal("コストを超えています。", Error(p));
+				Assert.Equal("コストを超えています。", p.Message);
 				Assert.True(m.IsDefaultModeSub4th());
 				p.Tap(400, 400);
 				p.Tap(400, 400, 3);
@@ -236,7 +221,7 @@ namespace MakeDungeon.Tests
 				}
 				f.LastFloor();
 				p.Tap(240, 57);
-				Assert.Equal("この階には設置できません。", Error(p));
+				Assert.Equal("この階には設置できません。", p.Message);
 				Assert.True(m.IsDefaultModeSub2nd());
 			}
 		}
@@ -248,7 +233,7 @@ namespace MakeDungeon.Tests
 			{
 				return;
 			}
-			using (Play p = Start())
+			using (Play p = Play.AtCommand())
 			{
 				GameEntity ge = p.Entity;
 				Floor f = ge.Floor;

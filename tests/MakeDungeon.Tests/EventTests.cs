@@ -10,55 +10,17 @@ namespace MakeDungeon.Tests
 	// メイン画面のイベント、時間の進行と冒険者、ゲームオーバーと終わり (本物の GameMain をマウスで操作する)
 	public class EventTests
 	{
-		internal static int EventId(Play p)
-		{
-			return Play.Get<int>(p.Main, "eId");
-		}
-
-		internal static string Message(Play p)
-		{
-			return Play.Get<string>(p.Main, "errMsg");
-		}
-
-		// イベントのメッセージを打ち終わるまで待ってはクリックし、次のイベントかゲームに戻るまで進める
-		// (選択イベントは最後の行で止まる)
-		internal static void Read(Play p, int id)
-		{
-			ControlMain cm = p.Main;
-			GameEntity ge = p.Entity;
-			Assert.Equal(id, EventId(p));
-			while (EventId(p) == id)
-			{
-				int line = Play.Get<int>(cm, "eLine");
-				p.WaitUntil(() => Play.Get<int>(cm, "eCount") >= ge.GetEventMessage(id, line).Length, "line typed");
-				if (ge.IsEventSelect(id) && line == ge.GetEventMessageLine(id) - 1)
-				{
-					return;
-				}
-				p.ClickUntil(400, 530, () => EventId(p) != id || Play.Get<int>(cm, "eLine") != line, "event " + id + " line " + line);
-			}
-		}
-
 		// メッセージ (エラー) をクリックで消す
-		internal static void Dismiss(Play p)
+		private static void Dismiss(Play p)
 		{
-			p.ClickUntil(400, 450, () => Message(p) == null, "the message");
-		}
-
-		// タイトルの New Game (取りこぼされたら押し直す)
-		internal static void NewGame(Play p)
-		{
-			p.ClickUntil(400, 462, () => p.Mode == 2, "New Game");
-			p.WaitUntil(() => EventId(p) == 0, "event 0");
+			p.ClickUntil(400, 450, () => p.Message == null, "the message");
 		}
 
 		// 新しいゲームで説明を省略する (イベント 0 で「はい」、イベント 1 を読む)
-		internal static void SkipTutorial(Play p)
+		private static void SkipTutorial(Play p)
 		{
-			NewGame(p);
-			Read(p, 0);
-			p.ClickUntil(330, 577, () => EventId(p) == 1, "はい");
-			Read(p, 1);
+			p.NewGame();
+			Assert.Equal(new[] { 0, 1 }, p.ToCommand());
 			Assert.Equal(2, p.Main.GetModeSub1st());
 		}
 
@@ -71,65 +33,65 @@ namespace MakeDungeon.Tests
 			}
 			using (Play p = Play.Fresh())
 			{
-				NewGame(p);
+				p.NewGame();
 				ControlMain cm = p.Main;
 				GameEntity ge = p.Entity;
 				Assert.Equal(4, cm.GetModeSub1st());
-				Read(p, 0);
-				p.ClickUntil(460, 577, () => EventId(p) == 2, "いいえ");
-				Read(p, 2);
+				p.Read(0);
+				p.ClickUntil(460, 577, () => p.EventId == 2, "いいえ");
+				p.Read(2);
 
 				// 3: 建築 → 通路 (ほかのボタンには指示が出る)
-				p.ClickUntil(240, 57, () => Message(p) != null, "施設");
-				Assert.Equal("「建築」を選択してください。", Message(p));
+				p.ClickUntil(240, 57, () => p.Message != null, "施設");
+				Assert.Equal("「建築」を選択してください。", p.Message);
 				Dismiss(p);
 				p.ClickUntil(145, 57, () => cm.GetModeSub2nd() == 1, "建築");
-				p.ClickUntil(42, 142, () => Message(p) != null, "壁");
-				Assert.Equal("「通路」を選択してください。", Message(p));
+				p.ClickUntil(42, 142, () => p.Message != null, "壁");
+				Assert.Equal("「通路」を選択してください。", p.Message);
 				Dismiss(p);
-				p.ClickUntil(42, 102, () => EventId(p) == 4, "通路");
-				Read(p, 4);
+				p.ClickUntil(42, 102, () => p.EventId == 4, "通路");
+				p.Read(4);
 
 				// 5: 壁のマス (4,4) を掘る
-				p.ClickUntil(400, 265, () => EventId(p) == 6, "a wall cell");
+				p.ClickUntil(400, 265, () => p.EventId == 6, "a wall cell");
 				Assert.Equal(1, ge.Floor.GetFloorPart(4, 4));
 				Assert.Equal(9999, ge.Mana);
-				Read(p, 6);
+				p.Read(6);
 
 				// 7: 施設 → 召喚 → 吸血蝶の巣
-				p.ClickUntil(50, 57, () => Message(p) != null, "進行");
-				Assert.Equal("「施設」を選択してください。", Message(p));
+				p.ClickUntil(50, 57, () => p.Message != null, "進行");
+				Assert.Equal("「施設」を選択してください。", p.Message);
 				Dismiss(p);
 				p.ClickUntil(240, 57, () => cm.GetModeSub2nd() == 2, "施設");
-				p.ClickUntil(50, 142, () => Message(p) != null, "罠");
-				Assert.Equal("「召喚」を選択してください。", Message(p));
+				p.ClickUntil(50, 142, () => p.Message != null, "罠");
+				Assert.Equal("「召喚」を選択してください。", p.Message);
 				Dismiss(p);
 				p.ClickUntil(50, 102, () => cm.GetModeSub3rd() == 1, "召喚");
-				p.ClickUntil(300, 177, () => Message(p) != null, "大ネズミの巣穴");
-				Assert.Equal("「吸血蝶の巣」を選択してください。", Message(p));
+				p.ClickUntil(300, 177, () => p.Message != null, "大ネズミの巣穴");
+				Assert.Equal("「吸血蝶の巣」を選択してください。", p.Message);
 				Dismiss(p);
-				p.ClickUntil(300, 127, () => EventId(p) == 8, "吸血蝶の巣");
-				Read(p, 8);
+				p.ClickUntil(300, 127, () => p.EventId == 8, "吸血蝶の巣");
+				p.Read(8);
 
 				// 9: 掘った通路に巣を置く
-				p.ClickUntil(400, 265, () => EventId(p) == 10, "the corridor");
+				p.ClickUntil(400, 265, () => p.EventId == 10, "the corridor");
 				Assert.True(ge.Floor.GetRoom(0).IsNest());
 				Assert.Equal(9899, ge.Mana);
-				Read(p, 10);
-				Read(p, 11);
+				p.Read(10);
+				p.Read(11);
 
 				// 12: 進行でモンスターが生まれるまで時間が進む
-				p.ClickUntil(145, 57, () => Message(p) != null, "建築");
-				Assert.Equal("「進行」を選択してください。", Message(p));
+				p.ClickUntil(145, 57, () => p.Message != null, "建築");
+				Assert.Equal("「進行」を選択してください。", p.Message);
 				Dismiss(p);
 				p.ClickUntil(50, 57, () => cm.GetModeSub2nd() == 9, "進行");
-				p.WaitUntil(() => EventId(p) == 13, "a monster is born");
+				p.WaitUntil(() => p.EventId == 13, "a monster is born");
 				Assert.Equal(1, ge.Floor.GetRoomNest(0).GetMonsterCount());
 				Assert.Equal(9891, ge.Mana);
-				Read(p, 13);
+				p.Read(13);
 
 				// 14: 練習の跡を戻してコマンドへ
-				Read(p, 14);
+				p.Read(14);
 				Assert.Equal(2, cm.GetModeSub1st());
 				Assert.Equal(0, ge.GameTime);
 				Assert.Equal(10000, ge.Mana);
@@ -179,14 +141,7 @@ namespace MakeDungeon.Tests
 				// 0:00 に冒険者がデータの名前と職業で来て、ダンジョンに入る
 				p.WaitUntil(() => ge.GetVenturerCount() > 0, "an adventurer");
 				Venturer v = ge.GetVenturer(0);
-				int name = -1;
-				for (int i = 0; i < ge.GetVenturerNameCount(); i++)
-				{
-					if (ge.GetVenturerName(i) == v.Name)
-					{
-						name = i;
-					}
-				}
+				int name = Play.NameIndex(ge, v);
 				Assert.True(name >= 0 && ge.IsUseVenturerName(name));
 				Assert.Equal(v.Job.ImageName + ge.GetVenturerKind(name) + "1", v.ImageName);
 				Assert.True(v.Job.Id < 4);
@@ -225,8 +180,8 @@ namespace MakeDungeon.Tests
 				GameEntity ge = p.Entity;
 				p.ClickUntil(50, 57, () => cm.GetModeSub1st() == 1, "進行");
 				p.OnFrame(() => ge.Mana = -1);
-				p.WaitUntil(() => Message(p) != null, "the message");
-				Assert.Equal("マナが尽きました。", Message(p));
+				p.WaitUntil(() => p.Message != null, "the message");
+				Assert.Equal("マナが尽きました。", p.Message);
 				long t = ge.GameTime;
 				p.Wait(300);
 				Assert.Equal(t, ge.GameTime);
@@ -247,8 +202,8 @@ namespace MakeDungeon.Tests
 					ge.GameSpeed = 1;
 					ge.GameTime = 262700;
 				});
-				p.ClickUntil(50, 57, () => Message(p) != null, "進行");
-				Assert.Equal("以降は製品版でお楽しみください。", Message(p));
+				p.ClickUntil(50, 57, () => p.Message != null, "進行");
+				Assert.Equal("以降は製品版でお楽しみください。", p.Message);
 				Assert.Equal(262801, ge.GameTime);
 				Assert.Equal(7, ge.GetMonth());
 				p.ClickUntil(400, 300, () => p.Mode == 1, "the message");

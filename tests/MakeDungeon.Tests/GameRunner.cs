@@ -134,7 +134,7 @@ namespace MakeDungeon.Tests
 			Check();
 		}
 
-		private static void XDoTool(string args)
+		protected static void XDoTool(string args)
 		{
 			ProcessStartInfo psi = new ProcessStartInfo("xdotool", args);
 			psi.UseShellExecute = false;

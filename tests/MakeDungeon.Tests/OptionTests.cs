@@ -16,21 +16,11 @@ namespace MakeDungeon.Tests
 	// 設定: セーブ、ロード、タイトルへ、環境設定
 	public class OptionTests
 	{
-		// マスターデータだけを読んだ GameEntity
+		// マスターデータだけを読んだ GameEntity (セーブの置き場を作る)
 		private static GameEntity MasterData()
 		{
-			Environment.CurrentDirectory = AppContext.BaseDirectory;
-			Directory.CreateDirectory("save");
-			GameEntity ge = new GameEntity();
-			DataUtil du = new DataUtil(ge);
-			du.LoadRoomTrap();
-			du.LoadRoomTreasure();
-			du.LoadAction();
-			du.LoadRoomNest();
-			du.LoadRoomBoss();
-			du.LoadVenturer();
-			du.LoadEvent();
-			return ge;
+			Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "save"));
+			return Play.MasterData();
 		}
 
 		private static int ItemOfKind(GameEntity ge, int kind)
@@ -122,31 +112,12 @@ namespace MakeDungeon.Tests
 				c.Lv, c.Floor, c.X, c.Y, c.Direction, c.Hp, c.Status, c.AbnormalCount, c.MoveCount, c.Search, c.BattleIndex);
 		}
 
-		// 押しても変わらなければ (負荷で取りこぼした時) もう一度押す
-		private static void ClickUntil(Play p, int x, int y, Func<bool> done, string what)
-		{
-			for (int i = 0; i < 3 && !done(); i++)
-			{
-				p.Click(x, y);
-				try
-				{
-					p.WaitUntil(done, what, 3000);
-				}
-				catch (TimeoutException)
-				{
-				}
-			}
-			p.WaitUntil(done, what, 1000);
-		}
-
 		// 新規ゲームを始めて「設定」の中のボタン (0 セーブ … 3 環境設定) を押す
 		private static Play Option(int button)
 		{
-			Play p = Play.Fresh();
-			ClickUntil(p, 400, 462, () => p.Mode == 2, "New Game");
-			p.SkipTutorial();
-			ClickUntil(p, 430, 57, () => p.Main.GetModeSub2nd() == 4, "設定");
-			ClickUntil(p, 50, 102 + button * 40, () => p.Main.GetModeSub3rd() == button + 1, "option " + button);
+			Play p = Play.AtCommand();
+			p.ClickUntil(430, 57, () => p.Main.GetModeSub2nd() == 4, "設定");
+			p.ClickUntil(50, 102 + button * 40, () => p.Main.GetModeSub3rd() == button + 1, "option " + button);
 			return p;
 		}
 
@@ -155,11 +126,6 @@ namespace MakeDungeon.Tests
 		{
 			ArrayList msg = Play.Get<ArrayList>(p.Main, "confirmMsg");
 			return msg.Count == 0 ? "" : (string)msg[0];
-		}
-
-		private static string Message(Play p)
-		{
-			return Play.Get<string>(p.Main, "errMsg");
 		}
 
 		[Fact]
@@ -171,17 +137,17 @@ namespace MakeDungeon.Tests
 			}
 			using (Play p = Option(0))
 			{
-				ClickUntil(p, 400, 150, () => Confirm(p) == "2番にセーブします。", "save confirm");
-				ClickUntil(p, 332, 307, () => Message(p) == "セーブが完了しました", "saved");
+				p.ClickUntil(400, 150, () => Confirm(p) == "2番にセーブします。", "save confirm");
+				p.ClickUntil(332, 307, () => p.Message == "セーブが完了しました", "saved");
 				Assert.True(File.Exists("save/save.1"));
 				Assert.Equal(1, p.Entity.GetSaveDataCount());
 				Assert.Equal(1, p.Entity.GetSaveDataNumber(0));
 				Assert.Equal(10000, p.Entity.GetSaveDataMana(0));
 
 				// 使っている枠は上書きを尋ね、いいえで何もしない
-				ClickUntil(p, 600, 550, () => Message(p) == null, "message closed");
-				ClickUntil(p, 400, 150, () => Confirm(p) == "2番のデータに上書きします。", "overwrite confirm");
-				ClickUntil(p, 462, 307, () => Confirm(p) == "", "いいえ");
+				p.ClickUntil(600, 550, () => p.Message == null, "message closed");
+				p.ClickUntil(400, 150, () => Confirm(p) == "2番のデータに上書きします。", "overwrite confirm");
+				p.ClickUntil(462, 307, () => Confirm(p) == "", "いいえ");
 				Assert.False(p.Main.IsSelectedModeSub4th());
 			}
 		}
@@ -195,9 +161,9 @@ namespace MakeDungeon.Tests
 			}
 			using (Play p = Option(0))
 			{
-				ClickUntil(p, 400, 105, () => Confirm(p) == "1番にセーブします。", "save confirm");
-				ClickUntil(p, 332, 307, () => Message(p) == "セーブが完了しました", "saved");
-				ClickUntil(p, 600, 550, () => Message(p) == null, "message closed");
+				p.ClickUntil(400, 105, () => Confirm(p) == "1番にセーブします。", "save confirm");
+				p.ClickUntil(332, 307, () => p.Message == "セーブが完了しました", "saved");
+				p.ClickUntil(600, 550, () => p.Message == null, "message closed");
 
 				// セーブの後でゲームを変える
 				p.Entity.GameTime = 5000;
@@ -205,12 +171,12 @@ namespace MakeDungeon.Tests
 				p.Entity.Floor.SetFloorPart(5, 5, 1);
 				p.Entity.EventExec(2);
 
-				ClickUntil(p, 50, 142, () => p.Main.GetModeSub3rd() == 2, "ロード");
-				ClickUntil(p, 400, 285, () => Message(p) == "セーブデータがありません", "empty slot");
+				p.ClickUntil(50, 142, () => p.Main.GetModeSub3rd() == 2, "ロード");
+				p.ClickUntil(400, 285, () => p.Message == "セーブデータがありません", "empty slot");
 				Assert.Equal("", Confirm(p));
-				ClickUntil(p, 600, 550, () => Message(p) == null, "message closed");
-				ClickUntil(p, 400, 105, () => Confirm(p) == "1番のデータを読込みます。", "load confirm");
-				ClickUntil(p, 332, 307, () => Message(p) == "ロードが完了しました", "loaded");
+				p.ClickUntil(600, 550, () => p.Message == null, "message closed");
+				p.ClickUntil(400, 105, () => Confirm(p) == "1番のデータを読込みます。", "load confirm");
+				p.ClickUntil(332, 307, () => p.Message == "ロードが完了しました", "loaded");
 
 				GameEntity ge = p.Entity;
 				Assert.Equal(0, ge.GameTime);
@@ -233,11 +199,11 @@ namespace MakeDungeon.Tests
 			using (Play p = Option(2))
 			{
 				p.WaitUntil(() => Confirm(p) == "タイトルへ戻ります。", "title confirm");
-				ClickUntil(p, 462, 307, () => Confirm(p) == "", "いいえ");
+				p.ClickUntil(462, 307, () => Confirm(p) == "", "いいえ");
 				Assert.Equal(0, p.Main.GetModeSub3rd());
 				Assert.Equal(2, p.Mode);
-				ClickUntil(p, 50, 182, () => Confirm(p) == "タイトルへ戻ります。", "title confirm again");
-				ClickUntil(p, 332, 307, () => p.Mode == 1, "title");
+				p.ClickUntil(50, 182, () => Confirm(p) == "タイトルへ戻ります。", "title confirm again");
+				p.ClickUntil(332, 307, () => p.Mode == 1, "title");
 			}
 		}
 
@@ -251,9 +217,9 @@ namespace MakeDungeon.Tests
 			using (Play p = Option(3))
 			{
 				GameEntity ge = p.Entity;
-				ClickUntil(p, 407, 135, () => ge.GameSpeed == 7, "speed");
-				ClickUntil(p, 327, 175, () => ge.MusicVolume == 2, "BGM");
-				ClickUntil(p, 447, 215, () => ge.SeVolume == 8, "SE");
+				p.ClickUntil(407, 135, () => ge.GameSpeed == 7, "speed");
+				p.ClickUntil(327, 175, () => ge.MusicVolume == 2, "BGM");
+				p.ClickUntil(447, 215, () => ge.SeVolume == 8, "SE");
 				Assert.Equal(0.2f, Play.Get<Player>(p.Game, "bgm").GetVolume());
 				Assert.Equal(0.8f, Play.Get<Player>(p.Game, "se").GetVolume());
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 
@@ -6,7 +7,10 @@ using GameCommonXna.Base;
 using GameCommonXna.Controller;
 using MakeDungeon;
 using MakeDungeon.Controller;
+using MakeDungeon.Character;
 using MakeDungeon.Entity;
+using MakeDungeon.Utils;
+using Xunit;
 
 namespace MakeDungeon.Tests
 {
@@ -84,12 +88,32 @@ namespace MakeDungeon.Tests
 			throw new MissingFieldException(o.GetType().Name, name);
 		}
 
-		// タイトルの New Game を押してメイン画面に入る
+		// タイトルの New Game を押し、メイン画面のイベント 0 が始まるまで待つ
 		public void NewGame()
 		{
-			Click(400, 462);
+			Tap(400, 462);
 			WaitUntil(() => Mode == 2, "main screen");
-			Wait(300);
+			WaitUntil(() => EventId == 0, "event 0");
+		}
+
+		// 新しいゲームを始め、説明を省略してコマンドモードに入る
+		public static Play AtCommand()
+		{
+			Play p = Fresh();
+			p.NewGame();
+			p.ToCommand();
+			return p;
+		}
+
+		public int EventId
+		{
+			get { return Get<int>(Main, "eId"); }
+		}
+
+		// メイン画面のメッセージ (エラー)
+		public string Message
+		{
+			get { return Get<string>(Main, "errMsg"); }
 		}
 
 		// 負荷で 1 フレームが押下より長引くと押下と解放が同じフレームに入り、クリックが消える。
@@ -110,22 +134,12 @@ namespace MakeDungeon.Tests
 			WaitUntil(done, what, 1000);
 		}
 
-		// イベント 0 の選択で「はい」(説明を省略) を押し続け、コマンド待ちになるまで進める
-		public void SkipTutorial()
-		{
-			for (int i = 0; i < 60 && Main.GetModeSub1st() != 2; i++)
-			{
-				Click(330, 577);
-			}
-			WaitUntil(() => Main.GetModeSub1st() == 2, "command mode");
-		}
-
 		// ゲームが押下を読むまで押し続けてから離し、入力待ちが明けるまで待つ
 		// (負荷でフレームが長引いても押下が消えず、押し続けて二度読まれることもない)
 		public void Tap(int x, int y, int button = 1)
 		{
 			Press(x, y, button);
-			XDo("mouseup " + button);
+			XDoTool("mouseup " + button);
 			WaitUntil(() => Game.IsOverWaitTime(), "input wait");
 		}
 
@@ -137,7 +151,7 @@ namespace MakeDungeon.Tests
 			{
 				Move(x1 + (x2 - x1) * i / 10, y1 + (y2 - y1) * i / 10);
 			}
-			XDo("mouseup 1");
+			XDoTool("mouseup 1");
 			WaitUntil(() => Game.IsOverWaitTime(), "input wait");
 		}
 
@@ -148,7 +162,7 @@ namespace MakeDungeon.Tests
 			{
 				WaitUntil(() => Game.IsOverWaitTime(), "input wait");
 				Move(x, y);
-				XDo("mousedown " + button);
+				XDoTool("mousedown " + button);
 				try
 				{
 					WaitUntil(() => !Game.IsOverWaitTime(), "press read", 3000);
@@ -156,31 +170,49 @@ namespace MakeDungeon.Tests
 				}
 				catch (TimeoutException) when (n < 2)
 				{
-					XDo("mouseup " + button);
+					XDoTool("mouseup " + button);
 				}
 			}
 		}
 
-		private static void XDo(string args)
-		{
-			using (System.Diagnostics.Process p = System.Diagnostics.Process.Start("xdotool", args))
-			{
-				p.WaitForExit();
-			}
-		}
-
-		// 新しいゲームのイベント 0 で説明を省略し (はい)、文字送りしてコマンドモードに入る
-		public void ToCommand()
+		// 新しいゲームのイベント 0 で説明を省略し (はい)、文字送りしてコマンドモードに入る。通ったイベントを順に返す
+		public List<int> ToCommand()
 		{
 			ControlMain m = Main;
+			List<int> events = new List<int>();
 			WaitUntil(() => m.GetModeSub1st() == 4 || m.GetModeSub1st() == 2, "event 0");
 			while (m.GetModeSub1st() == 4)
 			{
 				WaitUntil(() => Typed(m), "message typed");
-				bool select = Get<int>(m, "eId") == 0 && Get<int>(m, "eLine") == Entity.GetEventMessageLine(0) - 1;
+				int id = Get<int>(m, "eId");
+				if (m.GetModeSub1st() == 4 && id >= 0 && (events.Count == 0 || events[events.Count - 1] != id))
+				{
+					events.Add(id);
+				}
+				bool select = id == 0 && Get<int>(m, "eLine") == Entity.GetEventMessageLine(0) - 1;
 				Tap(select ? 330 : 400, select ? 577 : 520);
 			}
 			WaitUntil(() => m.GetModeSub1st() == 2 && Get<object>(m, "blCmd") != null, "command mode");
+			return events;
+		}
+
+		// イベントのメッセージを打ち終わるまで待ってはクリックし、次のイベントかゲームに戻るまで進める
+		// (選択イベントは最後の行で止まる)
+		public void Read(int id)
+		{
+			ControlMain cm = Main;
+			GameEntity ge = Entity;
+			Assert.Equal(id, EventId);
+			while (EventId == id)
+			{
+				int line = Get<int>(cm, "eLine");
+				WaitUntil(() => Get<int>(cm, "eCount") >= ge.GetEventMessage(id, line).Length, "line typed");
+				if (ge.IsEventSelect(id) && line == ge.GetEventMessageLine(id) - 1)
+				{
+					return;
+				}
+				ClickUntil(400, 530, () => EventId != id || Get<int>(cm, "eLine") != line, "event " + id + " line " + line);
+			}
 		}
 
 		private bool Typed(ControlMain m)
@@ -243,6 +275,36 @@ namespace MakeDungeon.Tests
 					a();
 				}
 			}
+		}
+
+		// マスターデータだけを読んだ GameEntity (ゲームは動かさない)
+		public static GameEntity MasterData()
+		{
+			Environment.CurrentDirectory = AppContext.BaseDirectory;
+			GameEntity ge = new GameEntity();
+			DataUtil du = new DataUtil(ge);
+			du.LoadRoomTrap();
+			du.LoadRoomTreasure();
+			du.LoadAction();
+			du.LoadRoomNest();
+			du.LoadRoomBoss();
+			du.LoadVenturer();
+			du.LoadEvent();
+			return ge;
+		}
+
+		// 冒険者の名前がデータの何番目か (なければ -1)
+		public static int NameIndex(GameEntity ge, Venturer v)
+		{
+			int name = -1;
+			for (int i = 0; i < ge.GetVenturerNameCount(); i++)
+			{
+				if (ge.GetVenturerName(i) == v.Name)
+				{
+					name = i;
+				}
+			}
+			return name;
 		}
 
 		// 非公開のメソッドを呼ぶ (名前と引数の数で選ぶ)

@@ -16,7 +16,7 @@ namespace MakeDungeon.Tests
 		private static Play CommandScreen()
 		{
 			Play p = Play.Fresh();
-			EventTests.NewGame(p);
+			p.NewGame();
 			p.OnFrame(() =>
 			{
 				p.Entity.EventExec(0);
@@ -110,14 +110,7 @@ namespace MakeDungeon.Tests
 					Play.Call(cm, "ApproachVenturer");
 					Assert.Equal(1, ge.GetVenturerCount());
 					Venturer v = ge.GetVenturer(0);
-					int name = -1;
-					for (int i = 0; i < ge.GetVenturerNameCount(); i++)
-					{
-						if (ge.GetVenturerName(i) == v.Name)
-						{
-							name = i;
-						}
-					}
+					int name = Play.NameIndex(ge, v);
 					Assert.True(name >= 0 && ge.IsUseVenturerName(name));
 					VenturerJob job = v.Job;
 					Assert.True(job.Id < 4);
@@ -204,7 +197,7 @@ namespace MakeDungeon.Tests
 					ge.Famous = 20;
 					Play.Call(cm, "FloorAddEvent");
 				});
-				EventTests.Read(p, 32);
+				p.Read(32);
 				Assert.Equal(2, cm.GetModeSub1st());
 				Assert.True(ge.IsEventExec(32));
 
@@ -213,24 +206,19 @@ namespace MakeDungeon.Tests
 				{
 					p.ClickUntil(476, 581, () => ge.Floor.GetFloorNumber() == f, "下階");
 				}
-				EventTests.Read(p, 34);
+				p.Read(34);
 				Assert.Equal(2, cm.GetModeSub1st());
 
 				// 19 階で下り階段を選ぶと 37、続く 38 はクリックを待って 39
 				p.ClickUntil(612, 581, () => ge.Floor.GetFloorNumber() == 19, "最下階");
 				p.ClickUntil(145, 57, () => cm.GetModeSub2nd() == 1, "建築");
-				p.ClickUntil(42, 222, () => EventId(p) == 37, "下り階段");
-				EventTests.Read(p, 37);
-				p.ClickUntil(400, 530, () => EventId(p) == 39, "event 38");
-				EventTests.Read(p, 39);
+				p.ClickUntil(42, 222, () => p.EventId == 37, "下り階段");
+				p.Read(37);
+				p.ClickUntil(400, 530, () => p.EventId == 39, "event 38");
+				p.Read(39);
 				Assert.Equal(2, cm.GetModeSub1st());
 				Assert.Equal(7, cm.GetModeSub3rd());
 			}
-		}
-
-		private static int EventId(Play p)
-		{
-			return EventTests.EventId(p);
 		}
 	}
 }

@@ -1,11 +1,9 @@
 using System;
-using System.IO;
 using System.Threading;
 
 using GameCommonXna.Utils;
 using Microsoft.Xna.Framework.Audio;
 using MakeDungeon.Entity;
-using MakeDungeon.Utils;
 using Xunit;
 
 namespace MakeDungeon.Tests
@@ -37,16 +35,7 @@ namespace MakeDungeon.Tests
 		[Fact]
 		public void DataUtilReadsEveryShippedDataFile()
 		{
-			Environment.CurrentDirectory = AppContext.BaseDirectory;
-			GameEntity ge = new GameEntity();
-			DataUtil du = new DataUtil(ge);
-			du.LoadRoomTrap();
-			du.LoadRoomTreasure();
-			du.LoadAction();
-			du.LoadRoomNest();
-			du.LoadRoomBoss();
-			du.LoadVenturer();
-			du.LoadEvent();
+			GameEntity ge = Play.MasterData();
 
 			bool[] trapKinds = new bool[10];
 			for (int i = 0; i < ge.GetRoomTrapCount(); i++)
