@@ -40,7 +40,7 @@ namespace MakeDungeon.Character
         /// <param name="nestName">巣の名前</param>
         /// <param name="nestImageName">巣のイメージファイル名</param>
         public MonsterFamily(int id, String name, String nestName,
-            String nestImageName) : base(id, nestImageName)
+            String nestImageName) : base(id, name)
         {
             this.nestName = nestName;
             this.imageName = nestImageName;

@@ -381,7 +381,7 @@ namespace MakeDungeon.Controller
 
                                 if (!IsExistWall(bc, blocks, bcX, bcY, frntX, tpIdx, retFlg))
                                 {
-                                    if (!bc.IsDeadEnd(tpIdx, (byte)retFlg))
+                                    if (!bc.IsDeadEnd(tpIdx, bc.GetReturnDirection(tpIdx)))
                                     {
                                         if (!bc.IsSameRoot())
                                         {

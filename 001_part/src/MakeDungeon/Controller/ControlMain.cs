@@ -408,6 +408,17 @@ namespace MakeDungeon.Controller
 				}
 			}
 
+			//候補地点を優先順位の高い順に並べ直す(同じ順位は見つけた順)
+			ArrayList ranked=new ArrayList();
+			for(int y=0;y<priolity.Length;y++)
+			{
+				foreach(int[] item in al)
+				{
+					if(item[0]==priolity[y])ranked.Add(item);
+				}
+			}
+			al=ranked;
+
 			//アクション候補地点が格納された配列の数で判断する
 			if(al.Count==0)return false;
 			//現在地が候補地点になっているか捜す。

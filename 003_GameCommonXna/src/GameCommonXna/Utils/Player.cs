@@ -54,6 +54,7 @@ namespace GameCommonXna.Utils
 		public void Stop()
 		{
 			category.Stop(AudioStopOptions.AsAuthored);
+			bgm = null;
 		}
 
 		public void Pause()
