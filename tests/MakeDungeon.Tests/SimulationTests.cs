@@ -169,6 +169,53 @@ namespace MakeDungeon.Tests
 		}
 
 		[Fact]
+		public void AdventurersGoForTheirFirstTargetAndTiredOnesTakeTheWayBack()
+		{
+			if (!GameProcess.IsChild())
+			{
+				return;
+			}
+			using (Play p = CommandScreen())
+			{
+				ControlMain cm = p.Main;
+				GameEntity ge = p.Entity;
+				p.OnFrame(() =>
+				{
+					Floor f = ge.Floor;
+					foreach (int[] c in new[] { new[] { 1, 3 }, new[] { 2, 3 }, new[] { 3, 3 }, new[] { 5, 7 }, new[] { 4, 7 }, new[] { 5, 8 } })
+					{
+						f.SetFloorPart(c[0], c[1], 1);
+					}
+					f.AddRoomNest(ge.GetRoomNest(0), 3, 3);
+					f.GetRoomNest(0, 0).IncreaseMonster(1, 0);
+
+					// 北を向いた (1,3): 先の上り階段 (順位 4) より、右隣の列のモンスター (順位 1) へ向かう
+					ge.AddVenturer("アレン", "ven_f11", 1, 2, 1, 40, 0, 30, 1, 3, 0, 10, 3, 360, 0, ge.GetVenturerJob(0));
+					Venturer v = ge.GetVenturer(0);
+					v.Direction = 0;
+					v.MoveCount = 3;
+					Play.Call(cm, "MoveCharacter", v);
+					Assert.Equal(1, v.Direction);
+					Assert.Equal(2, v.X);
+
+					// 疲れて曲がり角 (5,7) に南向きで立つ: 戻る方角 (西) は行き止まりでない (東が行き止まり)
+					ge.AddVenturer("カミラ", "ven_f11", 1, 2, 3, 40, 0, 30, 5, 7, 0, 10, 3, 360, 0, ge.GetVenturerJob(0));
+					v = ge.GetVenturer(1);
+					v.AddTurningPoint(0, 5, 7, 3, 9, false);
+					v.Direction = 1;
+					v.UpdateLastSelect(0);
+					v.SetDeadEnd(0);
+					v.Direction = 2;
+					v.Fatigue = 1000;
+					v.MoveCount = 3;
+					Play.Call(cm, "MoveCharacter", v);
+					Assert.Equal(3, v.Direction);
+					Assert.Equal(4, v.X);
+				});
+			}
+		}
+
+		[Fact]
 		public void LaterEventsStartOnTheFourthTheDeepestAndTheTwentiethFloor()
 		{
 			if (!GameProcess.IsChild())

@@ -51,6 +51,7 @@ namespace MakeDungeon.Tests
 			Assert.All(new[] { 1, 2, 3, 4 }, r => Assert.True(ranks[r], "treasure rank " + r));
 			Assert.True(ge.GetItemCount() > 0);
 			Assert.True(ge.GetMonsterFamilyCount() > 0);
+			Assert.Equal("虫", ge.GetMonsterFamily(0).Name);
 			Assert.True(ge.GetVenturerNameCount() > 0);
 			Assert.True(ge.GetEventMessageLine(0) > 0);
 		}
@@ -69,6 +70,11 @@ namespace MakeDungeon.Tests
 			Thread.Sleep(600);
 			player.Update();
 			Assert.True(cue.IsStopped);
+			// 全部止めたら、次の Update で BGM を流し直さない
+			player.Stop();
+			player.Update();
+			Cue bgm = Play.Get<Cue>(player, "bgm");
+			Assert.True(bgm == null || !bgm.IsPlaying);
 			player.StopBGM();
 		}
 	}
