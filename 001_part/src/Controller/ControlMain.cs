@@ -1,853 +1,972 @@
+using System;
+using System.Collections;
+
 using Microsoft.Xna.Framework;
-using MakeDungeon.Character;
-using MakeDungeon.Entity.Room;
+using Microsoft.Xna.Framework.Graphics;
+
+using GameCommon;
 using GameCommon.Entity;
 
+using MakeDungeon.Entity;
+using MakeDungeon.Character;
+
+/// <summary>
+///●メインコントローラークラスです。
+/// </summary>
 namespace MakeDungeon.Controller
 {
-    public partial class ControlMain : ControlBase
+  /// <summary>
+  /// ●メイン処理を持つ、メインコントローラークラスです。
+  ///   (1M0L0)
+  /// </summary>
+  public partial class ControlMain : ControlBase
+  {
+    private const byte E_SELECT_BUILD   =  3;
+    private const byte E_SELECT_WALL    =  5;
+    private const byte E_SELECT_MONSTER =  7;
+    private const byte E_SET_MONSTER    =  9;
+    private const byte E_PAST_TIME      = 12;
+    private const byte E_LAST_FLOOR_1   = 37;
+    private const byte E_LAST_FLOOR_2   = 38;
+    private const byte E_LAST_FLOOR_3   = 39;
+
+    // 冒険者のリストの表示数(1M0C0)
+    private const byte DISP_COUNT_VENTURER =  8;
+    // モンスターのリストの表示数(1M0C0)
+    private const byte DISP_COUNT_MONSTER  =  8;
+    // モンスターのリストの表示数(ボス)(1M0C0)
+    private const byte DISP_COUNT_BOSS     =  8;
+
+    // グレー枠の描画レイヤー(DrawEffectで描画)
+    private const byte COLOR_BOX__GLAY  = 0;
+    // 白枠の描画レイヤー(DrawMessageで描画)
+    private const byte COLOR_BOX__WHITE = 1;
+    // メッセージの描画レイヤー(DrawMessageで描画)
+    private const byte OPACITY_HALF     = 1;
+
+    // モーダル(1M0C0)
+    private const byte S1_MAIN     = 1;  // メイン(1M0C0)
+    private const byte S1_COMMAND  = 2;  // コマンド(1M0C0)
+    private const byte S1_GAMEOVER = 3;  // ゲームオーバー(1M0C0)
+    private const byte S1_EVENT    = 4;  // イベント(2M&0L0)
+
+    private const byte S2_CMD_BUILD   = 1;  // ダンジョン設定(1M0C0)
+    private const byte S2_CMD_MONSTER = 2;  // モンスター設定(1M0C0)
+    private const byte S2_CMD_INFO    = 3;  // 情報(1M0C0)
+    private const byte S2_CMD_OPTION  = 4;  // オプション(1M0C0)
+
+    private const byte S3_OPT_SAVE  = 1;  // セーブ(1M0C0)
+    private const byte S3_OPT_LOAD  = 2;  // ロード(1M0C0)
+    private const byte S3_OPT_TITLE = 3;  // タイトルに戻る(1M0C0)
+    private const byte S3_OPT_ALL   = 4;  // 全画面化(1M0C0)
+
+    private const byte S3_BLD_EXPANSION = 1;  // 増床(1M0C0)
+
+    private const byte S3_MNS_SET       = 1;  // 配置(1M0C0)
+    private const byte S3_MNS_BOSS      = 2;  // ボス選択(1M0C0)
+    private const byte S3_MNS_TRAP      = 3;  // トラップ選択(1M0C0)
+    private const byte S3_MNS_TRESURE   = 4;  // 宝箱選択(1M0C0)
+    private const byte S3_MNS_DELETE    = 5;  // 削除(1M0C0)
+
+    private const byte S3_INF_FLOOR     = 1;  // 階(1M0C0)
+    private const byte S3_INF_VENTURER  = 2;  // 冒険者(1M0C0)
+    private const byte S3_INF_MONSTER   = 3;  // モンスター(1M0C0)
+    private const byte S3_INF_BOSS      = 4;  // ボス(1M0C0)
+
+    private const byte C_UP_1      = 1;  // ↑１段上げる(1M0C0)
+    private const byte C_UP_5      = 2;  // ⇑５段上げる(1M0C0)
+    private const byte C_UP_MAX    = 3;  // ⇈最上段にする(1M0C0)
+    private const byte C_DOWN_1    = 4;  // ↓１段下げる(1M0C0)
+    private const byte C_DOWN_5    = 5;  // ⇓５段下げる(1M0C0)
+    private const byte C_DOWN_MAX  = 6;  // ⇊最下段にする(1M0C0)
+    private const byte C_EXPANSION = 7;  // 拡大(1M0C0)
+    private const byte C_REDUCTION = 8;  // 縮小(1M0C0)
+
+    private const byte P_PREV      = 1;  // 前のページ(1M0C0)
+    private const byte P_NEXT      = 2;  // 次のページ(1M0C0)
+    private const byte P_START     = 3;  // 最初のページ(1M0C0)
+    private const byte P_END       = 4;  // 最後のページ(1M0C0)
+
+    private short MNS_LIST_X = 105;   // モンスター情報表示部分X座標(1M0C0)
+    private short MNS_LIST_Y = 120;   // モンスター情報表示部分Y座標(1M0C0)
+    private short MNS_LIST_W = 689;   // モンスター情報表示部分幅(1M0C0)
+    private short MNS_LIST_H =  50;   // モンスター情報表示部分高さ(1M0C0)
+    private short MNS_LIST_X2 = 795;  // モンスター情報表示部分X座標2(1M0C0)
+
+    private short MNS_START_X = 105;  // モンスター開始部分X座標(1M0C0)
+    private short MNS_START_Y = 84;   // モンスター開始部分Y座標(1M0C0)
+    private short MNS_START_W = 690;  // モンスター開始部分幅(1M0C0)
+
+    private ButtonList blCmd = null;  // コマンド表示ボタンリスト(1M0L0)
+    private ButtonList blBld = null;  // ダンジョン設定表示ボタンリスト(1M0L0)
+    private ButtonList blMns = null;  // モンスター設定表示ボタンリスト(1M0L0)
+    private ButtonList blOpt = null;  // オプション表示ボタンリスト(1M0L0)
+    private ButtonList blInf = null;  // 情報表示ボタンリスト(1M0L0)
+    private ButtonList blFlr = null;  // フロア編集ボタンリスト(1M0L0)
+
+    private ButtonList blLpg = null;  // 前へ、次へボタンリスト(1M0L0)
+    private ButtonList blCfm = null;  // Yes/Noボタンリスト(1M0L0)
+    private ButtonList blEvn = null;  // イベントYes/Noボタンリスト(1M0L0)
+
+    private ButtonList blFlrInf = null;  // フロアの上下ボタンリスト(1M0L0)
+
+    private bool isMapDrag = false;  // マップのドラッグが有効か(1M0C0)
+    private int  baseX = 0;          // フロアのX基点座標(1M0C0)
+    private int  baseY = 0;          // フロアのY基点座標(1M0C0)
+    private int  mSize = 0;          // フロアの大きさ(1M0C0)
+    private int mapStartX = 0;       // 冒険者マップの開始X座標(1M0C0)
+    private int mapStartY = 0;       // 冒険者マップの開始Y座標(1M0C0)
+
+    private int bPage = 0;           // モンスター/ボスリストのページ番号(1M0C0)
+    private int bIndex = 0;          // モンスター/ボスリストのモンスター番号(1M0C0)
+    private byte infoFloor = 0;      // 情報のフロアレベル(1M0C0)
+    private int sIndex = 0;          // ダンジョン統計情報の番号(1M0C0)
+
+    private ArrayList confirmMsg= null;  // 確認メッセージ(1.02)
+
+    // エラーメッセージ(1M0L0)
+    private String errMsg = null;
+    // 冒険者のリスト表示の有無(1M0C0)
+    private bool dispVenturer = false;
+    // モンスターのリスト表示の有無(1M0C0)
+    private bool dispMonster = false;
+    // ダンジョンを構築するかどうか(1M0C0)
+    private bool isSetBuild = false;
+
+    private int eId = 0;           // イベントのエンティティ番号(1M0C0)
+    private int eCount = 0;        // イベントのカウント(1M0C0)
+    private int eLine = 0;         // イベントの行番号(1M0C0)
+    private int timeCount = 0;     // 時間のカウント数(1M0C0)
+
+    // 前回のフロア番号(1M0C0)
+    private int bfFlr = -1;
+    // 前回のフロアX座標(1M0C0)
+    private int bfX = -1;
+    // 前回のフロアY座標(1M0C0)
+    private int bfY = -1;
+    // 前回のコマンド番号(1M0C0)
+    private int bfCmd = -1;
+    // 前回のダンジョン設定パラメータ番号(1M0C0)
+    private int bfBld = -1;
+    // 前回のモンスター設定パラメータ番号(1M0C0)
+    private int bfMns = -1;
+    // 前回の情報パラメータ番号(1M0C0)
+    private int bfInf = -1;
+    // 前回のオプションパラメータ番号(1M0C0)
+    private int bfOpt = -1;
+    // 前回の値段確認(1M0C0)
+    private int bfCfm = -1;
+    // 前回のセーブ名の番号(1M0C0)
+    private int bfSvNm = -1;
+    // 前回のフロアレベル(1M0C0)
+    private int bfFlrInf = -1;
+    // 前回のリストのページ番号(1M0C0)
+    private int bfLpg = -1;
+    // 前回のリストの番号(1M0C0)
+    private int bfIdx = -1;
+    // 前回のイベントYes/Noボタン番号(1M0C0)
+    private int bfEvn = -2;
+
+    private int vCount = 0;
+
+
+    /// <summary>
+    /// ●コンストラクタ
+    /// </summary>
+    /// <param name="gm">ゲームメイン</param>
+    /// <param name="ge">ゲームエンティティ</param>
+    public ControlMain(GameMain gm, GameEntity ge) : base(gm, ge)
     {
-        /////////////////////////////////////////////
-        // 選択変更
-        /////////////////////////////////////////////
-        private void ChangeSelectBLFlr()
-        {
-            bfFlr = ChangeSelectButton(blFlr, bfFlr);
-        }
-
-        private void ChangeSelectBLCfm()
-        {
-            bfCfm = ChangeSelectButton(blCfm, bfCfm);
-        }
-
-        private void ChangeSelectBLLpg()
-        {
-            bfLpg = ChangeSelectButton(blLpg, bfLpg);
-        }
-
-        private void ChangeSelectBLEvn()
-        {
-            bfEvn = ChangeSelectButton(blEvn, bfEvn);
-        }
-
-        private void ChangeSelectSaveNumber()
-        {
-            if (bfSvNm != GetSaveDataNumber())
-            {
-                UpdatePolygon();
-                bfSvNm = GetSaveDataNumber();
-            }
-        }
-
-        private void ChangeCoodinate()
-        {
-            int mox = GetMouseOverMeasureX();
-            int moy = GetMouseOverMeasureY();
-
-            if (bfX != mox || bfY != moy)
-            {
-                UpdatePolygon();
-
-                bfX = mox;
-                bfY = moy;
-            }
-        }
-
-        private void ChangeSelectIndex()
-        {
-            int index = -1;
-
-            switch (GetModeSub3rd())
-            {
-                case 2:
-                    index = GetBossIndex();
-                    break;
-                case 1:
-                    index = GetMonsterIndex();
-                    break;
-                case 3:
-                    index = GetTrapIndex();
-                    break;
-                case 4:
-                    index = GetTreasureIndex();
-                    break;
-            }
-
-            if (bfIdx != index)
-            {
-                UpdatePolygon();
-
-                bfIdx = index;
-            }
-        }
-
-        private bool UpdateMainCommand()
-        {
-            bool isUpd = false;
-            int id = GetButtonId(blCmd);
-            if (id != -1)
-            {
-                PlaySEClick();
-
-                if (id == 0)
-                {
-                    SetModeSub1st(S1_MAIN);
-                    ClearModeSub2nd();
-                    blCmd = null;
-                }
-                else if (id > 0)
-                {
-                    SetModeSub2nd((byte)id);
-                }
-
-                // 20階の場合は設置コマンドを利用不可
-                if (GetFloorNumber() == 20)
-                {
-                    // 設置できない
-                    if (S2_CMD_BUILD.Equals(GetModeSub2nd()) || S2_CMD_MONSTER.Equals(GetModeSub2nd()))
-                    {
-                        SetErrorMessage("この階には設置できません。");
-                        ClearModeSub2nd();
-                        UpdatePolygon();
-                    }
-                }
-
-                ClearModeSub3rd();
-                ClearModeSub4th();
-                ClearModeSub5th();
-                isUpd = true;
-
-                blBld = null;
-                blOpt = null;
-                blMns = null;
-                blInf = null;
-
-                UpdatePolygon();
-            }
-
-            return isUpd;
-        }
-
-        private bool UpdateFloor()
-        {
-            int id = GetButtonId(blFlr);
-            bool isUpd = id > 0;
-            switch (id)
-            {
-                case 4:
-                    PlaySEClick();
-                    FloorDown();
-
-                    UpdatePolygon();
-                    break;
-                case 5:
-                    PlaySEClick();
-                    FloorDown5();
-
-                    UpdatePolygon();
-                    break;
-                case 6:
-                    PlaySEClick();
-                    FloorReset();
-
-                    UpdatePolygon();
-                    break;
-                case 1:
-                    PlaySEClick();
-                    FloorUp();
-
-                    UpdatePolygon();
-                    break;
-                case 2:
-                    PlaySEClick();
-                    FloorUp5();
-
-                    UpdatePolygon();
-                    break;
-                case 3:
-                    PlaySEClick();
-                    FloorLast();
-
-                    UpdatePolygon();
-                    break;
-                case 7:
-                    if (mSize < 30)
-                    {
-                        PlaySEClick();
-                        mSize += 2;
-                    }
-                    break;
-                case 8:
-                    if (mSize > 10)
-                    {
-                        PlaySEClick();
-                        mSize -= 2;
-                    }
-                    break;
-            }
-
-            // イベントフラグチェック
-            if (GetFloorNumber() == 4 && !GetGameEntity().IsEventExec(34))
-
-            {
-                ExecEvent(34);
-            }
-
-            return isUpd;
-        }
-
-        private bool UpdateFloorMove()
-        {
-            bool isUpd = false;
-
-            if (!isMapDrag)
-            {
-                if (GetMouseX() > 0 && GetMouseX() < 800 && GetMouseY() < 600 && GetMouseY() > 80)
-                {
-                    isMapDrag = true;
-                    baseX = GetMouseX();
-                    baseY = GetMouseY();
-
-                    isUpd = true;
-                }
-            }
-            else
-            {
-                if ((mapStartX - (baseX - GetMouseX())) > 100 && (mapStartX - (baseX - GetMouseX())) < 700 && (mapStartY - (baseY - GetMouseY())) > -100 && (mapStartY - (baseY - GetMouseY())) < 450)
-                {
-                    mapStartX -= (baseX - GetMouseX());
-                    mapStartY -= (baseY - GetMouseY());
-                }
-
-                baseX = GetMouseX();
-                baseY = GetMouseY();
-
-                isUpd = true;
-            }
-
-            return isUpd;
-        }
-
-        private void ResetFloorMove()
-        {
-            isMapDrag = false;
-            baseX = 0;
-            baseY = 0;
-        }
-
-        // Commands 
-        private void UpdateSelect3rd(ButtonList bl)
-        {
-            if (IsClickRB() || (IsClickLB() && GetButtonId(bl) == 0))
-            {
-                PlaySEClick();
-                bl = null;
-                ClearModeSub2nd();
-                UpdatePolygon();
-            }
-            // LB 
-            else if (IsClickLB())
-            {
-                if ( !UpdateMainCommand()
-                     && !ClickButton3rd(bl))
-                {
-                    UpdateFloorMove();
-                }
-                else
-                {
-                    UpdatePolygon();
-                }
-            }
-            else
-            {
-                ResetFloorMove();
-                ChangeSelectBLCmd();
-                switch (GetModeSub2nd())
-                {
-                    case S2_CMD_BUILD:
-                        ChangeSelectBLBld();
-                        break;
-                    case S2_CMD_INFO:
-                        ChangeSelectBLInf();
-                        break;
-                    case S2_CMD_MONSTER:
-                        ChangeSelectBLMns();
-                        break;
-                    case S2_CMD_OPTION:
-                        ChangeSelectBLOpt();
-                        break;
-                }
-            }
-        }
-
-        // コマンドのクリック
-        protected bool ClickButton3rd(ButtonList bl)
-        {
-            bool isUpd = false;
-            int buttonId = GetButtonId(bl);
-            if (buttonId >= 0)
-            {
-                PlaySEClick();
-                SetModeSub3rd((byte)buttonId);
-                isUpd = true;
-                UpdatePolygon();
-            }
-            return isUpd;
-        }
-
-        private bool IsExistCharacter(int x, int y)
-        {
-            if (IsExistVenturer(GetFloorNumber() - 1, x, y))
-            {
-                return true;
-            }
-
-            if (IsExistMonster(GetFloorNumber() - 1, x, y))
-            {
-                return true;
-            }
-
-            return false;
-        }
-
-        private void FloorAddEvent()
-        {
-            // 最下層より下にイベント発生
-            if (GetFloorCount() < 20)
-            {
-                // 実力が到達
-
-                // 高階に到着
-
-                // イベント未実行
-
-                if (GetGameEntity().Famous > GetFloorCount()
-                    && GetGameEntity().ArrivalFloor == GetFloorCount() - 1
-                    && !GetGameEntity().IsEventExec(GetFloorCount() + 13))
-                {
-                    ExecEvent(GetFloorCount() + 13);
-                }
-            }
-        }
-
-        private void ExecEvent(int id)
-        {
-            if (GetModeSub1st() != S1_EVENT)
-            {
-                SetModeSub1st(S1_EVENT);
-                eId = id;
-                UpdatePolygon();
-            }
-        }
-
-        /////////////////////////////////////////////
-        // ポリゴン表示
-        /////////////////////////////////////////////
-        protected override void SetPolygon()
-        {
-            if (GetModeSub1st() == S1_GAMEOVER)
-            {
-                return;
-            }
-
-            SetPolygonCommon();
-
-            if (GetModeSub1st() == S1_MAIN)
-            {
-                SetPolygonMain();
-            }
-
-            if (GetModeSub1st() == S1_COMMAND || GetModeSub1st() == S1_EVENT)
-            {
-                if (blCmd != null)
-                {
-                    SetBox(2, 36, 796, 42, COLOR_BOX__GLAY);
-                    if (GetModeSub2nd() == S2_CMD_MONSTER && IsSelectedModeSub4th())
-                    {
-                        SetPolygonButtonWithoutSelecting(blCmd, GetModeSub2nd() == 0 ? -1 : GetModeSub2nd(), COLOR_BOX__GLAY);
-                    }
-                    else
-                    {
-                        SetPolygonButton(blCmd, GetModeSub2nd() == 0 ? -1 : GetModeSub2nd(), COLOR_BOX__GLAY);
-                    }
-                }
-
-                switch (GetModeSub2nd())
-                {
-                    case S2_CMD_BUILD:
-                        if (blBld != null)
-                        {
-                            SetPolygonButton(blBld, GetModeSub3rd() == 0 ? -1 : GetModeSub3rd(), COLOR_BOX__GLAY);
-                            if (!IsDefaultModeSub3rd())
-                            {
-                                SetBox(650, 81, 145, 30, COLOR_BOX__GLAY);
-                            }
-                        }
-                        break;
-                    case S2_CMD_MONSTER:
-                        SetPolygonMonster();
-                        break;
-                    case S2_CMD_INFO:
-                        SetPolygonInfo();
-                        break;
-                    case S2_CMD_OPTION:
-                        SetPolygonOption();
-                        break;
-                }
-
-            }
-
-            if (GetModeSub1st() == S1_EVENT)
-            {
-                if (eId == -1)
-                {
-                    return;
-                }
-
-                // 選択肢以外
-                if (!GetGameEntity().IsEventAnother(eId))
-                {
-                    SetBox(5, 500, 790, 95, COLOR_BOX__WHITE);
-                }
-
-                if (GetGameEntity().IsEventSelect(eId) && eLine == GetGameEntity().GetEventMessageLine(eId) - 1 &&
-                    eCount >= GetGameEntity().GetEventMessage(eId, GetGameEntity().GetEventMessageLine(eId) - 1).Length)
-                {
-                    SetPolygonButton(blEvn, COLOR_BOX__WHITE);
-                }
-            }
-
-            // エラー通知
-            if (errMsg != null && errMsg != "")
-            {
-                SetBox(250, 200, 350, 30, COLOR_BOX__WHITE);
-            }
-
-            // Confirm
-            if (confirmMsg != null && confirmMsg.Count > 0)
-            {
-                SetBox(200, 200, 400, 150, COLOR_BOX__WHITE);
-                SetPolygonButton(blCfm, COLOR_BOX__WHITE);
-            }
-        }
-
-        private void SetPolygonCommon()
-        {
-            // Main Command
-            SetBox(2, 2, 796, 31, COLOR_BOX__GLAY);
-            // Money
-            SetBox(5, 5, 250, 25, COLOR_BOX__GLAY);
-            // Mana
-            SetBox(260, 5, 100, 25, COLOR_BOX__GLAY);
-            // Sub Title
-            SetBox(365, 5, 200, 25, COLOR_BOX__GLAY);
-            // Floor Weakness
-            SetBox(570, 5, 100, 25, COLOR_BOX__GLAY);
-            // Venturer Power
-            SetBox(675, 5, 120, 25, COLOR_BOX__GLAY);
-
-            if (GetModeSub2nd() == 0)
-            {
-                // Floor Tool
-                SetBox(237, 566, 560, 31, COLOR_BOX__GLAY);
-                SetPolygonButton(blFlr, COLOR_BOX__GLAY);
-            }
-        }
-
-        /////////////////////////////////////////////
-        // メイン
-        /////////////////////////////////////////////
-
-        public void SetPolygonMain()
-        {
-            int base_h = 36;
-
-
-            if (dispMonster)
-            {
-                int lvof = 0;
-                // Nest Count
-                for (int i = 0; i < GetRoomCount(); i++)
-                {
-                    if (IsRoomNest(i) || IsRoomBoss(i))
-                    {
-                        lvof++;
-                    }
-                }
-
-                SetBox(600, base_h, 198, 32 + lvof * 50, COLOR_BOX__GLAY);
-                base_h += 25;
-
-                // contents
-                SetLine(600, base_h, 600 + 198, base_h, COLOR_BOX__GLAY);
-
-                lvof = 0;
-                for (int i = 0; i < GetRoomCount(); i++)
-                {
-                    if (IsRoomNest(i))
-                    {
-                        lvof++;
-                    }
-                }
-
-                // Boss
-                for (int i = 0; i < GetRoomCount(); i++)
-                {
-                    if (IsRoomBoss(i))
-                    {
-                        if (IsAppearBoss(GetFloorNumber() - 1, i))
-                        {
-                            // ゲージ
-                            SetColorGray();
-                            SetFillRect(670, base_h + 32 + lvof * 50, 70, 6, COLOR_BOX__GLAY);
-                            SetColorGreen();
-                            SetFillRect(670, base_h + 32 + lvof * 50, GetBoss(GetFloorNumber() - 1, i).Hp * 70 / GetBoss(GetFloorNumber() - 1, i).HpMax, 6, COLOR_BOX__GLAY);
-                        }
-                        lvof++;
-                    }
-                }
-
-                base_h += 12 + lvof * 50;
-            }
-
-            if (dispVenturer)
-            {
-                // Venturer Count
-                SetBox(600, base_h, 198, 29 + GetVenturerCount() * 50, COLOR_BOX__GLAY);
-                base_h += 25;
-                SetLine(600, base_h, 600 + 198, base_h, COLOR_BOX__GLAY);
-
-                for (int i = 0; i < GetVenturerCount(); i++)
-                {
-                    Venturer v = GetVenturer(i);
-
-                    SetColorGray();
-                    SetFillRect(650, base_h + 35 + i * 50, 70, 6, COLOR_BOX__GLAY);
-                    SetColorGreen();
-                    SetFillRect(650, base_h + 35 + i * 50, v.Hp * 70 / v.HpMax, 6, COLOR_BOX__GLAY);
-                }
-            }
-        }
-
-        /////////////////////////////////////////
-        // 設置
-        /////////////////////////////////////////
-
-        public void SetPolygonMonster()
-        {
-            if (blMns == null)
-            {
-                return;
-            }
-
-            if (IsDefaultModeSub3rd())
-            {
-                SetPolygonButton(blMns, -1, COLOR_BOX__GLAY);
-                return;
-            }
-
-            if (IsDefaultModeSub4th())
-            {
-
-                SetPolygonButton(blMns, GetModeSub3rd(), COLOR_BOX__GLAY);
-
-                switch (GetModeSub3rd())
-                {
-                    case S3_MNS_SET:
-                        SetBox(MNS_START_X, MNS_START_Y, MNS_START_W, 275, COLOR_BOX__GLAY);
-
-                        int lvof = 0;
-                        for (int i = 0; i < GetGameEntity().GetRoomNestCount(); i++)
-                        {
-                            RoomNest k = GetSelectingRoomNest(i);
-                            if (k.GetMaxCount(GetFloorNumber()) > 0)
-                            {
-                                int y = MNS_LIST_Y + lvof * MNS_LIST_H;
-                                if (GetMouseX() > MNS_LIST_X && GetMouseX() < MNS_LIST_X2 && GetMouseY() >= (y - 17) && GetMouseY() < (y + 33))
-                                {
-                                    if (GetGameEntity().Mana - k.Mana < 0 || k.Cost + GetFloorCost() > GetFloorCostMax() || k.GetMaxCount(GetFloorNumber()) < 1)
-                                    {
-                                        // mana不足
-                                        SetColorGray();
-                                    }
-                                    else
-                                    {
-                                        SetColorRed();
-                                    }
-
-                                    SetFillRect(MNS_LIST_X + 1, y - 17, MNS_LIST_W, MNS_LIST_H, COLOR_BOX__GLAY);
-                                }
-                                lvof++;
-                            }
-                        }
-                        break;
-                    case S3_MNS_BOSS:
-                        SetBox(MNS_START_X, MNS_START_Y, MNS_START_W, 235, COLOR_BOX__GLAY);
-                        for (int i = 0; i < 4; i++)
-                        {
-                            RoomBoss boss = GetSelectingRoomBoss(i);
-                            int y = 120 + i * MNS_LIST_H;
-                            int man = GetRoomBossMana();
-
-                            if (GetMouseX() > MNS_LIST_X && GetMouseX() < MNS_LIST_X2 && GetMouseY() >= (y - 17) && GetMouseY() < (y + 33))
-                            {
-                                if (GetGameEntity().Mana - man < 0 || GetFloorCost() + GetFloorCostMax() > GetFloorCostMax())
-                                {
-                                    SetColorGray();
-                                }
-                                else
-                                {
-                                    SetColorRed();
-                                }
-                                SetFillRect(MNS_LIST_X + 1, y - 17, MNS_LIST_W, MNS_LIST_H, COLOR_BOX__GLAY);
-                            }
-                        }
-                        break;
-                    case S3_MNS_TRAP:
-                        SetBox(MNS_START_X, MNS_START_Y, MNS_START_W, 325, COLOR_BOX__GLAY);
-                        for (int i = 0; i < GetGameEntity().GetRoomTrapCount(); i++)
-                        {
-                            RoomTrap trap = GetSelectingRoomTrap(i);
-                            if (i == GetTrapIndex())
-                            {
-                                if (GetGameEntity().Mana - trap.Mana < 0 || trap.Cost + GetFloorCost() > GetFloorCostMax())
-                                {
-                                    SetColorGray();
-                                }
-                                else
-                                {
-                                    SetColorRed();
-
-                                }
-                                SetFillRect(MNS_LIST_X + 1, MNS_LIST_Y + i * MNS_LIST_H - 17, MNS_LIST_W, MNS_LIST_H, COLOR_BOX__GLAY);
-                            }
-
-                        }
-                        break;
-                    case S3_MNS_TRESURE:
-                        SetBox(MNS_START_X, MNS_START_Y, MNS_START_W, 225, COLOR_BOX__GLAY);
-                        for (int i = 0; i < GetGameEntity().GetRoomTreasureCount(); i++)
-                        {
-                            RoomTreasure treasure = GetSelectingRoomTreasure(i);
-                            if (i == GetTreasureIndex())
-                            {
-                                if (GetGameEntity().Mana - treasure.Mana < 0 || treasure.Cost + GetFloorCost() > GetFloorCostMax())
-                                {
-                                    SetColorGray();
-                                }
-                                else
-                                {
-                                    SetColorRed();
-                                }
-                                SetFillRect(MNS_LIST_X + 1, MNS_LIST_Y + i * MNS_LIST_H - 17, MNS_LIST_W, MNS_LIST_H, COLOR_BOX__GLAY);
-                            }
-                        }
-                        break;
-                }
-                return;
-            }
-
-            if (IsDefaultModeSub5th())
-            {
-                int moox = GetMouseOverMeasureX();
-                int mooy = GetMouseOverMeasureY();
-                if (moox != -1 && mooy != -1 && GetModeSub3rd() != 5)
-                {
-                    SetBox(5, 81, 150, 150, COLOR_BOX__GLAY);
-                }
-            }
-        }
-
-        public void SetPolygonInfo()
-        {
-            if (blInf == null)
-            {
-                return;
-            }
-
-            // Floor Info への遷移時は選択しない
-            if (GetModeSub3rd() != S3_INF_FLOOR)
-            {
-                SetPolygonButton(blInf, GetModeSub3rd() == 0 ? -1 : GetModeSub3rd(), COLOR_BOX__GLAY);
-            }
-
-            if (GetModeSub3rd() == S3_INF_FLOOR)
-            {
-                //資料表示
-                SetBox(2, 81, 105, 215, COLOR_BOX__GLAY);
-                SetPolygonButton(blFlrInf, COLOR_BOX__GLAY);
-
-                SetBox(110, 81, 685, 507, COLOR_BOX__GLAY);
-                SetBox(114, 84, 130, 25, COLOR_BOX__GLAY);
-                SetLine(110, 112, 110 + 685, 112, COLOR_BOX__GLAY);
-                SetBox(114, 115, 677, 111, COLOR_BOX__GLAY);
-                SetLine(114, 140, 114 + 677, 140, COLOR_BOX__GLAY);
-                for (int i = 0; i < GetRoomCount(infoFloor); i++)
-                {
-                    if (GetRoom(infoFloor, i).IsBoss())
-                    {
-                        SetBox(611, 345, 180, 240, COLOR_BOX__GLAY);
-                        SetLine(612, 370, 612 + 179, 370, COLOR_BOX__GLAY);
-                    }
-                }
-                SetBox(114, 230, 449, 112, COLOR_BOX__GLAY);
-                SetLine(114, 255, 114 + 449, 255, COLOR_BOX__GLAY);
-                SetBox(566, 230, 225, 112, COLOR_BOX__GLAY);
-                SetLine(566, 255, 566 + 225, 255, COLOR_BOX__GLAY);
-                SetBox(114, 345, 494, 240, COLOR_BOX__GLAY);
-                SetLine(115, 370, 115 + 493, 370, COLOR_BOX__GLAY);
-            }
-            else if (GetModeSub3rd() == S3_INF_VENTURER)
-            {
-                SetBox(110, 81, 685, 465, COLOR_BOX__GLAY);
-                if (GetGameEntity().GetVenturerCount() > 8)
-                {
-                    SetPolygonButton(blLpg, COLOR_BOX__GLAY);
-                }
-            }
-
-        }
-
-        public void SetPolygonOption()
-        {
-            if (blOpt == null)
-            {
-                return;
-            }
-            SetPolygonButton(blOpt, GetModeSub3rd() == 0 ? -1 : GetModeSub3rd(), COLOR_BOX__GLAY);
-
-            if (GetModeSub3rd() == S3_OPT_ALL)
-            {
-                SetBox(145, 110, 400, 145, COLOR_BOX__GLAY);
-                for (int i = 0; i < 10; i++)
-                {
-                    if (i <= GetGameEntity().GameSpeed - 1)
-                    {
-                        SetColorWhite();
-                    }
-                    else
-                    {
-                        SetColorGray();
-                    }
-                    SetFillRect(280 + i * 20, 145 - i * 2, 15, (i + 1) * 2, COLOR_BOX__GLAY);
-
-                    if (i <= GetGameEntity().MusicVolume)
-                    {
-                        SetColorWhite();
-                    }
-                    else
-                    {
-                        SetColorGray();
-                    }
-                    SetFillRect(280 + i * 20, 185 - i * 2, 15, (i + 1) * 2, COLOR_BOX__GLAY);
-
-                    if (i <= GetGameEntity().SeVolume)
-                    {
-                        SetColorWhite();
-                    }
-                    else
-                    {
-                        SetColorGray();
-                    }
-                    SetFillRect(280 + i * 20, 223 - i * 2, 15, (i + 1) * 2, COLOR_BOX__GLAY);
-
-                }
-            }
-            else if (GetModeSub3rd() == S3_OPT_SAVE || GetModeSub3rd() == S3_OPT_LOAD)
-            {
-                int svNum = GetSaveDataNumber();
-
-                for (int i = 0; i < 10; i++)
-                {
-                    SetBox(125, 85 + i * 45, 660, 40, COLOR_BOX__GLAY);
-
-                    // 触れているところ
-                    if ((IsDefaultModeSub4th() && i == svNum) || (IsSelectedModeSub4th() && i == sIndex))
-                    {
-                        if (GetModeSub3rd() == S3_OPT_LOAD && !IsExistSaveNumber(svNum) && i != sIndex)
-                        {
-                            SetColorGray();
-                        }
-                        else
-                        {
-                            SetColorRed();
-                        }
-
-                        SetFillRect(126, 86 + i * 45, 658, 38, COLOR_BOX__GLAY);
-
-                    }
-                }
-            }
-        }
-
-        /////////////////////////////////////////
-        // サブメソッド
-        /////////////////////////////////////////
-        private void SetErrorMessage(string msg)
-        {
-            errMsg = msg;
-            UpdatePolygon();
-        }
-
-        /////////////////////////////////////////////
-        // 表示
-        /////////////////////////////////////////////
-        public override void Draw(GameTime gameTime)
-        {
-            switch (GetModeSub1st())
-            {
-                case S1_MAIN:
-                    DrawMain();
-                    break;
-                case S1_COMMAND:
-                    DrawCommand();
-                    break;
-                case S1_GAMEOVER:
-                    DrawGameover();
-                    break;
-                case S1_EVENT:
-                    DrawEvent();
-                    break;
-                default:
-                    break;
-            }
-        }
-
-        //随時更新
-        private void DrawMain()
-        {
-            DrawFloor();
-        }
-
-
-        //操作中
-        private void DrawCommand()
-        {
-            if (GetModeSub2nd() == S2_CMD_MONSTER && IsDefaultModeSub4th())
-            {
-                DrawFloor();
-            }
-            else
-            {
-                DrawFloorSelect();
-            }
-        }
-
-        private void DrawGameover()
-        {
-        }
-
-        //対話中
-        private void DrawEvent()
-        {
-            if (eId == E_SELECT_WALL || eId == E_SET_MONSTER)
-            {
-                DrawFloorSelect();
-            }
-            else
-            {
-                DrawFloor();
-            }
-        }
     }
+
+
+    /// <summary>
+    /// ●初期化処理
+    /// </summary>
+    protected override void Initialize()
+    {
+      // コントローラの初期化(1M0C0)
+      this.InitController();
+
+      blFlr = new ButtonList(65, 25);
+      blFlr.SetButton(6, "最上階", 240, 569);
+      blFlr.SetButton(5, "5階上", 308, 569);
+      blFlr.SetButton(4, "上階", 376, 569);
+      blFlr.SetButton(1, "下階", 444, 569);
+      blFlr.SetButton(2, "5階下", 512, 569);
+      blFlr.SetButton(3, "最下階", 580, 569);
+      blFlr.SetButton(7, "拡大", 661, 569);
+      blFlr.SetButton(8, "縮小", 729, 569);
+
+      blFlrInf = new ButtonList(99, 27);
+      blFlrInf.SetButton(6, "最上階", 5, 85);
+      blFlrInf.SetButton(5, "5階上", 5, 115);
+      blFlrInf.SetButton(4, "上階", 5, 145);
+      blFlrInf.SetButton(1, "下階", 5, 175);
+      blFlrInf.SetButton(2, "5階下", 5, 205);
+      blFlrInf.SetButton(3, "最下階", 5, 235);
+      blFlrInf.SetButton(0, "戻る", 5, 265);
+
+      blLpg = new ButtonList(45, 25);
+      blLpg.SetButton(3, "<<", 480, 515);
+      blLpg.SetButton(1, "<", 530, 515);
+      blLpg.SetButton(2, ">", 580, 515);
+      blLpg.SetButton(4, ">>", 630, 515);
+      blLpg.SetButton(0, "戻る", 700, 515);
+
+      blCfm = new ButtonList(60, 35);
+      blCfm.SetButton(1, "はい", 300, 300);
+      blCfm.SetButton(2, "いいえ", 430, 300);
+      blEvn = new ButtonList(60, 25);
+      blEvn.SetButton(1, "はい", 300, 565);
+      blEvn.SetButton(2, "いいえ", 430, 565);
+    }
+
+
+    /// <summary>
+    /// ●コントローラを初期化
+    /// </summary>
+    public void InitController()
+    {
+      // メインコントローラのモーダルを初期化(1M0C0)
+      this.SetModeSub1st(0);
+      this.ClearModeSub2nd();
+      this.ClearModeSub3rd();
+      this.ClearModeSub4th();
+      this.ClearModeSub5th();
+
+      // 確認メッセージ(1.02)
+      this.confirmMsg = new ArrayList();
+      // エラーメッセージ(1M0C0)
+      this.errMsg = null;
+      // ダンジョンを構築するかどうか(1M0C0)
+      this.isSetBuild = false;
+      // ダンジョン統計情報の番号(1M0C0)
+      this.sIndex = -1;
+      // モンスター/ボスリストのモンスター番号(1M0C0)
+      this.bIndex = -1;
+      // モンスター/ボスリストのページ番号(1M0C0)
+      this.bPage = 0;
+      // 情報のフロアレベル(1M0C0)
+      this.infoFloor = 0;
+      // 冒険者マップの開始X座標(1M0C0)
+      this.mapStartX = 400;
+      // 冒険者マップの開始Y座標(1M0C0)
+      this.mapStartY = 130;
+      // フロアの大きさ(1M0C0)
+      this.mSize = 30;
+      // モンスターのリスト表示の有無(1M0C0)
+      this.dispMonster = false;
+      // 冒険者のリスト表示の有無(1M0C0)
+      this.dispVenturer = false;
+      // エンディングのカウント(1M0C0)
+      this.eCount  = 0;
+      // エンディングのライン(1M0C0)
+      this.eLine = 0;
+      // エンディングのエンティティ番号(1M0C0)
+      this.eId = -1;
+
+      this.timeCount = 0;
+    }
+
+
+    /// <summary>
+    /// ●入力判断、ゲームエンティティの更新処理を行います(抽象メソッド)
+    /// </summary>
+    /// <param name="gameTime">時間</param>
+    protected override void UpdateEx(GameTime gameTime)
+    {
+      switch (this.GetModeSub1st ())
+      {
+        case S1_MAIN   :
+          this.UpdateMain (gameTime);
+          break;
+
+        case S1_COMMAND:
+          this.UpdateCommand (gameTime);
+          break;
+
+        case S1_GAMEOVER:
+          this.UpdateGameOver (gameTime);
+          break;
+
+        case S1_EVENT:
+          this.UpdateEvent (gameTime);
+          break;
+
+        default:
+          if (!this.GetGameEntity ().IsEventExec (0))
+          {
+            this.ExecEvent (0);
+          }
+          else
+          {
+            this.SetModeSub1st (S1_COMMAND);
+          }
+          this.PlayBGM ("noname");
+          this.UpdatePolygon ();
+          break;
+      }
+    }
+
+
+    /// <summary>
+    /// メイン(1M0C0)
+    /// </summary>
+    /// <param name="gameTime">時間</param>
+    private void UpdateMain (GameTime gameTime)
+    {
+      if(this.errMsg != null)
+      {
+        if (this.IsClickLB () || this.IsClickRB ())
+        {
+          this.PlaySEClick ();
+          this.SetErrorMessage (null);
+
+          if (this.GetGameEntity ().Mana < 0)
+          {
+            this.PlayBGM ("dead");
+            this.SetModeSub1st (S1_GAMEOVER);
+            this.timeCount = 0;
+          }
+          // ゲームクリア(1M0C0)
+          else if (this.GetGameEntity ().GetMonth () > 6)
+          {
+            this.InitCtrlTitle ();
+            this.ModeTitle ();
+          }
+        }
+      }
+      else if(this.GetGameEntity ().Mana < 0)
+      {
+        this.SetErrorMessage ("マナが尽きました。");
+      }
+      else if(this.IsClickRB ())
+      {
+        this.SetModeSub1st (S1_COMMAND);
+      }
+      else
+      {
+        if (this.IsOverWaitTime ())
+        {
+          if (this.IsClickLB ())
+          {
+            if(!this.UpdateFloor () && !this.UpdateFloorMove ())
+            {
+              this.IsClickList ();
+            }
+          }
+          else
+          {
+            this.ResetFloorMove ();
+            this.ChangeSelectBLFlr ();
+          }
+        }
+        else
+        {
+          if(this.isMapDrag)
+          {
+            this.UpdateFloorMove ();
+          }
+        }
+
+        for (int loop = 0; loop < this.GetGameEntity ().GameSpeed; loop++)
+        {
+          this.GetGameEntity ().PastGameTime ();
+          this.ApproachVenturer ();
+          this.Battle ();
+          this.Move ();
+          if (this.GetGameEntity ().GameTime > 262800)
+          {
+            this.SetErrorMessage ("以降は製品版でお楽しみください。");
+          }
+        }
+      }
+
+      if (this.vCount != this.GetVenturerCount ())
+      {
+        this.vCount = this.GetVenturerCount ();
+        this.UpdatePolygon ();
+      }
+    }
+
+
+    /// <summary>
+    /// ●リストのクリックチェック(1.02)
+    /// </summary>
+    private void IsClickList()
+    {
+      if (this.GetMouseY () >= 5 && this.GetMouseY () <= 30)
+      {
+        if (this.GetMouseX () >= 570 && this.GetMouseX () <= 670)
+        {
+          this.PlaySEClick ();
+          this.dispVenturer = (dispVenturer) ? false : true;
+          this.UpdatePolygon ();
+        }
+        else if (this.GetMouseX () >= 675 && this.GetMouseX () <= 795)
+        {
+          this.PlaySEClick ();
+          this.dispMonster = (dispMonster) ? false : true;
+          this.UpdatePolygon ();
+        }
+      }
+    }
+
+
+    /// <summary>
+    /// ●冒険者の動作処理(1.03)
+    /// </summary>
+    private void ApproachVenturer()
+    {
+      if(this.GetGameEntity ().GetHour () == 0 &&
+        this.GetGameEntity ().GetMinute () == 0)
+      {
+        for(int loop = 0; loop < this.GetGameEntity ().GetVenturerCount (); loop++)
+        {
+          Venturer ven = this.GetGameEntity ().GetVenturer (loop);
+          if (ven.Hp == ven.HpMax && ven.Fatigue == 0 && ven.Mp == ven.MpMax &&
+            ven.Status == 98)
+          {
+            ven.Status = 99;
+          }
+        }
+
+        if (this.GetGameEntity ().Famous > this.GetGameEntity ().GetVenturerCount () &&
+          this.GetGameEntity ().GetVenturerCount () < 100)
+        {
+          int index = 0;
+          int[] indexs = new int[this.GetGameEntity ().GetVenturerNameCount ()];
+
+          for(int loop = 0; loop < this.GetGameEntity ().GetVenturerNameCount (); loop++)
+          {
+            if(!this.GetGameEntity ().IsUseVenturerName (loop))
+            {
+              indexs [index] = loop;
+              index++;
+            }
+          }
+
+          if(index > 0)
+          {
+            int idx = indexs [this.GetRandomNumber () % index];
+
+            string name = this.GetGameEntity ().GetVenturerName (idx);
+            this.GetGameEntity ().UseVenturerName (idx);
+            byte kind = this.GetGameEntity ().GetVenturerKind (idx);
+            byte job = (byte)(this.GetRandomNumber () % ((this.GetGameEntity ().Famous > 34 && !this.GetGameEntity().IsEventExec(36)) ? 5 : 4));
+            if (job == 4)
+            {
+              this.ExecEvent (36);
+            }
+
+            VenturerJob vj = this.GetGameEntity ().GetVenturerJob (job);
+            int hp = vj.DefaultHp + (this.GetRandomNumber () % vj.Hp);
+            int agi = vj.DefaultAgi + (this.GetRandomNumber () % vj.Hp);
+            int at = vj.DefaultAttack + (this.GetRandomNumber () % vj.Attack);
+            int de = vj.DefaultDeffence + (this.GetRandomNumber () % vj.Deffence);
+            int mp = 0;
+            if (vj.Mp > 0)
+            {
+              mp = vj.DefaultMp + (this.GetRandomNumber () % vj.Mp);
+            }
+
+            string imageName = vj.ImageName+kind+"1";
+            this.GetGameEntity ().AddVenturer(name,imageName,1,(this.GetRandomNumber ()%6+1),(this.GetRandomNumber ()%5+1)
+              ,hp,mp,agi,0,0,99,at,de,360,0, this.GetGameEntity ().GetVenturerJob (job));
+
+            if (vj.Id == 1)
+            {
+              this.GetGameEntity ().GetVenturer (this.GetGameEntity ().GetVenturerCount() - 1).AddMagic (this.GetGameEntity ().GetMagic(6));
+            }
+            else if(vj.Id == 2)
+            {
+              this.GetGameEntity ().GetVenturer (this.GetGameEntity ().GetVenturerCount() - 1).FieldView = 3;
+            }
+            else if(vj.Id == 3)
+            {
+              this.GetGameEntity ().GetVenturer (this.GetGameEntity ().GetVenturerCount() - 1).AddMagic (this.GetGameEntity ().GetMagic (2));
+            }
+
+            if (this.GetFloorCount () > 4 &&
+              this.GetGameEntity ().DeadCount > 29)
+            {
+              int maxLv = 0;
+              for (int loop = 0; loop < this.GetGameEntity ().GetVenturerCount (); loop++)
+              {
+                if (maxLv < this.GetGameEntity ().GetVenturer (loop).Lv)
+                {
+                  maxLv = this.GetGameEntity ().GetVenturer (loop).Lv;
+                }
+              }
+
+              for (int loop = 0; loop < maxLv + 2; loop++)
+              {
+                this.VenturerLvUp (this.GetGameEntity ().GetVenturer (
+                  this.GetGameEntity().GetVenturerCount() - 1));
+              }
+
+              this.GetGameEntity ().DeadCount = 0;
+            }
+          }
+          this.FloorAddEvent ();
+        }
+      }
+
+      int count = 0;
+      int[] indxs = new int[this.GetGameEntity ().GetVenturerCount ()];
+      for (int loop = 0; loop < this.GetGameEntity ().GetVenturerCount (); loop++)
+      {
+        Venturer v = this.GetGameEntity ().GetVenturer (loop);
+        if (v.Status == 98 &&
+          this.GetGameEntity ().GetMinute () % 15 == 0)
+        {
+          if (v.TentExp != 0)
+          {
+            v.Exp += v.TentExp;
+            v.TentExp = 0;
+          }
+
+          if (v.Lv * v.Lv * 10 < v.Exp && v.Lv < 100)
+          {
+            v.Exp = v.Exp - v.Lv * v.Lv * 10;
+            this.VenturerLvUp (v);
+            v.AppropriateFloor += 1;
+          }
+          else if (v.Lv >= 100)
+          {
+            v.Exp = 0;
+          }
+
+          v.Hp = (short)((v.Hp < v.HpMax) ? v.Hp + 1 : v.HpMax);
+          v.Fatigue = (short)(((v.Fatigue - 15) < 0) ? 0 : v.Fatigue - 15);
+          v.Mp = (short)((v.Mp < v.MpMax) ? v.Mp + 1 : v.MpMax);
+        }
+
+        if (v.Status == 99 &&
+          this.GetGameEntity ().GetMinute () == 0 &&
+          this.GetGameEntity ().GetHour () % 6 == 0)
+        {
+          indxs [count] = loop;
+          count++;
+        }
+      }
+
+      if(count > 0)
+      {
+        int max = this.GetRandomNumber () % (count + 1);
+        if(max < this.GetGameEntity().Famous / 5)
+        {
+          max = this.GetGameEntity ().Famous / 5;
+        }
+        else if(max > 5)
+        {
+          max = 5;
+        }
+
+        for(int loop = 0; loop < max; loop++)
+        {
+          Venturer v = this.GetGameEntity ().GetVenturer (indxs [this.GetRandomNumber () % count]);
+          if (v.Status == 99)
+          {
+            v.ClearTurningPointHistory ();
+            v.IsGoAppropriateFloor = false;
+            if(v.DeadCount > 9)
+            {
+              v.ArriveCount = 0;
+              v.DeadCount = 0;
+              v.AppropriateFloor -= 1;
+              if(v.AppropriateFloor < 0)
+              {
+                v.AppropriateFloor = 0;
+              }
+            }
+            if(v.ArriveCount > 2)
+            {
+              v.ArriveCount = 0;
+              v.DeadCount = 0;
+              v.AppropriateFloor += 1;
+            }
+
+            for (int loop3 = v.GetTurningPointCount () - 1; loop3 >= 0; loop3--)
+            {
+              if (v.GetTPFloor (loop3) >= v.AppropriateFloor)
+              {
+                v.RemovePoint (loop3);
+              }
+            }
+
+            if(v.AppropriateFloor > v.ArrivalFloor + 1)
+            {
+              v.AppropriateFloor = (short)(v.ArrivalFloor + 1);
+            }
+
+            for(int loop2 = v.GetItemCount () - 1; loop2 >= 0; loop2--)
+            {
+              if(v.GetItem(loop2).Kind == 1 ||
+                v.GetItem(loop2).Kind == 2 ||
+                v.GetItemCount() >= 10)
+              {
+                v.Money += v.GetItem (loop2).Price / 2;
+                v.RemoveItem (loop2);
+              }
+            }
+
+            bool isSet = false;
+            this.BuyItem (v, 0);
+            this.BuyItem (v, 1);
+            for (int loop2 = this.GetGameEntity().GetItemCount() - 1; loop2 >= 0; loop2--)
+            {
+              if(this.GetGameEntity().GetItem(loop2).Price < v.Money)
+              {
+                if ((this.GetGameEntity ().GetItem (loop2).Kind == 1 &&
+                  this.GetGameEntity ().GetItem (loop2).Power > v.GetArmsPower ()) ||
+                  (this.GetGameEntity ().GetItem (loop2).Kind == 2 &&
+                  this.GetGameEntity ().GetItem (loop2).Power > v.GetArmerPower ()))
+                {
+                  isSet = true;
+                  this.BuyItem (v, loop2);
+                }
+              }
+            }
+            if(isSet)
+            {
+              for (int loop2 = v.GetItemCount () - 1; loop2 >= 0; loop2--)
+              {
+                if (v.GetItem (loop2).Kind == 1 ||
+                  v.GetItem (loop2).Kind == 2)
+                {
+                  v.Money += v.GetItem (loop2).Price;
+                  v.RemoveItem (loop2);
+                }
+              }
+            }
+
+            for(int loop2 = 0; loop2 < 3; loop2++)
+            {
+              if (!this.BuyItem (v, 4) &&
+                !this.BuyItem (v, 3))
+              {
+                this.BuyItem (v, 2);
+              }
+
+              if (!this.BuyItem (v, 6))
+              {
+                this.BuyItem (v, 5);
+              }
+
+              if (v.GetItemIndex (7) == -1)
+              {
+                this.BuyItem (v, 7);
+              }
+            }
+
+            v.ClearSelectedDirection ();
+            if (v.IsOverDisArriveCount () || v.IsOverUnReturnCount ())
+            {
+              for (int loop3 = v.GetTurningPointCount () - 1; loop3 >= 0; loop3--)
+              {
+                v.RemovePoint (loop3);
+              }
+
+              v.DisarriveCount = 0;
+              v.ReturnCount = 0;
+            }
+            else
+            {
+              v.DisarriveCount += 1;
+            }
+
+            // ダンジョン内に侵入(1.03)
+            this.GetFloor().ApproachVenturer (v);
+          }
+        }
+      }
+    }
+
+
+    /// <summary>
+    /// ●冒険者のレベルアップ
+    /// </summary>
+    /// <param name="ven">冒険者</param>
+    private void VenturerLvUp(Venturer ven)
+    {
+      ven.Lv += 1;
+
+      int hp = ven.Job.DefaultHp;
+      for (int i = 0; i < ven.Lv; i++)
+      {
+        hp += (this.GetRandomNumber () % ven.Job.Hp) + 1;
+      }
+      ven.HpMax =  (short)((ven.HpMax < hp) ? hp : ven.HpMax + 1); 
+
+      if (ven.Job.Mp != 0)
+      {
+        ven.MpMax =  (short)(ven.MpMax + (this.GetRandomNumber () % ven.Job.Mp) + 1);
+        for (int loop = 0; loop < this.GetGameEntity ().GetMagicCount (); loop++)
+        {
+          if (((ven.Job.Id == 1 || ven.Job.Id == 5) &&
+            this.GetGameEntity ().GetMagic (loop).Id / 20 == 1) ||
+            ((ven.Job.Id == 3 || ven.Job.Id == 5) &&
+            this.GetGameEntity ().GetMagic (loop).Id / 20 == 0 &&
+            !ven.IsExistMagic (this.GetGameEntity ().GetMagic (loop))))
+          {
+            if (this.GetGameEntity ().GetMagic (loop).Rank * this.GetGameEntity ().GetMagic (loop).Price <= ven.Lv)
+            {
+              ven.AddMagic (this.GetGameEntity ().GetMagic (loop));
+            }
+          }
+        }
+      }
+
+      ven.Attack = (short)(ven.Attack + (this.GetRandomNumber () % ven.Job.Attack) + 1);
+      ven.Deffence = (short)(ven.Deffence + (this.GetRandomNumber () % ven.Job.Deffence) + 1);
+      ven.Agi = (short)(ven.Agi + (this.GetRandomNumber () % ven.Job.Attack) + 1);
+    }
+
+
+    /// <summary>
+    /// ●冒険者の購入処理
+    /// </summary>
+    /// <param name="ven">冒険者</param>
+    /// <param name="id">アイテムID</param>
+    /// <returns>購入できたか</returns>
+    private bool BuyItem (Venturer ven, int id)
+    {
+      if(ven.GetItemCount () >= 10 &&
+        this.GetGameEntity().GetItem(id).Kind != 1 && 
+        this.GetGameEntity().GetItem(id).Kind != 2)
+      {
+        return false;
+      }
+
+      if (ven.Money > this.GetGameEntity ().GetItem (id).Price)
+      {
+        ven.AddItem (this.GetGameEntity ().GetItem (id));
+        ven.Money -= this.GetGameEntity ().GetItem (id).Price;
+        return true;
+      }
+      return false;
+    }
+
+
+    /// <summary>
+    /// ●戦闘の処理
+    /// </summary>
+    private void Battle ()
+    {
+      for(int loop = 0; loop < this.GetGameEntity ().GetBattleActionCount (); loop++)
+      {
+        Monster mon = this.GetGameEntity ().GetBattleActionMonster (loop);
+        Venturer ven = this.GetGameEntity ().GetBattleActionVenturer (loop);
+
+        this.ExecBattleAction (loop, mon, ven);
+
+        if (this.IsEndBattle (mon, ven))
+        {
+          this.GetGameEntity ().RemoveBattle (loop);
+        }
+        else
+        {
+          if (!ven.IsBattle)
+          {
+            ven.IsBattle = true;
+          }
+          if (!mon.IsBattle)
+          {
+            mon.IsBattle = true;
+          }
+        }
+      }
+    }
+
+
+    /// <summary>
+    /// ●戦闘実行
+    /// </summary>
+    /// <param name="index">行動番号</param>
+    /// <param name="mon">モンスター</param>
+    /// <param name="ven">冒険者</param>
+    private void ExecBattleAction (int index, Monster mon, Venturer ven)
+    {
+      this.GetGameEntity ().PastBattleActionTime (index);
+      if (this.GetGameEntity ().IsBattleActionMonster (index))
+      {
+        this.AttackMonster (mon, ven);
+      }
+      if (this.GetGameEntity ().IsBattleActionVenturer (index))
+      {
+        this.AttackVenturer (ven, mon);
+      }
+    }
+
+
+    /// <summary>
+    /// ●戦闘処理(汎用、1.06)
+    /// </summary>
+    /// <param name="atk">攻撃者</param>
+    /// <param name="dfc">守備者</param>
+    private void Attack (BattleCharacter atk, BattleCharacter dfc)
+    {
+      if (atk.Status == 4 ||
+        atk.Status == 2 ||
+        atk.Status == 3 ||
+        atk.Hp <= 0)
+      {
+        return;
+      }
+
+      short atkP = atk.Attack;
+      if (atk.GetMagicCount () > 0)
+      {
+        for (int loopB = 0; loopB < 3; loopB++)
+        {
+          int index = (this.GetRandomNumber () % atk.GetMagicCount ()) + 1;
+          if (index == atk.GetMagicCount ())
+          {
+            break;
+          }
+          ActionCommand atc = atk.GetMagic (index);
+          if (!atk.IsMonster ())
+          {
+            Venturer vent = (Venturer)atk;
+            if (vent.Mp < atc.Price)
+            {
+              continue;
+            }
+            vent.Mp -= (short)atc.Price;
+          }
+
+          if (atc.Kind == 20 ||
+            atc.Kind == 21 ||
+            atc.Kind == 22)
+          {
+            atkP = atc.Power;
+            break;
+          }
+          else if (atc.Kind == 23 &&
+            atc.Power > this.GetRandomNumber () % 100)
+          {
+            if ((dfc.IsMonster () &&
+              dfc.Search != 98) ||
+              !dfc.IsMonster ())
+            {
+              dfc.Hp = 0;
+              return;
+            }
+          }
+        }
+      }
+
+      short dam = (short)(atkP - dfc.Deffence);
+      if (dfc.Status == 4)
+      {
+        dam = atk.Attack;
+        dfc.Status = 0;
+      }
+      else if (dfc.Status == 2 ||
+        dfc.Status == 3)
+      {
+        dam = atk.Attack;
+      }
+      if (dam < 1)
+      {
+        dam = 1;
+      }
+      dfc.Hp -= dam;
+    }
+
+
+    /// <summary>
+    /// ●モンスターの戦闘処理
+    /// </summary>
+    /// <param name="mon">モンスター</param>
+    /// <param name="ven">冒険者</param>
+    public void AttackMonster (Monster mon, Venturer ven)
+    {
+      bool isAction = false;
+      if (mon.Hp < mon.HpMax / 5)
+      {
+        int idx = mon.GetMagicIndex (3);
+        if (idx != -1)
+        {
+          mon.Hp += (short)((mon.GetMagic (idx).Power * mon.HpMax) / 100);
+          if (mon.Hp > mon.HpMax)
+          {
+            mon.Hp = mon.HpMax;
+          }
+          isAction = true;
+        }
+      }
+
+      if (!isAction)
+      {
+        this.Attack (mon, ven);
+      }
+      if (ven.Floor == this.GetFloorNumber () - 1)
+      {
+        this.UpdatePolygon ();
+      }
+    }
+
+
+    /// <summary>
+    /// ●冒険者の戦闘処理
+    /// </summary>
+    /// <param name="ven">冒険者</param>
+    /// <param name="mon">モンスター</param>
+    public void AttackVenturer (Venturer ven, Monster mon)
+    {
+      bool isAction = false;
+      if (ven.Hp < ven.HpMax / 5)
+      {
+        if (this.UseActionCommand (ven, 3))
+        {
+          isAction = true;
+        }
+      }
+      else if (ven.Status == 1)
+      {
+        if (this.UseActionCommand (ven, 7))
+        {
+          isAction = true;
+        }
+      }
+
+      if (!isAction)
+      {
+        this.Attack (ven, mon);
+      }
+    }
+
+
+    /// <summary>
+    /// ●戦闘終了の判定
+    /// </summary>
+    /// <param name="mon">モンスター</param>
+    /// <param name="ven">冒険者</param>
+    /// <returns>戦闘終了したか</returns>
+    private bool IsEndBattle (Monster mon, Venturer ven)
+    {
+      if (mon.Hp <= 0)
+      {
+        ven.TentExp += mon.Exp;
+        ven.Money += (int)mon.Exp * 2;
+        ven.IsBattle = false;
+        return true;
+      }
+      else if (ven.Hp <= 0)
+      {
+        if (!mon.IsBoss)
+        {
+          ven.DeadCount += 1;
+        }
+        mon.Exp += ven.Lv;
+        ven.IsBattle = false;
+        mon.IsBattle = false;
+        return true;
+      }
+      return false;
+    }
+  }
 }
