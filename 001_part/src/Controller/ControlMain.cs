@@ -17,7 +17,6 @@ namespace MakeDungeon.Controller
 {
   /// <summary>
   /// ●メイン処理を持つ、メインコントローラークラスです。
-  ///   (1M0L0)
   /// </summary>
   public partial class ControlMain : ControlBase
   {
@@ -30,11 +29,11 @@ namespace MakeDungeon.Controller
     private const byte E_LAST_FLOOR_2   = 38;
     private const byte E_LAST_FLOOR_3   = 39;
 
-    // 冒険者のリストの表示数(1M0C0)
+    // 冒険者のリストの表示数
     private const byte DISP_COUNT_VENTURER =  8;
-    // モンスターのリストの表示数(1M0C0)
+    // モンスターのリストの表示数
     private const byte DISP_COUNT_MONSTER  =  8;
-    // モンスターのリストの表示数(ボス)(1M0C0)
+    // モンスターのリストの表示数(ボス)
     private const byte DISP_COUNT_BOSS     =  8;
 
     // グレー枠の描画レイヤー(DrawEffectで描画)
@@ -44,127 +43,127 @@ namespace MakeDungeon.Controller
     // メッセージの描画レイヤー(DrawMessageで描画)
     private const byte OPACITY_HALF     = 1;
 
-    // モーダル(1M0C0)
-    private const byte S1_MAIN     = 1;  // メイン(1M0C0)
-    private const byte S1_COMMAND  = 2;  // コマンド(1M0C0)
-    private const byte S1_GAMEOVER = 3;  // ゲームオーバー(1M0C0)
-    private const byte S1_EVENT    = 4;  // イベント(2M&0L0)
+    // モーダル
+    private const byte S1_MAIN     = 1;  // メイン
+    private const byte S1_COMMAND  = 2;  // コマンド
+    private const byte S1_GAMEOVER = 3;  // ゲームオーバー
+    private const byte S1_EVENT    = 4;  // イベント
 
-    private const byte S2_CMD_BUILD   = 1;  // ダンジョン設定(1M0C0)
-    private const byte S2_CMD_MONSTER = 2;  // モンスター設定(1M0C0)
-    private const byte S2_CMD_INFO    = 3;  // 情報(1M0C0)
-    private const byte S2_CMD_OPTION  = 4;  // オプション(1M0C0)
+    private const byte S2_CMD_BUILD   = 1;  // ダンジョン設定
+    private const byte S2_CMD_MONSTER = 2;  // モンスター設定
+    private const byte S2_CMD_INFO    = 3;  // 情報
+    private const byte S2_CMD_OPTION  = 4;  // オプション
 
-    private const byte S3_OPT_SAVE  = 1;  // セーブ(1M0C0)
-    private const byte S3_OPT_LOAD  = 2;  // ロード(1M0C0)
-    private const byte S3_OPT_TITLE = 3;  // タイトルに戻る(1M0C0)
-    private const byte S3_OPT_ALL   = 4;  // 全画面化(1M0C0)
+    private const byte S3_OPT_SAVE  = 1;  // セーブ
+    private const byte S3_OPT_LOAD  = 2;  // ロード
+    private const byte S3_OPT_TITLE = 3;  // タイトルに戻る
+    private const byte S3_OPT_ALL   = 4;  // 全画面化
 
-    private const byte S3_BLD_EXPANSION = 1;  // 増床(1M0C0)
+    private const byte S3_BLD_EXPANSION = 1;  // 増床
 
-    private const byte S3_MNS_SET       = 1;  // 配置(1M0C0)
-    private const byte S3_MNS_BOSS      = 2;  // ボス選択(1M0C0)
-    private const byte S3_MNS_TRAP      = 3;  // トラップ選択(1M0C0)
-    private const byte S3_MNS_TRESURE   = 4;  // 宝箱選択(1M0C0)
-    private const byte S3_MNS_DELETE    = 5;  // 削除(1M0C0)
+    private const byte S3_MNS_SET       = 1;  // 配置
+    private const byte S3_MNS_BOSS      = 2;  // ボス選択
+    private const byte S3_MNS_TRAP      = 3;  // トラップ選択
+    private const byte S3_MNS_TRESURE   = 4;  // 宝箱選択
+    private const byte S3_MNS_DELETE    = 5;  // 削除
 
-    private const byte S3_INF_FLOOR     = 1;  // 階(1M0C0)
-    private const byte S3_INF_VENTURER  = 2;  // 冒険者(1M0C0)
-    private const byte S3_INF_MONSTER   = 3;  // モンスター(1M0C0)
-    private const byte S3_INF_BOSS      = 4;  // ボス(1M0C0)
+    private const byte S3_INF_FLOOR     = 1;  // 階
+    private const byte S3_INF_VENTURER  = 2;  // 冒険者
+    private const byte S3_INF_MONSTER   = 3;  // モンスター
+    private const byte S3_INF_BOSS      = 4;  // ボス
 
-    private const byte C_UP_1      = 1;  // ↑１段上げる(1M0C0)
-    private const byte C_UP_5      = 2;  // ⇑５段上げる(1M0C0)
-    private const byte C_UP_MAX    = 3;  // ⇈最上段にする(1M0C0)
-    private const byte C_DOWN_1    = 4;  // ↓１段下げる(1M0C0)
-    private const byte C_DOWN_5    = 5;  // ⇓５段下げる(1M0C0)
-    private const byte C_DOWN_MAX  = 6;  // ⇊最下段にする(1M0C0)
-    private const byte C_EXPANSION = 7;  // 拡大(1M0C0)
-    private const byte C_REDUCTION = 8;  // 縮小(1M0C0)
+    private const byte C_UP_1      = 1;  // ↑１段上げる
+    private const byte C_UP_5      = 2;  // ⇑５段上げる
+    private const byte C_UP_MAX    = 3;  // ⇈最上段にする
+    private const byte C_DOWN_1    = 4;  // ↓１段下げる
+    private const byte C_DOWN_5    = 5;  // ⇓５段下げる
+    private const byte C_DOWN_MAX  = 6;  // ⇊最下段にする
+    private const byte C_EXPANSION = 7;  // 拡大
+    private const byte C_REDUCTION = 8;  // 縮小
 
-    private const byte P_PREV      = 1;  // 前のページ(1M0C0)
-    private const byte P_NEXT      = 2;  // 次のページ(1M0C0)
-    private const byte P_START     = 3;  // 最初のページ(1M0C0)
-    private const byte P_END       = 4;  // 最後のページ(1M0C0)
+    private const byte P_PREV      = 1;  // 前のページ
+    private const byte P_NEXT      = 2;  // 次のページ
+    private const byte P_START     = 3;  // 最初のページ
+    private const byte P_END       = 4;  // 最後のページ
 
-    private short MNS_LIST_X = 105;   // モンスター情報表示部分X座標(1M0C0)
-    private short MNS_LIST_Y = 120;   // モンスター情報表示部分Y座標(1M0C0)
-    private short MNS_LIST_W = 689;   // モンスター情報表示部分幅(1M0C0)
-    private short MNS_LIST_H =  50;   // モンスター情報表示部分高さ(1M0C0)
-    private short MNS_LIST_X2 = 795;  // モンスター情報表示部分X座標2(1M0C0)
+    private short MNS_LIST_X = 105;   // モンスター情報表示部分X座標
+    private short MNS_LIST_Y = 120;   // モンスター情報表示部分Y座標
+    private short MNS_LIST_W = 689;   // モンスター情報表示部分幅
+    private short MNS_LIST_H =  50;   // モンスター情報表示部分高さ
+    private short MNS_LIST_X2 = 795;  // モンスター情報表示部分X座標2
 
-    private short MNS_START_X = 105;  // モンスター開始部分X座標(1M0C0)
-    private short MNS_START_Y = 84;   // モンスター開始部分Y座標(1M0C0)
-    private short MNS_START_W = 690;  // モンスター開始部分幅(1M0C0)
+    private short MNS_START_X = 105;  // モンスター開始部分X座標
+    private short MNS_START_Y = 84;   // モンスター開始部分Y座標
+    private short MNS_START_W = 690;  // モンスター開始部分幅
 
-    private ButtonList blCmd = null;  // コマンド表示ボタンリスト(1M0L0)
-    private ButtonList blBld = null;  // ダンジョン設定表示ボタンリスト(1M0L0)
-    private ButtonList blMns = null;  // モンスター設定表示ボタンリスト(1M0L0)
-    private ButtonList blOpt = null;  // オプション表示ボタンリスト(1M0L0)
-    private ButtonList blInf = null;  // 情報表示ボタンリスト(1M0L0)
-    private ButtonList blFlr = null;  // フロア編集ボタンリスト(1M0L0)
+    private ButtonList blCmd = null;  // コマンド表示ボタンリスト
+    private ButtonList blBld = null;  // ダンジョン設定表示ボタンリスト
+    private ButtonList blMns = null;  // モンスター設定表示ボタンリスト
+    private ButtonList blOpt = null;  // オプション表示ボタンリスト
+    private ButtonList blInf = null;  // 情報表示ボタンリスト
+    private ButtonList blFlr = null;  // フロア編集ボタンリスト
 
-    private ButtonList blLpg = null;  // 前へ、次へボタンリスト(1M0L0)
-    private ButtonList blCfm = null;  // Yes/Noボタンリスト(1M0L0)
-    private ButtonList blEvn = null;  // イベントYes/Noボタンリスト(1M0L0)
+    private ButtonList blLpg = null;  // 前へ、次へボタンリスト
+    private ButtonList blCfm = null;  // Yes/Noボタンリスト
+    private ButtonList blEvn = null;  // イベントYes/Noボタンリスト
 
-    private ButtonList blFlrInf = null;  // フロアの上下ボタンリスト(1M0L0)
+    private ButtonList blFlrInf = null;  // フロアの上下ボタンリスト
 
-    private bool isMapDrag = false;  // マップのドラッグが有効か(1M0C0)
-    private int  baseX = 0;          // フロアのX基点座標(1M0C0)
-    private int  baseY = 0;          // フロアのY基点座標(1M0C0)
-    private int  mSize = 0;          // フロアの大きさ(1M0C0)
-    private int mapStartX = 0;       // 冒険者マップの開始X座標(1M0C0)
-    private int mapStartY = 0;       // 冒険者マップの開始Y座標(1M0C0)
+    private bool isMapDrag = false;  // マップのドラッグが有効か
+    private int  baseX = 0;          // フロアのX基点座標
+    private int  baseY = 0;          // フロアのY基点座標
+    private int  mSize = 0;          // フロアの大きさ
+    private int mapStartX = 0;       // 冒険者マップの開始X座標
+    private int mapStartY = 0;       // 冒険者マップの開始Y座標
 
-    private int bPage = 0;           // モンスター/ボスリストのページ番号(1M0C0)
-    private int bIndex = 0;          // モンスター/ボスリストのモンスター番号(1M0C0)
-    private byte infoFloor = 0;      // 情報のフロアレベル(1M0C0)
-    private int sIndex = 0;          // ダンジョン統計情報の番号(1M0C0)
+    private int bPage = 0;           // モンスター/ボスリストのページ番号
+    private int bIndex = 0;          // モンスター/ボスリストのモンスター番号
+    private byte infoFloor = 0;      // 情報のフロアレベル
+    private int sIndex = 0;          // ダンジョン統計情報の番号
 
     private ArrayList confirmMsg= null;  // 確認メッセージ(1.02)
 
-    // エラーメッセージ(1M0L0)
+    // エラーメッセージ
     private String errMsg = null;
-    // 冒険者のリスト表示の有無(1M0C0)
+    // 冒険者のリスト表示の有無
     private bool dispVenturer = false;
-    // モンスターのリスト表示の有無(1M0C0)
+    // モンスターのリスト表示の有無
     private bool dispMonster = false;
-    // ダンジョンを構築するかどうか(1M0C0)
+    // ダンジョンを構築するかどうか
     private bool isSetBuild = false;
 
-    private int eId = 0;           // イベントのエンティティ番号(1M0C0)
-    private int eCount = 0;        // イベントのカウント(1M0C0)
-    private int eLine = 0;         // イベントの行番号(1M0C0)
-    private int timeCount = 0;     // 時間のカウント数(1M0C0)
+    private int eId = 0;           // イベントのエンティティ番号
+    private int eCount = 0;        // イベントのカウント
+    private int eLine = 0;         // イベントの行番号
+    private int timeCount = 0;     // 時間のカウント数
 
-    // 前回のフロア番号(1M0C0)
+    // 前回のフロア番号
     private int bfFlr = -1;
-    // 前回のフロアX座標(1M0C0)
+    // 前回のフロアX座標
     private int bfX = -1;
-    // 前回のフロアY座標(1M0C0)
+    // 前回のフロアY座標
     private int bfY = -1;
-    // 前回のコマンド番号(1M0C0)
+    // 前回のコマンド番号
     private int bfCmd = -1;
-    // 前回のダンジョン設定パラメータ番号(1M0C0)
+    // 前回のダンジョン設定パラメータ番号
     private int bfBld = -1;
-    // 前回のモンスター設定パラメータ番号(1M0C0)
+    // 前回のモンスター設定パラメータ番号
     private int bfMns = -1;
-    // 前回の情報パラメータ番号(1M0C0)
+    // 前回の情報パラメータ番号
     private int bfInf = -1;
-    // 前回のオプションパラメータ番号(1M0C0)
+    // 前回のオプションパラメータ番号
     private int bfOpt = -1;
-    // 前回の値段確認(1M0C0)
+    // 前回の値段確認
     private int bfCfm = -1;
-    // 前回のセーブ名の番号(1M0C0)
+    // 前回のセーブ名の番号
     private int bfSvNm = -1;
-    // 前回のフロアレベル(1M0C0)
+    // 前回のフロアレベル
     private int bfFlrInf = -1;
-    // 前回のリストのページ番号(1M0C0)
+    // 前回のリストのページ番号
     private int bfLpg = -1;
-    // 前回のリストの番号(1M0C0)
+    // 前回のリストの番号
     private int bfIdx = -1;
-    // 前回のイベントYes/Noボタン番号(1M0C0)
+    // 前回のイベントYes/Noボタン番号
     private int bfEvn = -2;
 
     private int vCount = 0;
@@ -185,7 +184,7 @@ namespace MakeDungeon.Controller
     /// </summary>
     protected override void Initialize()
     {
-      // コントローラの初期化(1M0C0)
+      // コントローラの初期化
       this.InitController();
 
       blFlr = new ButtonList(65, 25);
@@ -228,7 +227,7 @@ namespace MakeDungeon.Controller
     /// </summary>
     public void InitController()
     {
-      // メインコントローラのモーダルを初期化(1M0C0)
+      // メインコントローラのモーダルを初期化
       this.SetModeSub1st(0);
       this.ClearModeSub2nd();
       this.ClearModeSub3rd();
@@ -237,33 +236,33 @@ namespace MakeDungeon.Controller
 
       // 確認メッセージ(1.02)
       this.confirmMsg = new ArrayList();
-      // エラーメッセージ(1M0C0)
+      // エラーメッセージ
       this.errMsg = null;
-      // ダンジョンを構築するかどうか(1M0C0)
+      // ダンジョンを構築するかどうか
       this.isSetBuild = false;
-      // ダンジョン統計情報の番号(1M0C0)
+      // ダンジョン統計情報の番号
       this.sIndex = -1;
-      // モンスター/ボスリストのモンスター番号(1M0C0)
+      // モンスター/ボスリストのモンスター番号
       this.bIndex = -1;
-      // モンスター/ボスリストのページ番号(1M0C0)
+      // モンスター/ボスリストのページ番号
       this.bPage = 0;
-      // 情報のフロアレベル(1M0C0)
+      // 情報のフロアレベル
       this.infoFloor = 0;
-      // 冒険者マップの開始X座標(1M0C0)
+      // 冒険者マップの開始X座標
       this.mapStartX = 400;
-      // 冒険者マップの開始Y座標(1M0C0)
+      // 冒険者マップの開始Y座標
       this.mapStartY = 130;
-      // フロアの大きさ(1M0C0)
+      // フロアの大きさ
       this.mSize = 30;
-      // モンスターのリスト表示の有無(1M0C0)
+      // モンスターのリスト表示の有無
       this.dispMonster = false;
-      // 冒険者のリスト表示の有無(1M0C0)
+      // 冒険者のリスト表示の有無
       this.dispVenturer = false;
-      // エンディングのカウント(1M0C0)
+      // エンディングのカウント
       this.eCount  = 0;
-      // エンディングのライン(1M0C0)
+      // エンディングのライン
       this.eLine = 0;
-      // エンディングのエンティティ番号(1M0C0)
+      // エンディングのエンティティ番号
       this.eId = -1;
 
       this.timeCount = 0;
@@ -311,7 +310,7 @@ namespace MakeDungeon.Controller
 
 
     /// <summary>
-    /// メイン(1M0C0)
+    /// メイン
     /// </summary>
     /// <param name="gameTime">時間</param>
     private void UpdateMain (GameTime gameTime)
@@ -329,7 +328,7 @@ namespace MakeDungeon.Controller
             this.SetModeSub1st (S1_GAMEOVER);
             this.timeCount = 0;
           }
-          // ゲームクリア(1M0C0)
+          // ゲームクリア
           else if (this.GetGameEntity ().GetMonth () > 6)
           {
             this.InitCtrlTitle ();
