@@ -131,7 +131,7 @@ namespace MakeDungeon
             ge.DeadCount = 0;
             ge.ArrivalFloor = 0;
             ge.InitFloor();
-            ge.InitVenture();
+            ge.InitVenturer();
             ge.InitVenturerName();
             ge.InitBattleAction();
             ge.InitGameFlag();

@@ -538,12 +538,12 @@ namespace MakeDungeon.Character
         /// <param name="bc">複製元</param>
         /// <param name="x">X座標</param>
         /// <param name="y">Y座標</param>
-        /// <param name="rndmNumn">探索力</param>
-        public BattleCharacter(BattleCharacter bc, byte x, byte y, int rndmNumn)
+        /// <param name="search">探索力</param>
+        public BattleCharacter(BattleCharacter bc, byte x, byte y, int search)
             : base(bc.Id, bc.name)
         {
             this.isBattle = false;
-            this.Init(bc.lv, bc.ImageName, rndmNumn, bc.Hp, bc.Agi, x, y, 0, 0, bc.Attack,
+            this.Init(bc.lv, bc.ImageName, search, bc.Hp, bc.Agi, x, y, 0, 0, bc.Attack,
                 bc.Deffence, bc.Exp, KIND_MONSTER);
         }
 

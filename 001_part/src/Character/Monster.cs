@@ -59,9 +59,9 @@ namespace MakeDungeon.Character
         /// <param name="m">複製元</param>
         /// <param name="x">X座標</param>
         /// <param name="y">Y座標</param>
-        /// <param name="rndmNumn">探索力</param>
-        public Monster(Monster m, byte x, byte y, int rndmNumn)
-            : base(m, x, y, rndmNumn)
+        /// <param name="search">探索力</param>
+        public Monster(Monster m, byte x, byte y, int search)
+            : base(m, x, y, search)
         {
             this.mf = m.Mf;
             this.isBoss = m.IsBoss;

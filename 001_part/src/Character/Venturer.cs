@@ -344,7 +344,7 @@ namespace MakeDungeon.Character
         /// 疲労度が最大かどうか
         /// </summary>
         /// <returns></returns>
-        public bool IsMostTirest()
+        public bool IsMostTired()
         {
             return (!IsMonster()) && (this.fatigue > (this.FatigueMax * 2.5));
         }

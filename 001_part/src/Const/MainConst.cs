@@ -60,7 +60,7 @@ namespace MakeDungeon.Const
         // 状態の種類
         public const byte STS_NORMAL = 0; // 正常
         public const byte STS_POISON = 1; // 毒
-        public const byte STS_PALYZE = 2; // 麻痺
+        public const byte STS_PLYZE = 2; // 麻痺
         public const byte STS_STONE = 3; // 石
         public const byte STS_SLEEP = 4; // 睡眠
         public const byte STS_REST = 98; // 休憩

@@ -287,7 +287,7 @@ namespace MakeDungeon.Controller
                         {
                             switch (GetBossData(i).Status)
                             {
-                                case MainConst.STS_PALYZE:
+                                case MainConst.STS_PLYZE:
                                     SetColorYellow();
                                     break;
                                 case MainConst.STS_POISON:
@@ -357,7 +357,7 @@ namespace MakeDungeon.Controller
             {
                 switch (bc.Status)
                 {
-                    case MainConst.STS_PALYZE:
+                    case MainConst.STS_PLYZE:
                         SetColorYellow();
                         break;
                     case MainConst.STS_POISON:
@@ -521,7 +521,7 @@ namespace MakeDungeon.Controller
                     break;
                 //情報
                 case 3:
-                    DrawEffectInfomation();
+                    DrawEffectInformation();
                     break;
                 //オプション
                 case 4:

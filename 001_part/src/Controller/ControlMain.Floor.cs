@@ -15,7 +15,7 @@ using MakeDungeon.Entity;
 namespace MakeDungeon.Controller {
     public partial class ControlMain : ControlBase {
 
-		private void DrawEffectInfomation() {
+		private void DrawEffectInformation() {
 			if (blInf == null) {
 				return;
 			}

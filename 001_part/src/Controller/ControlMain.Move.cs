@@ -41,7 +41,7 @@ namespace MakeDungeon.Controller
                         }
 
                         //財宝を持ち帰る予定だった冒険者かどうか
-                        if (v.IsMostTirest())
+                        if (v.IsMostTired())
                         {
                             v.ReturnCount++;
                         }
@@ -140,7 +140,7 @@ namespace MakeDungeon.Controller
                                 if (v.IsTired() && v.Fatigue % 2 == 0)
                                 {
                                     //最も疲れている
-                                    if (v.IsMostTirest())
+                                    if (v.IsMostTired())
                                         v.Hp--;
                                 }
                                 else

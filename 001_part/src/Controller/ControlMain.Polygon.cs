@@ -39,7 +39,7 @@ namespace MakeDungeon.Controller
             }
         }
 
-        private void ChangeCoodinate()
+        private void ChangeCoordinate()
         {
             int mox = GetMouseOverMeasureX();
             int moy = GetMouseOverMeasureY();
@@ -624,7 +624,7 @@ namespace MakeDungeon.Controller
 
                         }
                         break;
-                    case S3_MNS_TRESURE:
+                    case S3_MNS_TREASURE:
                         SetBox(MNS_START_X, MNS_START_Y, MNS_START_W, 225, COLOR_BOX__GLAY);
                         for (int i = 0; i < GetGameEntity().GetRoomTreasureCount(); i++)
                         {

@@ -452,7 +452,7 @@ namespace MakeDungeon.Controller
 				{
 					// ダンジョンの移動
 					ResetFloorMove();
-					ChangeCoodinate();
+					ChangeCoordinate();
 				}
 			}
 		}
@@ -1152,7 +1152,7 @@ namespace MakeDungeon.Controller
 						}
 						else
 						{
-							ChangeCoodinate();
+							ChangeCoordinate();
 						}
 						break;
 					// チュートリアルバトル開始前

@@ -64,7 +64,7 @@ namespace MakeDungeon.Controller
     private const byte S3_MNS_SET       = 1;  // 配置
     private const byte S3_MNS_BOSS      = 2;  // ボス選択
     private const byte S3_MNS_TRAP      = 3;  // トラップ選択
-    private const byte S3_MNS_TRESURE   = 4;  // 宝箱選択
+    private const byte S3_MNS_TREASURE   = 4;  // 宝箱選択
     private const byte S3_MNS_DELETE    = 5;  // 削除
 
     private const byte S3_INF_FLOOR     = 1;  // 階

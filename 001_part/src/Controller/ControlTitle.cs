@@ -81,7 +81,7 @@ namespace MakeDungeon.Controller
         /// ロード状態フラグ。
         /// ロード選択してポップアップメッセージを閉じた時の遷移先を変更するために使用。
         /// </summary>
-        private bool IsLoad;
+        private bool isLoad;
 
         /// <summary>
         /// 一つ前のマウス座標があるセーブデータのインデックス。
@@ -141,7 +141,7 @@ namespace MakeDungeon.Controller
             bl = null;
             errMsg = null;
             confirmMsg = new ArrayList();
-            IsLoad = false;
+            isLoad = false;
             ClearModeSub1st();
             ClearModeSub2nd();
             ClearModeSub3rd();
@@ -175,7 +175,7 @@ namespace MakeDungeon.Controller
             {
                 PlaySEClick();
                 errMsg = null;
-                if (IsLoad)
+                if (isLoad)
                 {
                     //ロードした時に、エラーメッセージを消してメインモードに遷移する。
                     ModeMain();
@@ -290,7 +290,7 @@ namespace MakeDungeon.Controller
                         sIndex = -1;
                         bl = null;
 
-                        IsLoad = true; //ロードしたことをフラグに立てる。
+                        isLoad = true; //ロードしたことをフラグに立てる。
                     }
                 }
                 else

@@ -216,7 +216,7 @@ namespace MakeDungeon.Entity
             battleAction = new BattleAction();
         }
 
-        public void InitVenture()
+        public void InitVenturer()
         {
             venturers = new ArrayList();
         }
@@ -777,7 +777,7 @@ namespace MakeDungeon.Entity
         /// <returns>使用有無</returns>
         public bool IsUseVenturerName(int index)
         {
-            return GetVenterurNameData(index).IsUse;
+            return GetVenturerNameData(index).IsUse;
         }
 
         /// <summary>
@@ -786,7 +786,7 @@ namespace MakeDungeon.Entity
         /// <param name="index">index</param>
         public void UseVenturerName(int index)
         {
-            GetVenterurNameData(index).IsUse = true;
+            GetVenturerNameData(index).IsUse = true;
         }
 
         /// <summary>
@@ -823,7 +823,7 @@ namespace MakeDungeon.Entity
         /// <returns>冒険者名</returns>
         public string GetVenturerName(int index)
         {
-            return GetVenterurNameData(index).Name;
+            return GetVenturerNameData(index).Name;
         }
 
         /// <summary>
@@ -833,7 +833,7 @@ namespace MakeDungeon.Entity
         /// <returns>冒険者種別</returns>
         public byte GetVenturerKind(int index)
         {
-            return GetVenterurNameData(index).Kind;
+            return GetVenturerNameData(index).Kind;
         }
 
         /// <summary>
@@ -847,7 +847,7 @@ namespace MakeDungeon.Entity
         {
             for (int i = 0; i < GetVenturerNameCount(); i++)
             {
-                GetVenterurNameData(i).IsUse = false;
+                GetVenturerNameData(i).IsUse = false;
             }
         }
 
@@ -856,7 +856,7 @@ namespace MakeDungeon.Entity
         /// </summary>
         /// <param name="index">index</param>
         /// <returns>冒険者名情報</returns>
-        private VenturerName GetVenterurNameData(int index)
+        private VenturerName GetVenturerNameData(int index)
         {
             return (VenturerName)venturerNames[index];
         }
@@ -880,7 +880,7 @@ namespace MakeDungeon.Entity
             return (Character.MonsterFamily)monsterFamily[index];
         }
 
-        public void AddMonsterFaminly(string name, string nestName, string imageName)
+        public void AddMonsterFamily(string name, string nestName, string imageName)
         {
             monsterFamily.Add(new Character.MonsterFamily(GetMonsterFamilyCount(), name, nestName, imageName));
         }
@@ -978,9 +978,9 @@ namespace MakeDungeon.Entity
         /// <param name="num">作成した番号</param>
         /// <param name="gameTime">ゲーム内時間</param>
         /// <param name="mana">魔元</param>
-        public void AddSaveData(int num, long gameTime, long mana, int floorCout)
+        public void AddSaveData(int num, long gameTime, long mana, int floorCount)
         {
-            saveList.Add(new SaveData((byte)num, gameTime, mana, (byte)floorCout));
+            saveList.Add(new SaveData((byte)num, gameTime, mana, (byte)floorCount));
         }
 
         /// <summary>

@@ -497,19 +497,19 @@ namespace MakeDungeon.Utils {
             StringBuilder conf = new StringBuilder();
 
             conf.Append(AddZero(ge.GameSpeed, 2));
-            conf.Append(AddRundomNumber(198));
+            conf.Append(AddRandomNumber(198));
             al.Add(GetCodedString(0, conf.ToString()));
 
             conf = new StringBuilder();
-            conf.Append(AddRundomNumber(4));
+            conf.Append(AddRandomNumber(4));
             conf.Append(AddZero(ge.SeVolume, 2));
-            conf.Append(AddRundomNumber(194));
+            conf.Append(AddRandomNumber(194));
             al.Add(GetCodedString(1, conf.ToString()));
 
             conf = new StringBuilder();
-            conf.Append(AddRundomNumber(8));
+            conf.Append(AddRandomNumber(8));
             conf.Append(AddZero(ge.MusicVolume, 2));
-            conf.Append(AddRundomNumber(190));
+            conf.Append(AddRandomNumber(190));
             al.Add(GetCodedString(2, conf.ToString()));
             iou.WriteFile(INIT_FILE_PATH, FigureAlign(al));
         }
@@ -532,7 +532,7 @@ namespace MakeDungeon.Utils {
         }
 
         /* ==== ロジック ==== */
-        private string AddRundomNumber(int max) {
+        private string AddRandomNumber(int max) {
             StringBuilder ret = new StringBuilder();
             for (int i = 0; i < max; i++) {
                 ret.Append(Convert.ToString(RandomUtil.GetRandomNumber(num++) % 16, 16));
@@ -569,7 +569,7 @@ namespace MakeDungeon.Utils {
             }
             foreach (string str in al) {
                 string head = str.Substring(0, 3);
-                na.Add(head + AddRundomNumber(max - str.Length) + str.Substring(3));
+                na.Add(head + AddRandomNumber(max - str.Length) + str.Substring(3));
             }
             return na;
         }
@@ -724,7 +724,7 @@ namespace MakeDungeon.Utils {
                 string text = GetComposedString(line);
                 switch (GetInt(line, 0, 3)) {
                 case HEAD_FAMILY:
-                    ge.AddMonsterFaminly(GetEncodeString(text, 0, 80),
+                    ge.AddMonsterFamily(GetEncodeString(text, 0, 80),
                                          GetEncodeString(text, 80, 80),
                                          GetEncodeString(text, 160, 80));
                     break;

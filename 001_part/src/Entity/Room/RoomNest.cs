@@ -177,9 +177,9 @@ namespace MakeDungeon.Entity.Room
         /// モンスターを増やします。
         /// </summary>
         /// <param name="floor">フロア数。</param>
-        public void IncreaseMonster(int floor,int rndmNum)
+        public void IncreaseMonster(int floor,int search)
         {
-            bcl.Add(new Monster(bc, X, Y,rndmNum));
+            bcl.Add(new Monster(bc, X, Y,search));
             GetMonster(GetMonsterCount() - 1).Floor = floor;
         }
     }

@@ -443,7 +443,7 @@ namespace GameCommonXna.Base
 
 		public void Set3DModelParameter(Model model)
 		{
-			gu.Set3dModelParameter(model);
+			gu.Set3DModelParameter(model);
 		}
 
 		public Texture2D LoadImage(String name)
@@ -514,7 +514,7 @@ namespace GameCommonXna.Base
 			float tX, float tY, float tZ,
 			float rX, float rY, float rZ)
 		{
-			gu.SetCamara(pX, pY, pZ, tX, tY, tZ, rX, rY, rZ);
+			gu.SetCamera(pX, pY, pZ, tX, tY, tZ, rX, rY, rZ);
 		}
 
 		public Vector3 GetCameraPosition()
@@ -574,7 +574,7 @@ namespace GameCommonXna.Base
 			bgm.SetVolume(value);
 		}
 
-		public void StopBgm()
+		public void StopBGM()
 		{
 			bgm.StopBGM();
 		}

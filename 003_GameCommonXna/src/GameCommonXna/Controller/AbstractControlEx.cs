@@ -204,7 +204,7 @@ namespace GameCommonXna.Controller
 		protected int GetMouseY() { return gameBase.GetMouseY(); }
 		protected int GetRandomNumber() { return gameBase.GetRandomNumber(); }
 		protected void PlayBGM(String name) { gameBase.PlayBGM(name); }
-		protected void StopBGM() { gameBase.StopBgm(); }
+		protected void StopBGM() { gameBase.StopBGM(); }
 		protected void PlaySE(String name) { gameBase.PlaySE(name); }
 		protected void SetVolumeBGM(float value) { gameBase.SetVolumeBGM(value); }
 		protected void SetVolumeSE(float value) { gameBase.SetVolumeSE(value); }

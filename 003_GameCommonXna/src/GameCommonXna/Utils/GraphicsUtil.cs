@@ -276,7 +276,7 @@ namespace GameCommonXna.Utils
 		#endregion
 
 		#region 3D
-		public void Set3dModelParameter(Model model)
+		public void Set3DModelParameter(Model model)
 		{
 			foreach (ModelMesh mesh in model.Meshes)
 			{
@@ -319,7 +319,7 @@ namespace GameCommonXna.Utils
 			return Matrix.CreateLookAt(cameraPosition, cameraTarget, up);
 		}
 
-		public void SetCamara(float pX, float pY, float pZ,
+		public void SetCamera(float pX, float pY, float pZ,
 			float tX, float tY, float tZ,
 			float rX, float rY, float rZ)
 		{
