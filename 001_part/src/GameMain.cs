@@ -3,6 +3,7 @@ using System;
 using GameCommonXna.Controller;
 using GameCommonXna.Base;
 
+using MakeDungeon.Const;
 using MakeDungeon.Controller;
 using MakeDungeon.Entity;
 using MakeDungeon.Utils;
@@ -144,16 +145,16 @@ namespace MakeDungeon
                 {
                     if (i < 3 && j < 3)
                     {
-                        ge.Floor.SetFloorPart(j, i, 1);
+                        ge.Floor.SetFloorPart(j, i, MainConst.B_CORRIDOR);
                     }
                     else
                     {
-                        ge.Floor.SetFloorPart(j, i, 9);
+                        ge.Floor.SetFloorPart(j, i, MainConst.B_WALL);
                     }
                 }
             }
             this.LoadConfig();
-            ge.Floor.SetFloorPart(1, 1, 6);
+            ge.Floor.SetFloorPart(1, 1, MainConst.B_STAIR_UP);
         }
 
         public void GetSaveList()

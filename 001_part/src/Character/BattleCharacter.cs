@@ -3,6 +3,7 @@ using System.Collections;
 
 using GameCommon.Entity;
 
+using MakeDungeon.Const;
 using MakeDungeon.Entity;
 
 namespace MakeDungeon.Character
@@ -97,7 +98,7 @@ namespace MakeDungeon.Character
                 this.y = y;
                 this.returnDirection = rd;
                 this.decisionDirection = dd;
-                this.lastSelect = 9;
+                this.lastSelect = DEFAULT_DIRECTION;
                 this.direction = new bool[4];
                 this.deadEnd = new bool[4];
                 for (int i = 0; i < this.direction.Length; i++)
@@ -119,7 +120,7 @@ namespace MakeDungeon.Character
                 this.floor = f;
                 this.x = x;
                 this.y = y;
-                this.decisionDirection = 9;
+                this.decisionDirection = DEFAULT_DIRECTION;
                 this.returnDirection = d;
                 this.lastSelect = d;
                 this.direction = new bool[4];
@@ -146,7 +147,7 @@ namespace MakeDungeon.Character
             /// </summary>
             public void SetDeadEnd()
             {
-                if (this.lastSelect != 9)
+                if (this.lastSelect != DEFAULT_DIRECTION)
                 {
                     this.deadEnd[this.lastSelect] = true;
                 }
@@ -196,7 +197,7 @@ namespace MakeDungeon.Character
             /// </summary>
             public void ClearReturnDirection()
             {
-                this.returnDirection = 9;
+                this.returnDirection = DEFAULT_DIRECTION;
             }
 
             /// <summary>
@@ -212,7 +213,7 @@ namespace MakeDungeon.Character
             /// </summary>
             public void ClearDecision()
             {
-                this.decisionDirection = 9;
+                this.decisionDirection = DEFAULT_DIRECTION;
             }
 
             /// <summary>
@@ -503,7 +504,7 @@ namespace MakeDungeon.Character
             int attack, int deffence, long exp)
             : base(id, name)
         {
-            Init(1, imgName, this.search, hp, agi, 0, 0, 0, 0, attack, deffence, exp, KIND_MONSTER);
+            Init(1, imgName, this.search, hp, agi, 0, 0, 0, MainConst.STS_NORMAL, attack, deffence, exp, KIND_MONSTER);
             this.fieldView = 4;
         }
 
@@ -543,7 +544,7 @@ namespace MakeDungeon.Character
             : base(bc.Id, bc.name)
         {
             this.isBattle = false;
-            this.Init(bc.lv, bc.ImageName, search, bc.Hp, bc.Agi, x, y, 0, 0, bc.Attack,
+            this.Init(bc.lv, bc.ImageName, search, bc.Hp, bc.Agi, x, y, 0, MainConst.STS_NORMAL, bc.Attack,
                 bc.Deffence, bc.Exp, KIND_MONSTER);
         }
 
@@ -723,7 +724,7 @@ namespace MakeDungeon.Character
         /// <returns>判定</returns>
         public bool IsDefaultLastSelect(int index)
         {
-            return (this.GetTurningPoint(index).LastSelect == 9);
+            return (this.GetTurningPoint(index).LastSelect == DEFAULT_DIRECTION);
         }
 
         /// <summary>
@@ -764,7 +765,7 @@ namespace MakeDungeon.Character
         /// <returns>確定したかどうか</returns>
         public bool IsDecisionDirection(int index)
         {
-            return (this.GetTurningPoint(index).GetDecisionDirection() != 9);
+            return (this.GetTurningPoint(index).GetDecisionDirection() != DEFAULT_DIRECTION);
         }
 
         /// <summary>
@@ -812,7 +813,7 @@ namespace MakeDungeon.Character
         /// <returns>戻る方角か</returns>
         public bool IsClearedReturnDirection(int index)
         {
-            return (this.GetTurningPoint(index).ReturnDirection == 9);
+            return (this.GetTurningPoint(index).ReturnDirection == DEFAULT_DIRECTION);
         }
 
         /// <summary>
@@ -885,7 +886,7 @@ namespace MakeDungeon.Character
             for(int i=0; i<this.GetTurningPointCount(); i++)
             {
                 this.ClearSelectedDirection(i);
-                this.GetTurningPoint(i).LastSelect = 9;
+                this.GetTurningPoint(i).LastSelect = DEFAULT_DIRECTION;
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 
+using MakeDungeon.Const;
 using MakeDungeon.Entity;
 
 namespace MakeDungeon.Character
@@ -391,10 +392,10 @@ namespace MakeDungeon.Character
         {
             switch (item.Kind)
             {
-                case 1:
+                case MainConst.ACTION_ARM:
                     this.EquipArms(item);
                     break;
-                case 2:
+                case MainConst.ACTION_ARMER:
                     this.EquipArmer(item);
                     break;
                 default:

@@ -1,6 +1,7 @@
 namespace MakeDungeon.Entity
 {
     using System.Collections;
+    using MakeDungeon.Const;
     
     /// <summary>
     /// 戦闘管理クラス です。
@@ -34,23 +35,23 @@ namespace MakeDungeon.Entity
             // お互いの方向を設定する
             if (v.Y == (m.Y - 1))
             {
-                v.Direction = 2;
-                m.Direction  = 0;
+                v.Direction = MainConst.D_SOUTH;
+                m.Direction  = MainConst.D_NORTH;
             }
             else if (v.Y == (m.Y + 1))
             {
-                v.Direction = 0;
-                m.Direction = 2;
+                v.Direction = MainConst.D_NORTH;
+                m.Direction = MainConst.D_SOUTH;
             }
             else if (v.X == (m.X - 1))
             {
-                v.Direction = 1;
-                m.Direction = 3;
+                v.Direction = MainConst.D_EAST;
+                m.Direction = MainConst.D_WEST;
             }
             else
             {
-                v.Direction = 3;
-                m.Direction = 1;
+                v.Direction = MainConst.D_WEST;
+                m.Direction = MainConst.D_EAST;
             }
 
             list.Add(new BattleCharacters(m, v, count));

@@ -2,6 +2,7 @@ using System.Collections;
 
 using MakeDungeon.Entity.Room;
 using MakeDungeon.Character;
+using MakeDungeon.Const;
 
 namespace MakeDungeon.Entity
 {
@@ -115,8 +116,7 @@ namespace MakeDungeon.Entity
         /// <returns>現在のフロアの制限時間(cs)。</returns>
         public int GetCostMax(int f)
         {
-            int moveCost = 0;
-            return GetFloorData(f).CostMax - moveCost;
+            return GetFloorData(f).CostMax;
         }
 
         /// <summary>
@@ -566,7 +566,7 @@ namespace MakeDungeon.Entity
         /// <param name="bc">冒険者。</param>
         public void ApproachVenturer(Venturer bc)
         {
-            bc.Status = 0;
+            bc.Status = MainConst.STS_NORMAL;
             bc.X = startX;
             bc.Y = startY;
             bc.Floor = 0;
@@ -650,7 +650,7 @@ namespace MakeDungeon.Entity
             /// <summary>
             /// 階段のセルデータ。
             /// </summary>
-            public const byte STAIRS3 = 6;
+            public const byte STAIRS = 6;
 
             /// <summary>
             /// 壁のセルデータ。
@@ -730,7 +730,7 @@ namespace MakeDungeon.Entity
                     {
                         if (m == startX && n == startY)
                         {
-                            parts[n][m] = STAIRS3;
+                            parts[n][m] = STAIRS;
                         }
                         else if (m >= startX - 1 && m <= startX + 1 &&
                             n >= startY - 1 && n <= startY + 1)

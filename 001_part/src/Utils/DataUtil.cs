@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Collections;
+using MakeDungeon.Const;
 using MakeDungeon.Entity;
 using GameCommon.Utils;
 using MakeDungeon.Entity.Room;
@@ -167,11 +168,11 @@ namespace MakeDungeon.Utils {
                             al.Add(GetCodedString(HEAD_NEST_MON, kmonsterData.ToString()));
                         }
                     } else if (room.IsBoss()) {
-                        RoomBoss rn = floor.GetRoomBoss(i, j);
-                        roomData.Append(AddZero(rn.Exp, 10));
+                        RoomBoss rb = floor.GetRoomBoss(i, j);
+                        roomData.Append(AddZero(rb.Exp, 10));
                         al.Add(GetCodedString(HEAD_ROOM, roomData.ToString()));
 
-                        Monster mn = rn.GetBossData();
+                        Monster mn = rb.GetBossData();
                         StringBuilder monsterData = new StringBuilder();
                         monsterData.Append(AddZero(mn.Lv, 3));
                         monsterData.Append(AddZero(mn.HpMax, 5));
@@ -180,8 +181,8 @@ namespace MakeDungeon.Utils {
                         monsterData.Append(AddZero(mn.Deffence, 3));
                         al.Add(GetCodedString(HEAD_BOSS_MST, monsterData.ToString()));
 
-                        if (rn.GetBoss() != null) {
-                            Monster kmn = rn.GetBoss();
+                        if (rb.GetBoss() != null) {
+                            Monster kmn = rb.GetBoss();
                             StringBuilder kmonsterData = new StringBuilder();
                             kmonsterData.Append(AddZero(kmn.Lv, 3));
                             kmonsterData.Append(AddZero(kmn.Hp, 5));
@@ -282,9 +283,9 @@ namespace MakeDungeon.Utils {
         }
 
         public void LoadData(int number) {
-            int maxFloor = 0;
-            int floorLength = 0;
-            byte floorMaxY = 0;
+            int currentFloor = 0;
+            int floorIndex = 0;
+            byte floorMaxX = 0;
             int nowRoom = 0;
 
             foreach (string line in iou.GetLineString(SAVE_FILE_PATH + number)) {
@@ -298,7 +299,7 @@ namespace MakeDungeon.Utils {
                     ge.GameTime = GetLong(text, 0, 12);
                     ge.Mana = GetLong(text, 12, 12);
                     GetInt(text, 24, 3);
-                    maxFloor = GetInt(text, 27, 3);
+                    currentFloor = GetInt(text, 27, 3);
                     ge.Famous = GetShort(text, 30, 10);
                     ge.Exp = GetInt(text, 40, 12);
                     ge.Scenario = GetByte(text, 52, 3);
@@ -317,24 +318,24 @@ namespace MakeDungeon.Utils {
 
                     // フロア情報
                 case HEAD_FLOOR:
-                    floorLength = GetInt(text, 0, 3);
-                    floorMaxY = GetByte(text, 6, 3);
-                    if (floorLength != 0) {
+                    floorIndex = GetInt(text, 0, 3);
+                    floorMaxX = GetByte(text, 6, 3);
+                    if (floorIndex != 0) {
                         ge.Floor.Up();
                     } else {
                         ge.InitFloor();
                     }
-                    ge.Floor.AddFloor(floorMaxY,
+                    ge.Floor.AddFloor(floorMaxX,
                                       GetByte(text, 9, 3),
                                       DEFAULT_START_X,
                                       DEFAULT_START_Y,
                                       GetByte(text, 3, 3));
-                    if (floorLength != 0) {
+                    if (floorIndex != 0) {
                         ge.Floor.Up();
                     }
                     break;
                 case HEAD_PART:
-                    for (int j = 0; j < floorMaxY; j++) {
+                    for (int j = 0; j < floorMaxX; j++) {
                         ge.Floor.SetFloorPart(j, GetInt(text, 0, 3), GetByte(text, 3 + j * 3, 3));
                     }
                     break;
@@ -386,7 +387,7 @@ namespace MakeDungeon.Utils {
                     }
                     break;
                 case HEAD_NEST_MON:
-                    ge.Floor.GetRoomNest(nowRoom).IncreaseMonster(floorLength, GetInt(text, 54, 3));
+                    ge.Floor.GetRoomNest(nowRoom).IncreaseMonster(floorIndex, GetInt(text, 54, 3));
                     Monster nmn = ge.Floor.GetRoomNest(nowRoom).GetMonster(GetInt(text, 0, 3));
                     nmn.Direction = GetByte(text, 3, 3);
                     nmn.Hp = GetShort(text, 9, 5);
@@ -450,7 +451,7 @@ namespace MakeDungeon.Utils {
                     if (GetInt(text, 283, 4) != 9999) {
                         vt.BattleIndex = GetInt(text, 283, 4);
                     }
-                    if (vt.Status != 98 && vt.Status != 99) {
+                    if (vt.Status != MainConst.STS_REST && vt.Status != MainConst.STS_WAIT) {
                         ge.Floor.AddVenturer(vt, vt.Floor);
                     }
                     ge.UseVenturerName(vt.Name);
@@ -485,7 +486,7 @@ namespace MakeDungeon.Utils {
             }
             ge.Floor.Reset();
             for (int j = 0; j < ge.Floor.GetCount(); j++) {
-                if (j < maxFloor) {
+                if (j < currentFloor) {
                     ge.Floor.Up();
                 }
             }
@@ -574,15 +575,15 @@ namespace MakeDungeon.Utils {
             return na;
         }
 
-        private string AddZero(long str, int len) {
-            if (str < 0) {
-                str = 0;
+        private string AddZero(long value, int len) {
+            if (value < 0) {
+                value = 0;
             }
             StringBuilder ret = new StringBuilder();
-            for (int i = 0; i < len - str.ToString().Length; i++) {
+            for (int i = 0; i < len - value.ToString().Length; i++) {
                 ret.Append("0");
             }
-            ret.Append(str);
+            ret.Append(value);
             return ret.ToString();
         }
 
@@ -777,15 +778,15 @@ namespace MakeDungeon.Utils {
         public void LoadEvent() {
             foreach (string line in iou.GetLineString(EVENT_FILE_PATH)) {
                 string text = GetComposedString(line);
-                int lvl = GetInt(text, 0, 5);
+                int eventIndex = GetInt(text, 0, 5);
                 switch (GetInt(line, 0, 3)) {
                 case HEAD_EVENT_INFO:
                     byte eventKind = GetByte(text, 5, 3);
-                    bool eventClear = GetInt(text, 8, 1) == 1 ? true : false;
-                    ge.AddEvent(eventKind, eventClear);
+                    bool isNext = GetInt(text, 8, 1) == 1 ? true : false;
+                    ge.AddEvent(eventKind, isNext);
                     break;
                 case HEAD_EVENT_MSG:
-                    ge.AddEventMessage(lvl, GetEncodeString(text, 5, 240));
+                    ge.AddEventMessage(eventIndex, GetEncodeString(text, 5, 240));
                     break;
                 }
             }

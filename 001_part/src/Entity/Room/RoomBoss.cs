@@ -42,7 +42,7 @@ namespace MakeDungeon.Entity.Room
         /// <param name="cost">消費時間。</param>
         /// <param name="mana">消費マナ。</param>
         public RoomBoss(int id, Monster bc, byte width, byte depth, int breedCount,short cost,short mana)
-            : base(id, bc.Name, bc.Mf.ImageName, 2, width, depth, breedCount, cost, mana)
+            : base(id, bc.Name, bc.Mf.ImageName, KND_BOSS, width, depth, breedCount, cost, mana)
         {
             Init(bc);
         }

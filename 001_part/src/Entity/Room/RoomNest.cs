@@ -57,7 +57,7 @@ namespace MakeDungeon.Entity.Room
         /// <param name="cost">消費時間。</param>
         /// <param name="mana">消費マナ。</param>
         public RoomNest(int id, Monster bc, int max, int breedCount, byte width, byte depth,short cost,short mana)
-            : base(id, bc.Name + bc.Mf.NestName, bc.Mf.ImageName, 1, width, depth, breedCount, cost, mana)
+            : base(id, bc.Name + bc.Mf.NestName, bc.Mf.ImageName, KND_NEST, width, depth, breedCount, cost, mana)
         {
             Init(bc, max);
         }

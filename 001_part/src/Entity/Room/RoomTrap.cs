@@ -94,7 +94,7 @@ namespace MakeDungeon.Entity.Room
             byte trapKind, byte width, byte depth, int breedCount,
             short power, short period, short difficulty, byte lv, short motion,
             short cost, short mana)
-            : base(id, name, imageName, 3, width, depth,
+            : base(id, name, imageName, KND_TRAP, width, depth,
             breedCount, cost, mana)
         {
             //各種フィールドの初期化
