@@ -3,6 +3,7 @@ namespace MakeDungeon.Controller
     using MakeDungeon.Character;
     using GameCommon.Entity;
     using MakeDungeon;
+    using MakeDungeon.Const;
     using Microsoft.Xna.Framework.Graphics;
     using System;
 
@@ -20,19 +21,19 @@ namespace MakeDungeon.Controller
 
                     switch (dr == 99 ? bc.Direction : dr)
                     {
-                        case 1:            // 右
+                        case MainConst.D_EAST:            // 右
                             nextX = bc.X + 1;
                             nextY = bc.Y;
                             break;
-                        case 3:            // 左
+                        case MainConst.D_WEST:            // 左
                             nextX = bc.X - 1;
                             nextY = bc.Y;
                             break;
-                        case 0:            // 上
+                        case MainConst.D_NORTH:            // 上
                             nextX = bc.X;
                             nextY = bc.Y - 1;
                             break;
-                        case 2:            // 下
+                        case MainConst.D_SOUTH:            // 下
                             nextX = bc.X;
                             nextY = bc.Y + 1;
                             break;
@@ -67,16 +68,16 @@ namespace MakeDungeon.Controller
         {
             switch (bc.Direction)
             {
-                case 0:            // 北
+                case MainConst.D_NORTH:            // 北
                     bc.Y -= 1;
                     break;
-                case 1:             // 東
+                case MainConst.D_EAST:             // 東
                     bc.X += 1;
                     break;
-                case 2:             // 南
+                case MainConst.D_SOUTH:             // 南
                     bc.Y += 1;
                     break;
-                case 3:             // 西
+                case MainConst.D_WEST:             // 西
                     bc.X -= 1;
                     break;
             }
@@ -102,9 +103,9 @@ namespace MakeDungeon.Controller
         // キャラクターの向きを右方向に
         private void TurnRight(BattleCharacter bc)
         {
-            if (bc.Direction == 3)
+            if (bc.Direction == MainConst.D_WEST)
             {
-                bc.Direction = 0;
+                bc.Direction = MainConst.D_NORTH;
             }
             else
             {
@@ -128,9 +129,9 @@ namespace MakeDungeon.Controller
         // キャラクターの向きを左方向に
         private void TurnLeft(BattleCharacter bc)
         {
-            if (bc.Direction == 0)
+            if (bc.Direction == MainConst.D_NORTH)
             {
-                bc.Direction = 3;
+                bc.Direction = MainConst.D_WEST;
             }
             else
             {
@@ -140,37 +141,37 @@ namespace MakeDungeon.Controller
 
         // 指定座標の先に壁があるかどうか
         private bool IsExistWall(BattleCharacter bc, byte[][] blocks,
-                                   int bcX, int bcY, int frntX, int tpIdx, int tmpDrc)
+                                   int bcX, int bcY, int frntX, int tpIdx, int relativeDirection)
         {
-            bool isMove = false;
-            switch (tmpDrc)
+            bool isWall = false;
+            switch (relativeDirection)
             {
                 case 0:            // 北方向
-                    if (blocks[bcY - 1][frntX] == 9)
+                    if (blocks[bcY - 1][frntX] == MainConst.B_WALL)
                     {
-                        isMove = true;
+                        isWall = true;
                     }
                     break;
                 case 1:             // 東方向
-                    if (blocks[bcY][bcX + 1] == 9)
+                    if (blocks[bcY][bcX + 1] == MainConst.B_WALL)
                     {
-                        isMove = true;
+                        isWall = true;
                     }
                     break;
                 case 2:             // 南方向
-                    if (blocks[bcY + 1][1] == 9)
+                    if (blocks[bcY + 1][1] == MainConst.B_WALL)
                     {
-                        isMove = true;
+                        isWall = true;
                     }
                     break;
                 case 3:             // 西方向
-                    if (blocks[bcY][bcX - 1] == 9)
+                    if (blocks[bcY][bcX - 1] == MainConst.B_WALL)
                     {
-                        isMove = true;
+                        isWall = true;
                     }
                     break;
             }
-            return isMove;
+            return isWall;
         }
 
         // 入力された方向に相手が居る・相手が居ないフロアの端が無いかどうかの確認
@@ -181,16 +182,16 @@ namespace MakeDungeon.Controller
 
             switch (d)
             {
-                case 1:
+                case MainConst.D_EAST:
                     nextX++;
                     break;
-                case 0:
+                case MainConst.D_NORTH:
                     nextY--;
                     break;
-                case 2:
+                case MainConst.D_SOUTH:
                     nextY++;
                     break;
-                case 3:
+                case MainConst.D_WEST:
                     nextX--;
                     break;
             }
@@ -255,22 +256,22 @@ namespace MakeDungeon.Controller
         private bool IsWall(BattleCharacter bc)
         {
             // 現在位置と向いている方向が壁でないかどうかのチェック
-            if (bc.Direction == 0 &&
-                 (bc.Y == 0 || this.GetFloorPart(bc.Floor, bc.X, bc.Y - 1) == 9 ||
+            if (bc.Direction == MainConst.D_NORTH &&
+                 (bc.Y == 0 || this.GetFloorPart(bc.Floor, bc.X, bc.Y - 1) == MainConst.B_WALL ||
                   (bc.IsMonster() &&
-                   this.GetFloorPart(bc.Floor, bc.X, bc.Y - 1) == 8)) || // 北檻
-                (bc.Direction == 2 &&
-                 (bc.Y == this.GetFloorMaxY(bc.Floor) - 1 || this.GetFloorPart(bc.Floor, bc.X, bc.Y + 1) == 9 ||
+                   this.GetFloorPart(bc.Floor, bc.X, bc.Y - 1) == MainConst.B_DOOR)) || // 北檻
+                (bc.Direction == MainConst.D_SOUTH &&
+                 (bc.Y == this.GetFloorMaxY(bc.Floor) - 1 || this.GetFloorPart(bc.Floor, bc.X, bc.Y + 1) == MainConst.B_WALL ||
                   (bc.IsMonster() &&
-                   this.GetFloorPart(bc.Floor, bc.X, bc.Y + 1) == 8)) || // 南檻
-                (bc.Direction == 3 &&
-                 (bc.X == 0 || this.GetFloorPart(bc.Floor, bc.X - 1, bc.Y) == 9 ||
+                   this.GetFloorPart(bc.Floor, bc.X, bc.Y + 1) == MainConst.B_DOOR)) || // 南檻
+                (bc.Direction == MainConst.D_WEST &&
+                 (bc.X == 0 || this.GetFloorPart(bc.Floor, bc.X - 1, bc.Y) == MainConst.B_WALL ||
                   (bc.IsMonster() &&
-                   this.GetFloorPart(bc.Floor, bc.X - 1, bc.Y) == 8)) || // 西檻
-                bc.Direction == 1 &&
-                 (bc.X == this.GetFloorMaxX(bc.Floor) - 1 || this.GetFloorPart(bc.Floor, bc.X + 1, bc.Y) == 9 ||
+                   this.GetFloorPart(bc.Floor, bc.X - 1, bc.Y) == MainConst.B_DOOR)) || // 西檻
+                bc.Direction == MainConst.D_EAST &&
+                 (bc.X == this.GetFloorMaxX(bc.Floor) - 1 || this.GetFloorPart(bc.Floor, bc.X + 1, bc.Y) == MainConst.B_WALL ||
                   (bc.IsMonster() &&
-                   this.GetFloorPart(bc.Floor, bc.X + 1, bc.Y) == 8))))) // 東檻
+                   this.GetFloorPart(bc.Floor, bc.X + 1, bc.Y) == MainConst.B_DOOR))))) // 東檻
             {
                 return true;
             }
@@ -297,10 +298,10 @@ namespace MakeDungeon.Controller
                     // コマンド関連ボタンリスト初期化
                     this.blCmd = new ButtonList(90, 35);
                     this.blCmd.SetButton(0, "進行", 5, 40);
-                    this.blCmd.SetButton(1, "建築", 100, 40);
-                    this.blCmd.SetButton(2, "施設", 195, 40);
-                    this.blCmd.SetButton(3, "情報", 290, 40);
-                    this.blCmd.SetButton(4, "設定", 385, 40);
+                    this.blCmd.SetButton(S2_CMD_BUILD, "建築", 100, 40);
+                    this.blCmd.SetButton(S2_CMD_MONSTER, "施設", 195, 40);
+                    this.blCmd.SetButton(S2_CMD_INFO, "情報", 290, 40);
+                    this.blCmd.SetButton(S2_CMD_OPTION, "設定", 385, 40);
                     // ポリゴン更新
                     this.UpdatePolygon();
                 }
@@ -344,16 +345,16 @@ namespace MakeDungeon.Controller
                     // サブコマンドに応じたモード
                     switch (this.GetModeSub2nd())
                     {
-                        case 1:     // 建築
+                        case S2_CMD_BUILD:     // 建築
                             this.UpdateBuild();
                             break;
-                        case 2:     // モンスター情報
+                        case S2_CMD_MONSTER:     // モンスター情報
                             this.UpdateMonster();
                             break;
-                        case 3:     // 情報
+                        case S2_CMD_INFO:     // 情報
                             this.UpdateInfo();
                             break;
-                        case 4:     // 設定
+                        case S2_CMD_OPTION:     // 設定
                             this.UpdateOption();
                             break;
                     }
@@ -369,11 +370,11 @@ namespace MakeDungeon.Controller
             {
                 // 建築メニューボタンリスト初期化
                 this.blBld = new ButtonList(75, 35);
-                this.blBld.SetButton(1, "通路", 5, 85);
-                this.blBld.SetButton(9, "壁", 5, 125);
-                this.blBld.SetButton(8, "扉", 5, 165);
-                this.blBld.SetButton(7, "下り階段", 5, 205);
-                this.blBld.SetButton(6, "上り階段", 5, 245);
+                this.blBld.SetButton(MainConst.B_CORRIDOR, "通路", 5, 85);
+                this.blBld.SetButton(MainConst.B_WALL, "壁", 5, 125);
+                this.blBld.SetButton(MainConst.B_DOOR, "扉", 5, 165);
+                this.blBld.SetButton(MainConst.B_STAIR_DOWN, "下り階段", 5, 205);
+                this.blBld.SetButton(MainConst.B_STAIR_UP, "上り階段", 5, 245);
                 this.blBld.SetButton(0, "戻る", 5, 285);
                 // ポリゴン更新
                 this.UpdatePolygon();
@@ -386,13 +387,13 @@ namespace MakeDungeon.Controller
                 this.UpdateSelect3rd(this.blBld);
 
                 // 20Ｆに初めて行く場合
-                if ((this.GetFloorNumber() == 19) && this.GetModeSub3rd() == 7 &&
-                    !this.GetGameEntity().IsEventExec(37))
+                if ((this.GetFloorNumber() == 19) && this.GetModeSub3rd() == MainConst.B_STAIR_DOWN &&
+                    !this.GetGameEntity().IsEventExec(E_LAST_FLOOR_1))
                 {
                     // イベント実行モードへ
-                    this.SetModeSub1st(4);
+                    this.SetModeSub1st(S1_EVENT);
                     // 20階の下り階段が設置されるイベントを起動
-                    this.eId = 37;
+                    this.eId = E_LAST_FLOOR_1;
                 }
             }
             // 第三階層のサブコマンドが選択されている時
@@ -435,7 +436,7 @@ namespace MakeDungeon.Controller
                             bool isSetFalse = false;
 
                             // 選択箇所が壁もしくは今回の設置が壁ならば
-                            if (this.GetFloorPart(overX, overY) == 9 || this.GetModeSub3rd() == 9)
+                            if (this.GetFloorPart(overX, overY) == MainConst.B_WALL || this.GetModeSub3rd() == MainConst.B_WALL)
                             {
                                 // 選択箇所が一番左の列ならば
                                 if (overX == 0)
@@ -443,8 +444,8 @@ namespace MakeDungeon.Controller
                                     // 一番左の一番上
                                     if (overY == 0)
                                     {
-                                        if (this.GetFloorPart(overX, overY + 1) == 8 ||
-                                            this.GetFloorPart(overX + 1, overY) == 8)
+                                        if (this.GetFloorPart(overX, overY + 1) == MainConst.B_DOOR ||
+                                            this.GetFloorPart(overX + 1, overY) == MainConst.B_DOOR)
                                         {
                                             this.SetErrorMessage("そこには設置できません");
                                             isSetFalse = true;
@@ -453,16 +454,16 @@ namespace MakeDungeon.Controller
                                     // 一番左の一番下
                                     else if (overY == this.GetFloorMaxY() - 1)
                                     {
-                                        if (this.GetFloorPart(overX, overY - 1) == 8 ||
-                                            this.GetFloorPart(overX + 1, overY) == 8)
+                                        if (this.GetFloorPart(overX, overY - 1) == MainConst.B_DOOR ||
+                                            this.GetFloorPart(overX + 1, overY) == MainConst.B_DOOR)
                                         {
                                             this.SetErrorMessage("そこには設置できません");
                                             isSetFalse = true;
                                         }
                                     }
-                                    else if (this.GetFloorPart(overX, overY + 1) == 8 ||
-                                        this.GetFloorPart(overX + 1, overY) == 8 ||
-                                        this.GetFloorPart(overX, overY - 1) == 8)
+                                    else if (this.GetFloorPart(overX, overY + 1) == MainConst.B_DOOR ||
+                                        this.GetFloorPart(overX + 1, overY) == MainConst.B_DOOR ||
+                                        this.GetFloorPart(overX, overY - 1) == MainConst.B_DOOR)
                                     {
                                         this.SetErrorMessage("そこには設置できません");
                                         isSetFalse = true;
@@ -474,8 +475,8 @@ namespace MakeDungeon.Controller
                                     // 一番右の一番上
                                     if (overY == 0)
                                     {
-                                        if (this.GetFloorPart(overX, overY + 1) == 8 ||
-                                            this.GetFloorPart(overX - 1, overY) == 8)
+                                        if (this.GetFloorPart(overX, overY + 1) == MainConst.B_DOOR ||
+                                            this.GetFloorPart(overX - 1, overY) == MainConst.B_DOOR)
                                         {
                                             this.SetErrorMessage("そこには設置できません");
                                             isSetFalse = true;
@@ -484,16 +485,16 @@ namespace MakeDungeon.Controller
                                     // 一番右の一番下
                                     else if (overY == this.GetFloorMaxY() - 1)
                                     {
-                                        if (this.GetFloorPart(overX, overY - 1) == 8 ||
-                                            this.GetFloorPart(overX - 1, overY) == 8)
+                                        if (this.GetFloorPart(overX, overY - 1) == MainConst.B_DOOR ||
+                                            this.GetFloorPart(overX - 1, overY) == MainConst.B_DOOR)
                                         {
                                             this.SetErrorMessage("そこには設置できません");
                                             isSetFalse = true;
                                         }
                                     }
-                                    else if (this.GetFloorPart(overX, overY + 1) == 8 ||
-                                        this.GetFloorPart(overX - 1, overY) == 8 ||
-                                        this.GetFloorPart(overX, overY - 1) == 8)
+                                    else if (this.GetFloorPart(overX, overY + 1) == MainConst.B_DOOR ||
+                                        this.GetFloorPart(overX - 1, overY) == MainConst.B_DOOR ||
+                                        this.GetFloorPart(overX, overY - 1) == MainConst.B_DOOR)
                                     {
                                         this.SetErrorMessage("そこには設置できません");
                                         isSetFalse = true;
@@ -502,9 +503,9 @@ namespace MakeDungeon.Controller
                                 // 選択箇所が一番上の行ならば
                                 else if (overY == 0)
                                 {
-                                    if (this.GetFloorPart(overX - 1, overY) == 8 ||
-                                        this.GetFloorPart(overX, overY + 1) == 8 ||
-                                        this.GetFloorPart(overX + 1, overY) == 8)
+                                    if (this.GetFloorPart(overX - 1, overY) == MainConst.B_DOOR ||
+                                        this.GetFloorPart(overX, overY + 1) == MainConst.B_DOOR ||
+                                        this.GetFloorPart(overX + 1, overY) == MainConst.B_DOOR)
                                     {
                                         this.SetErrorMessage("そこには設置できません");
                                         isSetFalse = true;
@@ -513,9 +514,9 @@ namespace MakeDungeon.Controller
                                 // 選択箇所が一番下の行ならば
                                 else if (overY == this.GetFloorMaxY() - 1)
                                 {
-                                    if (this.GetFloorPart(overX - 1, overY) == 8 ||
-                                        this.GetFloorPart(overX, overY - 1) == 8 ||
-                                        this.GetFloorPart(overX + 1, overY) == 8)
+                                    if (this.GetFloorPart(overX - 1, overY) == MainConst.B_DOOR ||
+                                        this.GetFloorPart(overX, overY - 1) == MainConst.B_DOOR ||
+                                        this.GetFloorPart(overX + 1, overY) == MainConst.B_DOOR)
                                     {
                                         this.SetErrorMessage("そこには設置できません");
                                         isSetFalse = true;
@@ -524,10 +525,10 @@ namespace MakeDungeon.Controller
                                 // 領域の内部ならば
                                 else
                                 {
-                                    if (this.GetFloorPart(overX - 1, overY) == 8 ||
-                                        this.GetFloorPart(overX, overY - 1) == 8 ||
-                                        this.GetFloorPart(overX + 1, overY) == 8 ||
-                                        this.GetFloorPart(overX, overY + 1) == 8)
+                                    if (this.GetFloorPart(overX - 1, overY) == MainConst.B_DOOR ||
+                                        this.GetFloorPart(overX, overY - 1) == MainConst.B_DOOR ||
+                                        this.GetFloorPart(overX + 1, overY) == MainConst.B_DOOR ||
+                                        this.GetFloorPart(overX, overY + 1) == MainConst.B_DOOR)
                                     {
                                         this.SetErrorMessage("そこには設置できません");
                                         isSetFalse = true;
@@ -539,7 +540,7 @@ namespace MakeDungeon.Controller
                             if (!isSetFalse)
                             {
                                 // 今回の設置対象が下り階段ならば
-                                if (this.GetModeSub3rd() == 7)
+                                if (this.GetModeSub3rd() == MainConst.B_STAIR_DOWN)
                                 {
                                     // 最下層ならば
                                     if (this.GetFloorCount() == this.GetFloorNumber())
@@ -622,7 +623,7 @@ namespace MakeDungeon.Controller
                                                 }
 
                                                 // 上り階段を設置
-                                                this.SetFloorPart(19, overX, overY, 6);
+                                                this.SetFloorPart(19, overX, overY, MainConst.B_STAIR_UP);
                                                 
                                                 // 20F
                                                 this.FloorUp();
@@ -638,8 +639,8 @@ namespace MakeDungeon.Controller
                                         }
                                     }
                                     // 下り階段が置けないならば
-                                    else if (this.GetFloorPart(this.GetFloorNumber(), overX, overY) != 1 &&
-                                        this.GetFloorPart(this.GetFloorNumber(), overX, overY) != 9)
+                                    else if (this.GetFloorPart(this.GetFloorNumber(), overX, overY) != MainConst.B_CORRIDOR &&
+                                        this.GetFloorPart(this.GetFloorNumber(), overX, overY) != MainConst.B_WALL)
                                     {
                                         this.SetErrorMessage("そこには設置できません");
                                         isSetFalse = true;
@@ -652,16 +653,16 @@ namespace MakeDungeon.Controller
                                     else
                                     {
                                         // 下層の設置位置を確定する
-                                        this.SetFloorPart(this.GetFloorNumber(), (byte)overX, (byte)overY, 6);
+                                        this.SetFloorPart(this.GetFloorNumber(), (byte)overX, (byte)overY, MainConst.B_STAIR_UP);
                                     }
                                 }
                                 // 今回の設置が上り階段ならば
-                                else if (this.GetModeSub3rd() == 6)
+                                else if (this.GetModeSub3rd() == MainConst.B_STAIR_UP)
                                 {
                                     // 上り階段が置けないならば
                                     if (this.GetFloorNumber() == 1 ||
-                                        (this.GetFloorPart(this.GetFloorNumber() - 2, overX, overY) != 1 &&
-                                        this.GetFloorPart(this.GetFloorNumber() - 2, overX, overY) != 9) ||
+                                        (this.GetFloorPart(this.GetFloorNumber() - 2, overX, overY) != MainConst.B_CORRIDOR &&
+                                        this.GetFloorPart(this.GetFloorNumber() - 2, overX, overY) != MainConst.B_WALL) ||
                                         this.IsExistRoom(this.GetFloorNumber() - 2, overX, overY) ||
                                         this.IsExistRoom(overX, overY))
                                     {
@@ -671,21 +672,21 @@ namespace MakeDungeon.Controller
                                     // 一階層上のマップの変更
                                     else
                                     {
-                                        this.SetFloorPart(this.GetFloorNumber() - 2, (byte)overX, (byte)overY, 7);
+                                        this.SetFloorPart(this.GetFloorNumber() - 2, (byte)overX, (byte)overY, MainConst.B_STAIR_DOWN);
                                     }
                                 }
                                 // 今回の設置が扉ならば
-                                else if (this.GetModeSub3rd() == 8)
+                                else if (this.GetModeSub3rd() == MainConst.B_DOOR)
                                 {
                                     // 一番左の列ならば
                                     if (overX == 0)
                                     {
                                         if (overY == 0 || overY == this.GetFloorMaxY() - 1 ||
-                                            this.GetFloorPart(overX + 1, overY) != 9 ||
-                                            this.GetFloorPart(overX, overY - 1) == 9 ||
-                                            this.GetFloorPart(overX, overY - 1) == 8 ||
-                                            this.GetFloorPart(overX, overY + 1) == 9 ||
-                                            this.GetFloorPart(overX, overY + 1) == 8)
+                                            this.GetFloorPart(overX + 1, overY) != MainConst.B_WALL ||
+                                            this.GetFloorPart(overX, overY - 1) == MainConst.B_WALL ||
+                                            this.GetFloorPart(overX, overY - 1) == MainConst.B_DOOR ||
+                                            this.GetFloorPart(overX, overY + 1) == MainConst.B_WALL ||
+                                            this.GetFloorPart(overX, overY + 1) == MainConst.B_DOOR)
                                         {
                                             this.SetErrorMessage("そこには設置できません");
                                             isSetFalse = true;
@@ -694,11 +695,11 @@ namespace MakeDungeon.Controller
                                     else if (overX == this.GetFloorMaxX() - 1)
                                     {
                                         if (overY == 0 || overY == this.GetFloorMaxY() - 1 ||
-                                            this.GetFloorPart(overX - 1, overY) != 9 ||
-                                            this.GetFloorPart(overX, overY - 1) == 9 ||
-                                            this.GetFloorPart(overX, overY - 1) == 8 ||
-                                            this.GetFloorPart(overX, overY + 1) == 9 ||
-                                            this.GetFloorPart(overX, overY + 1) == 8)
+                                            this.GetFloorPart(overX - 1, overY) != MainConst.B_WALL ||
+                                            this.GetFloorPart(overX, overY - 1) == MainConst.B_WALL ||
+                                            this.GetFloorPart(overX, overY - 1) == MainConst.B_DOOR ||
+                                            this.GetFloorPart(overX, overY + 1) == MainConst.B_WALL ||
+                                            this.GetFloorPart(overX, overY + 1) == MainConst.B_DOOR)
                                         {
                                             this.SetErrorMessage("そこには設置できません");
                                             isSetFalse = true;
@@ -707,11 +708,11 @@ namespace MakeDungeon.Controller
                                     else if (overY == 0)
                                     {
                                         if (overX == 0 || overX == this.GetFloorMaxX() - 1 ||
-                                            this.GetFloorPart(overX, overY + 1) != 9 ||
-                                            this.GetFloorPart(overX - 1, overY) == 9 ||
-                                            this.GetFloorPart(overX - 1, overY) == 8 ||
-                                            this.GetFloorPart(overX + 1, overY) == 9 ||
-                                            this.GetFloorPart(overX + 1, overY) == 8)
+                                            this.GetFloorPart(overX, overY + 1) != MainConst.B_WALL ||
+                                            this.GetFloorPart(overX - 1, overY) == MainConst.B_WALL ||
+                                            this.GetFloorPart(overX - 1, overY) == MainConst.B_DOOR ||
+                                            this.GetFloorPart(overX + 1, overY) == MainConst.B_WALL ||
+                                            this.GetFloorPart(overX + 1, overY) == MainConst.B_DOOR)
                                         {
                                             this.SetErrorMessage("そこには設置できません");
                                             isSetFalse = true;
@@ -720,11 +721,11 @@ namespace MakeDungeon.Controller
                                     else if (overY == this.GetFloorMaxY() - 1)
                                     {
                                         if (overX == 0 || overX == this.GetFloorMaxX() - 1 ||
-                                            this.GetFloorPart(overX, overY - 1) != 9 ||
-                                            this.GetFloorPart(overX - 1, overY) == 9 ||
-                                            this.GetFloorPart(overX - 1, overY) == 8 ||
-                                            this.GetFloorPart(overX + 1, overY) == 9 ||
-                                            this.GetFloorPart(overX + 1, overY) == 8)
+                                            this.GetFloorPart(overX, overY - 1) != MainConst.B_WALL ||
+                                            this.GetFloorPart(overX - 1, overY) == MainConst.B_WALL ||
+                                            this.GetFloorPart(overX - 1, overY) == MainConst.B_DOOR ||
+                                            this.GetFloorPart(overX + 1, overY) == MainConst.B_WALL ||
+                                            this.GetFloorPart(overX + 1, overY) == MainConst.B_DOOR)
                                         {
                                             this.SetErrorMessage("そこには設置できません");
                                             isSetFalse = true;
@@ -733,18 +734,18 @@ namespace MakeDungeon.Controller
                                     // 領域内部
                                     else
                                     {
-                                        if ((this.GetFloorPart(overX, overY - 1) != 9 ||
-                                            this.GetFloorPart(overX, overY + 1) != 9 ||
-                                            this.GetFloorPart(overX - 1, overY) == 9 ||
-                                            this.GetFloorPart(overX - 1, overY) == 8 ||
-                                            this.GetFloorPart(overX + 1, overY) == 9 ||
-                                            this.GetFloorPart(overX + 1, overY) == 8) &&
-                                            (this.GetFloorPart(overX - 1, overY) != 9 ||
-                                            this.GetFloorPart(overX + 1, overY) != 9 ||
-                                            this.GetFloorPart(overX, overY - 1) == 9 ||
-                                            this.GetFloorPart(overX, overY - 1) == 8 ||
-                                            this.GetFloorPart(overX, overY + 1) == 9 ||
-                                            this.GetFloorPart(overX, overY + 1) == 8))
+                                        if ((this.GetFloorPart(overX, overY - 1) != MainConst.B_WALL ||
+                                            this.GetFloorPart(overX, overY + 1) != MainConst.B_WALL ||
+                                            this.GetFloorPart(overX - 1, overY) == MainConst.B_WALL ||
+                                            this.GetFloorPart(overX - 1, overY) == MainConst.B_DOOR ||
+                                            this.GetFloorPart(overX + 1, overY) == MainConst.B_WALL ||
+                                            this.GetFloorPart(overX + 1, overY) == MainConst.B_DOOR) &&
+                                            (this.GetFloorPart(overX - 1, overY) != MainConst.B_WALL ||
+                                            this.GetFloorPart(overX + 1, overY) != MainConst.B_WALL ||
+                                            this.GetFloorPart(overX, overY - 1) == MainConst.B_WALL ||
+                                            this.GetFloorPart(overX, overY - 1) == MainConst.B_DOOR ||
+                                            this.GetFloorPart(overX, overY + 1) == MainConst.B_WALL ||
+                                            this.GetFloorPart(overX, overY + 1) == MainConst.B_DOOR))
                                         {
                                             this.SetErrorMessage("そこには設置できません");
                                             isSetFalse = true;
@@ -753,7 +754,7 @@ namespace MakeDungeon.Controller
                                 }
 
                                 // 選択箇所が下り階段ならば
-                                else if (this.GetFloorPart(overX, overY) == 7)
+                                else if (this.GetFloorPart(overX, overY) == MainConst.B_STAIR_DOWN)
                                 {
                                     // 下り階段の数が2未満なら設置できない
                                     if (this.StairDownCount() < 2 ||
@@ -766,11 +767,11 @@ namespace MakeDungeon.Controller
                                     else
                                     {
                                         // 下層のフロアの同じ位置を通路に戻す
-                                        this.SetFloorPart(this.GetFloorNumber(), overX, overY, 1);
+                                        this.SetFloorPart(this.GetFloorNumber(), overX, overY, MainConst.B_CORRIDOR);
                                     }
                                 }
                                 // 選択箇所が上り階段ならば
-                                else if (this.GetFloorPart(overX, overY) == 6)
+                                else if (this.GetFloorPart(overX, overY) == MainConst.B_STAIR_UP)
                                 {
                                     // 上り階段の数が2未満なら設置できない
                                     if (this.StairUpCount() < 2 ||
@@ -783,7 +784,7 @@ namespace MakeDungeon.Controller
                                     else
                                     {
                                         // 上層のフロアの同じ位置を通路に戻す
-                                        this.SetFloorPart(this.GetFloorNumber() - 2, overX, overY, 1);
+                                        this.SetFloorPart(this.GetFloorNumber() - 2, overX, overY, MainConst.B_CORRIDOR);
                                     }
                                 }
                             }
@@ -856,13 +857,13 @@ namespace MakeDungeon.Controller
         // 下り階段の数を数える
         private int StairDownCount()
         {
-            return this.FloorPartCount(7);
+            return this.FloorPartCount(MainConst.B_STAIR_DOWN);
         }
         
         // 上り階段の数を数える
         private int StairUpCount()
         {
-            return this.FloorPartCount(6);
+            return this.FloorPartCount(MainConst.B_STAIR_UP);
         }
 
         // 指定されたパートの個数をカウント

@@ -47,7 +47,7 @@ namespace MakeDungeon.Controller
                         }
 
                         //帰還状態
-                        v.Status = 98;
+                        v.Status = MainConst.STS_REST;
 
                         v.TentExp /= 2;
                         v.Money /= 2;
@@ -66,17 +66,17 @@ namespace MakeDungeon.Controller
                     {
                         v.Fatigue++;
                     }
-                    else if (v.Status == 2 || v.Status == 3 || v.Status == 4)
+                    else if (v.Status == MainConst.STS_PLYZE || v.Status == MainConst.STS_STONE || v.Status == MainConst.STS_SLEEP)
                     {
                         v.AbnormalCount--;
                         if (v.AbnormalCount <= 0)
                         {
-                            v.Status = 0;
+                            v.Status = MainConst.STS_NORMAL;
                         }
                     }
                     else
                     {
-                        if (v.Status == 1)
+                        if (v.Status == MainConst.STS_POISON)
                         {
                             if (!this.UseActionCommand(v, MainConst.ACTION_POIZON))
                             {
@@ -87,7 +87,7 @@ namespace MakeDungeon.Controller
                             }
                             if (v.AbnormalCount <= 0)
                             {
-                                v.Status = 0;
+                                v.Status = MainConst.STS_NORMAL;
                             }
                         }
 
@@ -185,23 +185,23 @@ namespace MakeDungeon.Controller
                                 }
                                 continue;
                             }
-                            else if (monster.Status == 2 || monster.Status == 3 || monster.Status == 4)
+                            else if (monster.Status == MainConst.STS_PLYZE || monster.Status == MainConst.STS_STONE || monster.Status == MainConst.STS_SLEEP)
                             {
                                 monster.AbnormalCount--;
                                 if (monster.AbnormalCount > 0)
                                 {
                                     continue;
                                 }
-                                monster.Status = 0;
+                                monster.Status = MainConst.STS_NORMAL;
                             }
-                            else if (monster.Status == 1)
+                            else if (monster.Status == MainConst.STS_POISON)
                             {
                                 //毒
                                 monster.Hp--;
                                 monster.AbnormalCount--;
                                 if (monster.AbnormalCount <= 0)
                                 {
-                                    monster.Status = 0;
+                                    monster.Status = MainConst.STS_NORMAL;
                                 }
                             }
 
@@ -393,14 +393,14 @@ namespace MakeDungeon.Controller
             //視野内の状態を二次配列に代入
             switch (bc.Direction)
             {
-                case 0:
+                case MainConst.D_NORTH:
                     //上
                     int y1 = bc.Y - view;
                     for (int j = 0; j < field.Length; j++)
                     {
                         if (j == 0)
                         {
-                            field[0][0] = (y1 < 0 || y1 >= this.GetFloorMaxY(bc.Floor)) ? (byte)9 : this.GetFloorPart(bc.Floor, bc.X, y1);
+                            field[0][0] = (y1 < 0 || y1 >= this.GetFloorMaxY(bc.Floor)) ? MainConst.B_WALL : this.GetFloorPart(bc.Floor, bc.X, y1);
                         }
                         else
                         {
@@ -408,7 +408,7 @@ namespace MakeDungeon.Controller
                             for (int k = 0; k < field[j].Length; k++)
                             {
                                 field[j][k] = (y1 < 0 || y1 >= this.GetFloorMaxY(bc.Floor) || x0 < 0 || x0 >= this.GetFloorMaxX(bc.Floor)) ?
-                                    (byte)9 : this.GetFloorPart(bc.Floor, x0, y1);
+                                    MainConst.B_WALL : this.GetFloorPart(bc.Floor, x0, y1);
                                 x0++;
                             }
                         }
@@ -417,14 +417,14 @@ namespace MakeDungeon.Controller
                     break;
 
 
-                case 2:
+                case MainConst.D_SOUTH:
                     //下
                     int y2 = bc.Y + view;
                     for (int j = 0; j < field.Length; j++)
                     {
                         if (j == 0)
                         {
-                            field[0][0] = (y2 < this.GetFloorMaxY(bc.Floor)) ? this.GetFloorPart(bc.Floor, bc.X, y2) : (byte)9;
+                            field[0][0] = (y2 < this.GetFloorMaxY(bc.Floor)) ? this.GetFloorPart(bc.Floor, bc.X, y2) : MainConst.B_WALL;
                         }
                         else
                         {
@@ -434,7 +434,7 @@ namespace MakeDungeon.Controller
                             for (int k = 0; k < field[j].Length; k++)
                             {
                                 field[j][k] = (y2 < 0 || y2 >= this.GetFloorMaxY(bc.Floor) || x0 < 0 || x0 >= this.GetFloorMaxX(bc.Floor)) ?
-                                    (byte)9 : this.GetFloorPart(bc.Floor, x0, y2);
+                                    MainConst.B_WALL : this.GetFloorPart(bc.Floor, x0, y2);
                                 x0--;
                             }
                         }
@@ -442,14 +442,14 @@ namespace MakeDungeon.Controller
                     }
                     break;
 
-                case 1:
+                case MainConst.D_EAST:
                     //左
                     int x1 = bc.X + view;
                     for (int j = 0; x1 > bc.X - 2; j++)
                     {
                         if (j == 0)
                         {
-                            field[0][0] = (x1 >= this.GetFloorMaxX(bc.Floor)) ? (byte)9 : this.GetFloorPart(bc.Floor, x1, bc.Y);
+                            field[0][0] = (x1 >= this.GetFloorMaxX(bc.Floor)) ? MainConst.B_WALL : this.GetFloorPart(bc.Floor, x1, bc.Y);
                         }
                         else
                         {
@@ -459,7 +459,7 @@ namespace MakeDungeon.Controller
                             for (int k = 0; k < field[j].Length; k++)
                             {
                                 field[j][k] = (x1 >= this.GetFloorMaxX(bc.Floor) || x1 < 0 || y0 >= this.GetFloorMaxY(bc.Floor) || y0 < 0) ?
-                                    (byte)9 : this.GetFloorPart(bc.Floor, x1, y0);
+                                    MainConst.B_WALL : this.GetFloorPart(bc.Floor, x1, y0);
                                 y0++;
                             }
                         }
@@ -467,14 +467,14 @@ namespace MakeDungeon.Controller
                     }
                     break;
 
-                case 3:
+                case MainConst.D_WEST:
                     //右
                     int x2 = bc.X - view;
                     for (int j = 0; j < field.Length; j++)
                     {
                         if (j == 0)
                         {
-                            field[0][0] = (x2 < 0 || x2 >= this.GetFloorMaxX(bc.Floor)) ? (byte)9 : this.GetFloorPart(bc.Floor, x2, bc.Y);
+                            field[0][0] = (x2 < 0 || x2 >= this.GetFloorMaxX(bc.Floor)) ? MainConst.B_WALL : this.GetFloorPart(bc.Floor, x2, bc.Y);
                         }
                         else
                         {
@@ -483,7 +483,7 @@ namespace MakeDungeon.Controller
                             for (int k = 0; k < field[j].Length; k++)
                             {
                                 field[j][k] = (x2 < this.GetFloorMaxX(bc.Floor) && x2 >= 0 && y0 < this.GetFloorMaxY(bc.Floor) && y0 >= 0) ?
-                                    this.GetFloorPart(bc.Floor, x2, y0) : (byte)9;
+                                    this.GetFloorPart(bc.Floor, x2, y0) : MainConst.B_WALL;
                                 y0--;
                             }
                         }
@@ -493,13 +493,13 @@ namespace MakeDungeon.Controller
             }
 
             //行動操作がしやすい値の代入
-            int m = field.Length - 2;  //一番近い行の添え字
-            int n = field[m].Length / 2;  //一番近い行の一番左の要素の添え字
-            int o = field[m - 1].Length / 2;  //一つ近い行の一番左の要素の添え字
+            int bcY = field.Length - 2;  //一番近い行の添え字
+            int bcX = field[bcY].Length / 2;  //一番近い行の一番左の要素の添え字
+            int frntX = field[bcY - 1].Length / 2;  //一つ近い行の一番左の要素の添え字
 
-            if (!Search(bc, field, n, m))
+            if (!Search(bc, field, bcX, bcY))
             {
-                Move(bc, field, n, m, o);
+                Move(bc, field, bcX, bcY, frntX);
             }
 
             //曲がり角にいるなら、曲がり角情報に自分のIDを登録
@@ -524,7 +524,7 @@ namespace MakeDungeon.Controller
                 {
                     for (int j = 0; j < this.GetFloorMaxY(bc.Floor); j++)
                     {
-                        if (this.GetFloorPart(bc.Floor, i, j) == 9)
+                        if (this.GetFloorPart(bc.Floor, i, j) == MainConst.B_WALL)
                         {
                             count++;
                         }

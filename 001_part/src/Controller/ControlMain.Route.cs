@@ -2,6 +2,7 @@ using System;
 using GameCommon;
 
 using MakeDungeon.Character;
+using MakeDungeon.Const;
 using MakeDungeon.Entity;
 
 namespace MakeDungeon.Controller
@@ -25,8 +26,8 @@ namespace MakeDungeon.Controller
             bool isWait = false;
 
             //フラグセット
-            byte left = (byte)(bc.Direction == 0 ? 3 : bc.Direction - 1);
-            byte right = (byte)(bc.Direction == 3 ? 0 : bc.Direction + 1);
+            byte left = (byte)(bc.Direction == MainConst.D_NORTH ? MainConst.D_WEST : bc.Direction - 1);
+            byte right = (byte)(bc.Direction == MainConst.D_WEST ? MainConst.D_NORTH : bc.Direction + 1);
             byte back = (byte)(bc.Direction < 2 ? bc.Direction + 2 : bc.Direction - 2);
 
             if (!bc.IsMonster())
@@ -46,15 +47,15 @@ namespace MakeDungeon.Controller
                         //決定進路あり
                         if (bc.IsDecisionDirection(tpIdx))
                         {
-                            int decisionFlg = bc.GetDecisionDirection(tpIdx) - bc.Direction;
+                            int relativeDecision = bc.GetDecisionDirection(tpIdx) - bc.Direction;
 
-                            if (decisionFlg < 0)
+                            if (relativeDecision < 0)
                             {
-                                decisionFlg += 4;
+                                relativeDecision += 4;
                             }
 
                             //決定進路に壁なし
-                            if (!IsExistWall(bc, blocks, bcX, bcY, frntX, tpIdx, decisionFlg))
+                            if (!IsExistWall(bc, blocks, bcX, bcY, frntX, tpIdx, relativeDecision))
                             {
                                 if (ven.WaitCount > 5)
                                 {
@@ -106,19 +107,19 @@ namespace MakeDungeon.Controller
                                 int count = 0;
                                 int wallCount = 0;
                                 int turnCount = 0;
-                                if (blocks[bcY + 1][1] == 9)
+                                if (blocks[bcY + 1][1] == MainConst.B_WALL)
                                 {
                                     wallCount++;
                                 }
-                                if (blocks[bcY][bcX - 1] == 9)
+                                if (blocks[bcY][bcX - 1] == MainConst.B_WALL)
                                 {
                                     wallCount++;
                                 }
-                                if (blocks[bcY][bcX + 1] == 9)
+                                if (blocks[bcY][bcX + 1] == MainConst.B_WALL)
                                 {
                                     wallCount++;
                                 }
-                                if (blocks[bcY - 1][frntX] == 9)
+                                if (blocks[bcY - 1][frntX] == MainConst.B_WALL)
                                 {
                                     wallCount++;
                                 }
@@ -144,10 +145,10 @@ namespace MakeDungeon.Controller
                                     ven.IsDeadEndFlg = true;
                                 }
 
-                                isFrnt = !bc.IsDeadEnd(tpIdx, bc.Direction) && blocks[bcY - 1][frntX] != 9;
-                                isRight = !bc.IsDeadEnd(tpIdx, right) && blocks[bcY][bcX + 1] != 9;
-                                isLeft = !bc.IsDeadEnd(tpIdx, left) && blocks[bcY][bcX - 1] != 9;
-                                isBack = !bc.IsDeadEnd(tpIdx, back) && blocks[bcY + 1][1] != 9;
+                                isFrnt = !bc.IsDeadEnd(tpIdx, bc.Direction) && blocks[bcY - 1][frntX] != MainConst.B_WALL;
+                                isRight = !bc.IsDeadEnd(tpIdx, right) && blocks[bcY][bcX + 1] != MainConst.B_WALL;
+                                isLeft = !bc.IsDeadEnd(tpIdx, left) && blocks[bcY][bcX - 1] != MainConst.B_WALL;
+                                isBack = !bc.IsDeadEnd(tpIdx, back) && blocks[bcY + 1][1] != MainConst.B_WALL;
 
                                 //行き止まりフラグを解除して選択できるか
                                 if (!isFrnt && !isRight && !isLeft && !isBack)
@@ -298,9 +299,7 @@ namespace MakeDungeon.Controller
                                     bool frntFlg = false;
                                     while (!isMove)
                                     {
-                                        int rnd = GetRandomNumber() % 4;
-
-                                        switch (rnd)
+                                        switch (GetRandomNumber() % 4)
                                         {
                                             case 0:
                                                 if (isRight)
@@ -372,14 +371,14 @@ namespace MakeDungeon.Controller
                         {
                             if (!bc.IsClearedReturnDirection(tpIdx))
                             {
-                                int retFlg = bc.GetReturnDirection(tpIdx) - bc.Direction;
+                                int relativeReturn = bc.GetReturnDirection(tpIdx) - bc.Direction;
 
-                                if (retFlg < 0)
+                                if (relativeReturn < 0)
                                 {
-                                    retFlg += 4;
+                                    relativeReturn += 4;
                                 }
 
-                                if (!IsExistWall(bc, blocks, bcX, bcY, frntX, tpIdx, retFlg))
+                                if (!IsExistWall(bc, blocks, bcX, bcY, frntX, tpIdx, relativeReturn))
                                 {
                                     if (!bc.IsDeadEnd(tpIdx, bc.GetReturnDirection(tpIdx)))
                                     {
@@ -397,29 +396,28 @@ namespace MakeDungeon.Controller
             }
             else
             {
-                int tn = GetTpIndex(bc);
-                if (tn != -1)
+                if (GetTpIndex(bc) != -1)
                 {
                     //ターニングポイント
-                    bool isFrnt = blocks[bcY - 1][frntX] != 9
-                        && !IsExistCharacter(bc, (int)bc.Direction)
+                    bool isFrnt = blocks[bcY - 1][frntX] != MainConst.B_WALL
+                        && !IsExistCharacter(bc, bc.Direction)
                         && !IsExistFrontBoss(bc, bc.Direction)
-                        && blocks[bcY - 1][frntX] != 8;
+                        && blocks[bcY - 1][frntX] != MainConst.B_DOOR;
 
-                    bool isRight = blocks[bcY][frntX + 1] != 9
-                        && !IsExistCharacter(bc, (int)right)
+                    bool isRight = blocks[bcY][frntX + 1] != MainConst.B_WALL
+                        && !IsExistCharacter(bc, right)
                         && !IsExistFrontBoss(bc, right)
-                        && blocks[bcY][frntX + 1] != 8;
+                        && blocks[bcY][frntX + 1] != MainConst.B_DOOR;
 
-                    bool isLeft = blocks[bcY][frntX - 1] != 9
-                        && !IsExistCharacter(bc, (int)left)
+                    bool isLeft = blocks[bcY][frntX - 1] != MainConst.B_WALL
+                        && !IsExistCharacter(bc, left)
                         && !IsExistFrontBoss(bc, left)
-                        && blocks[bcY][frntX - 1] != 8;
+                        && blocks[bcY][frntX - 1] != MainConst.B_DOOR;
 
-                    bool isBack = blocks[bcY + 1][1] != 9
-                        && !IsExistCharacter(bc, (int)back)
+                    bool isBack = blocks[bcY + 1][1] != MainConst.B_WALL
+                        && !IsExistCharacter(bc, back)
                         && !IsExistFrontBoss(bc, back)
-                        && blocks[bcY + 1][1] != 8;
+                        && blocks[bcY + 1][1] != MainConst.B_DOOR;
 
                     bool rightFlg = false;
                     bool leftFlg = false;
@@ -427,9 +425,7 @@ namespace MakeDungeon.Controller
                     bool frntFlg = false;
                     while (!isMove)
                     {
-                        int rnd = GetRandomNumber() % 4;
-
-                        switch (rnd)
+                        switch (GetRandomNumber() % 4)
                         {
                             case 0:
                                 if (isRight)
@@ -487,14 +483,14 @@ namespace MakeDungeon.Controller
             if (!isMove)
             {
                 //行き止まり
-                if ((!bc.IsMonster() && blocks[bcY][bcX + 1] == 9 && blocks[bcY - 1][frntX] == 9 && blocks[bcY][bcX - 1] == 9)
-                    || (bc.IsMonster() && (blocks[bcY][bcX + 1] == 9 || blocks[bcY][bcX + 1] == 8) && (blocks[bcY - 1][frntX] == 9 || blocks[bcY - 1][frntX] == 8) && (blocks[bcY][bcX - 1] == 9 || blocks[bcY][bcX - 1] == 8)))
+                if ((!bc.IsMonster() && blocks[bcY][bcX + 1] == MainConst.B_WALL && blocks[bcY - 1][frntX] == MainConst.B_WALL && blocks[bcY][bcX - 1] == MainConst.B_WALL)
+                    || (bc.IsMonster() && (blocks[bcY][bcX + 1] == MainConst.B_WALL || blocks[bcY][bcX + 1] == MainConst.B_DOOR) && (blocks[bcY - 1][frntX] == MainConst.B_WALL || blocks[bcY - 1][frntX] == MainConst.B_DOOR) && (blocks[bcY][bcX - 1] == MainConst.B_WALL || blocks[bcY][bcX - 1] == MainConst.B_DOOR)))
                 {
-                    if (!IsExistCharacter(bc, (int)back))
+                    if (!IsExistCharacter(bc, back))
                     {
                         if (!bc.IsMonster())
                         {
-                            if (blocks[bcY][bcX] != 7 && blocks[bcY][bcX] != 6)
+                            if (blocks[bcY][bcX] != MainConst.B_STAIR_DOWN && blocks[bcY][bcX] != MainConst.B_STAIR_UP)
                             {
                                 bc.SetDeadEnd();
                             }
@@ -509,14 +505,14 @@ namespace MakeDungeon.Controller
                 }
                 else
                 {
-                    if (blocks[bcY - 1][frntX] != 9 && (!bc.IsMonster() || blocks[bcY - 1][frntX] != 8))
+                    if (blocks[bcY - 1][frntX] != MainConst.B_WALL && (!bc.IsMonster() || blocks[bcY - 1][frntX] != MainConst.B_DOOR))
                     {
                         if (bc.WaitCount > 5)
                         {
                             //待ち時間が長い場合方向をランダムに決める
                             bc.Direction = (byte)(GetRandomNumber() % 4);
                         }
-                        else if (IsExistCharacter(bc, (int)bc.Direction))
+                        else if (IsExistCharacter(bc, bc.Direction))
                         {
                             isWait = true;
                         }
@@ -551,81 +547,81 @@ namespace MakeDungeon.Controller
                         switch (btSearch)
                         {
                             case 2:
-                                if (blocks[bcY][bcX - 1] != 9 && (!bc.IsMonster() || blocks[bcY][bcX - 1] != 8) && !IsExistCharacter(bc, (int)left))
+                                if (blocks[bcY][bcX - 1] != MainConst.B_WALL && (!bc.IsMonster() || blocks[bcY][bcX - 1] != MainConst.B_DOOR) && !IsExistCharacter(bc, left))
                                 {
-                                    if (blocks[bcY + 1][0] == 9 || (bc.IsMonster() && blocks[bcY + 1][0] == 8) || IsExistCharacter(bc, (int)bc.Direction) || blocks[bcY - 1][frntX] == 9)
+                                    if (blocks[bcY + 1][0] == MainConst.B_WALL || (bc.IsMonster() && blocks[bcY + 1][0] == MainConst.B_DOOR) || IsExistCharacter(bc, bc.Direction) || blocks[bcY - 1][frntX] == MainConst.B_WALL)
                                     {
                                         TurnLeft(bc);
                                     }
                                 }
-                                else if (blocks[bcY - 1][frntX] != 9 && (!bc.IsMonster() || blocks[bcY - 1][frntX] != 8) && !IsExistCharacter(bc, (int)bc.Direction))
+                                else if (blocks[bcY - 1][frntX] != MainConst.B_WALL && (!bc.IsMonster() || blocks[bcY - 1][frntX] != MainConst.B_DOOR) && !IsExistCharacter(bc, bc.Direction))
                                 {
                                 }
-                                else if (blocks[bcY][bcX + 1] != 9 && (!bc.IsMonster() || blocks[bcY][bcX + 1] != 8) && !IsExistCharacter(bc, (int)right))
+                                else if (blocks[bcY][bcX + 1] != MainConst.B_WALL && (!bc.IsMonster() || blocks[bcY][bcX + 1] != MainConst.B_DOOR) && !IsExistCharacter(bc, right))
                                 {
                                     TurnRight(bc);
                                 }
-                                else if (bc.WaitCount > 3 && blocks[bcY + 1][1] != 9 && (!bc.IsMonster() || blocks[bcY + 1][1] != 8) && !IsExistCharacter(bc, (int)back))
+                                else if (bc.WaitCount > 3 && blocks[bcY + 1][1] != MainConst.B_WALL && (!bc.IsMonster() || blocks[bcY + 1][1] != MainConst.B_DOOR) && !IsExistCharacter(bc, back))
                                 {
                                     TurnBack(bc);
                                 }
                                 break;
                             case 1:
-                                if (blocks[bcY][bcX + 1] != 9 && (!bc.IsMonster() || blocks[bcY][bcX + 1] != 8) && !IsExistCharacter(bc, (int)right))
+                                if (blocks[bcY][bcX + 1] != MainConst.B_WALL && (!bc.IsMonster() || blocks[bcY][bcX + 1] != MainConst.B_DOOR) && !IsExistCharacter(bc, right))
                                 {
-                                    if (blocks[bcY + 1][2] == 9 || IsExistCharacter(bc, (int)bc.Direction) || blocks[bcY - 1][frntX] == 9 || (bc.IsMonster() && blocks[bcY - 1][frntX] == 8))
+                                    if (blocks[bcY + 1][2] == MainConst.B_WALL || IsExistCharacter(bc, bc.Direction) || blocks[bcY - 1][frntX] == MainConst.B_WALL || (bc.IsMonster() && blocks[bcY - 1][frntX] == MainConst.B_DOOR))
                                     {
                                         TurnRight(bc);
                                     }
                                 }
-                                else if (blocks[bcY - 1][frntX] != 9 && (!bc.IsMonster() || blocks[bcY - 1][frntX] != 8) && !IsExistCharacter(bc, (int)bc.Direction))
+                                else if (blocks[bcY - 1][frntX] != MainConst.B_WALL && (!bc.IsMonster() || blocks[bcY - 1][frntX] != MainConst.B_DOOR) && !IsExistCharacter(bc, bc.Direction))
                                 {
                                 }
-                                else if (blocks[bcY][bcX - 1] != 9 && (!bc.IsMonster() || blocks[bcY][bcX - 1] != 8) && !IsExistCharacter(bc, (int)left))
+                                else if (blocks[bcY][bcX - 1] != MainConst.B_WALL && (!bc.IsMonster() || blocks[bcY][bcX - 1] != MainConst.B_DOOR) && !IsExistCharacter(bc, left))
                                 {
                                     TurnLeft(bc);
                                 }
-                                else if (bc.WaitCount > 3 && blocks[bcY + 1][1] != 9 && (!bc.IsMonster() || blocks[bcY + 1][1] != 8) && !IsExistCharacter(bc, (int)back))
+                                else if (bc.WaitCount > 3 && blocks[bcY + 1][1] != MainConst.B_WALL && (!bc.IsMonster() || blocks[bcY + 1][1] != MainConst.B_DOOR) && !IsExistCharacter(bc, back))
                                 {
                                     TurnBack(bc);
                                 }
                                 break;
                             case 4:
-                                if (blocks[bcY - 1][frntX] != 9 && ((!bc.IsMonster() || blocks[bcY - 1][frntX] != 8) && !IsExistCharacter(bc, (int)bc.Direction)))
+                                if (blocks[bcY - 1][frntX] != MainConst.B_WALL && ((!bc.IsMonster() || blocks[bcY - 1][frntX] != MainConst.B_DOOR) && !IsExistCharacter(bc, bc.Direction)))
                                 {
                                 }
-                                else if (blocks[bcY][bcX - 1] != 9 && (!bc.IsMonster() || blocks[bcY][bcX - 1] != 8) && !IsExistCharacter(bc, (int)left))
+                                else if (blocks[bcY][bcX - 1] != MainConst.B_WALL && (!bc.IsMonster() || blocks[bcY][bcX - 1] != MainConst.B_DOOR) && !IsExistCharacter(bc, left))
                                 {
                                     TurnLeft(bc);
                                 }
-                                else if (blocks[bcY][bcX + 1] != 9 && (!bc.IsMonster() || blocks[bcY][bcX + 1] != 8) && !IsExistCharacter(bc, (int)right))
+                                else if (blocks[bcY][bcX + 1] != MainConst.B_WALL && (!bc.IsMonster() || blocks[bcY][bcX + 1] != MainConst.B_DOOR) && !IsExistCharacter(bc, right))
                                 {
                                     TurnRight(bc);
                                 }
-                                else if (bc.WaitCount > 3 && blocks[bcY + 1][1] != 9 && (!bc.IsMonster() || blocks[bcY + 1][1] != 8) && !IsExistCharacter(bc, (int)back))
+                                else if (bc.WaitCount > 3 && blocks[bcY + 1][1] != MainConst.B_WALL && (!bc.IsMonster() || blocks[bcY + 1][1] != MainConst.B_DOOR) && !IsExistCharacter(bc, back))
                                 {
                                     TurnBack(bc);
                                 }
                                 break;
                             case 3:
-                                if (blocks[bcY - 1][frntX] != 9 && ((!bc.IsMonster() || blocks[bcY - 1][frntX] != 8) && !IsExistCharacter(bc, (int)bc.Direction)))
+                                if (blocks[bcY - 1][frntX] != MainConst.B_WALL && ((!bc.IsMonster() || blocks[bcY - 1][frntX] != MainConst.B_DOOR) && !IsExistCharacter(bc, bc.Direction)))
                                 {
                                 }
-                                else if (blocks[bcY][bcX + 1] != 9 && (!bc.IsMonster() || blocks[bcY][bcX + 1] != 8) && !IsExistCharacter(bc, (int)right))
+                                else if (blocks[bcY][bcX + 1] != MainConst.B_WALL && (!bc.IsMonster() || blocks[bcY][bcX + 1] != MainConst.B_DOOR) && !IsExistCharacter(bc, right))
                                 {
                                     TurnRight(bc);
                                 }
-                                else if (blocks[bcY][bcX - 1] != 9 && (!bc.IsMonster() || blocks[bcY][bcX - 1] != 8) && !IsExistCharacter(bc, (int)left))
+                                else if (blocks[bcY][bcX - 1] != MainConst.B_WALL && (!bc.IsMonster() || blocks[bcY][bcX - 1] != MainConst.B_DOOR) && !IsExistCharacter(bc, left))
                                 {
                                     TurnLeft(bc);
                                 }
-                                else if (bc.WaitCount > 3 && blocks[bcY + 1][1] != 9 && (!bc.IsMonster() || blocks[bcY + 1][1] != 8) && !IsExistCharacter(bc, (int)back))
+                                else if (bc.WaitCount > 3 && blocks[bcY + 1][1] != MainConst.B_WALL && (!bc.IsMonster() || blocks[bcY + 1][1] != MainConst.B_DOOR) && !IsExistCharacter(bc, back))
                                 {
                                     TurnBack(bc);
                                 }
                                 break;
                             case 5:
-                                if ((blocks[bcY - 1][frntX] == 9 || (bc.IsMonster() && blocks[bcY - 1][frntX] == 8) || IsExistCharacter(bc, (int)bc.Direction)) && bc.WaitCount > 5)
+                                if ((blocks[bcY - 1][frntX] == MainConst.B_WALL || (bc.IsMonster() && blocks[bcY - 1][frntX] == MainConst.B_DOOR) || IsExistCharacter(bc, bc.Direction)) && bc.WaitCount > 5)
                                 {
                                     bool isTurn = false;
                                     bool rightFlg = false;
@@ -633,12 +629,10 @@ namespace MakeDungeon.Controller
                                     bool backFlg = false;
                                     while (!isTurn)
                                     {
-                                        int rnd = GetRandomNumber() % 3;
-
-                                        switch (rnd)
+                                        switch (GetRandomNumber() % 3)
                                         {
                                             case 0:
-                                                if (blocks[bcY][bcX + 1] != 9 && (!bc.IsMonster() || blocks[bcY][bcX + 1] != 8) && !IsExistCharacter(bc, (int)right))
+                                                if (blocks[bcY][bcX + 1] != MainConst.B_WALL && (!bc.IsMonster() || blocks[bcY][bcX + 1] != MainConst.B_DOOR) && !IsExistCharacter(bc, right))
                                                 {
                                                     TurnRight(bc);
                                                     isTurn = true;
@@ -649,7 +643,7 @@ namespace MakeDungeon.Controller
                                                 }
                                                 break;
                                             case 1:
-                                                if (blocks[bcY][bcX - 1] != 9 && (!bc.IsMonster() || blocks[bcY][bcX - 1] != 8) && !IsExistCharacter(bc, (int)left))
+                                                if (blocks[bcY][bcX - 1] != MainConst.B_WALL && (!bc.IsMonster() || blocks[bcY][bcX - 1] != MainConst.B_DOOR) && !IsExistCharacter(bc, left))
                                                 {
                                                     TurnLeft(bc);
                                                     isTurn = true;
@@ -660,7 +654,7 @@ namespace MakeDungeon.Controller
                                                 }
                                                 break;
                                             case 2:
-                                                if (blocks[bcY + 1][1] != 9 && (!bc.IsMonster() || blocks[bcY + 1][1] != 8) && !IsExistCharacter(bc, (int)back))
+                                                if (blocks[bcY + 1][1] != MainConst.B_WALL && (!bc.IsMonster() || blocks[bcY + 1][1] != MainConst.B_DOOR) && !IsExistCharacter(bc, back))
                                                 {
                                                     TurnBack(bc);
                                                     isTurn = true;
@@ -693,7 +687,7 @@ namespace MakeDungeon.Controller
             {
                 bc.WaitCount += 5;
             }
-            else if (!isWait && !IsWall(bc) && (!IsExistCharacter(bc, (int)bc.Direction) || (!bc.IsMonster() && ((Venturer)bc).IsTired() && IsExistCharacter(bc, (int)bc.Direction))))
+            else if (!isWait && !IsWall(bc) && (!IsExistCharacter(bc, bc.Direction) || (!bc.IsMonster() && ((Venturer)bc).IsTired() && IsExistCharacter(bc, bc.Direction))))
             {
                 bc.WaitCount = 0;
 
@@ -705,37 +699,37 @@ namespace MakeDungeon.Controller
                     {
                         if (GetRoom(bc.Floor, i).IsTrap() && GetRoom(bc.Floor, i).X == bc.X && GetRoom(bc.Floor, i).Y == bc.Y && GetRoom(bc.Floor, i).IsPastTime() && (GetRoomTrap(bc.Floor, i).Motion + (bc.Floor + 1) * 0.5 > GetRandomNumber() % 100))
                         {
-                            int trIdx = bc.Floor;
+                            int trapFloor = bc.Floor;
                             switch (GetRoomTrap(bc.Floor, i).TrapKind)
                             {
-                                case 9:		//一般床ダメージ
+                                case MainConst.TRAP_DAMAGE:		//一般床ダメージ
                                     bc.Hp -= (short)(GetRoomTrap(bc.Floor, i).Power * (bc.Floor + 1));
                                     break;
-                                case 5:		//落とし穴
+                                case MainConst.TRAP_PIT:		//落とし穴
                                     bc.Hp -= (short)(GetRoomTrap(bc.Floor, i).Power * (bc.Floor + 1));
-                                    trIdx = bc.Floor;
+                                    trapFloor = bc.Floor;
                                     GetFloor().RemoveVenturer((Venturer)bc, bc.Floor);
                                     bc.Floor += 1;
                                     GetFloor().AddVenturer((Venturer)bc, bc.Floor);
                                     break;
-                                case 1:		//毒床
-                                    bc.Status = 1;
+                                case MainConst.TRAP_POIZON:		//毒床
+                                    bc.Status = MainConst.STS_POISON;
                                     bc.AbnormalCount = (short)(GetRoomTrap(bc.Floor, i).Period * (bc.Floor + 1));
                                     break;
-                                case 2:		//眠あり
-                                    bc.Status = 2;
+                                case MainConst.TRAP_PLYZE:		//眠あり
+                                    bc.Status = MainConst.STS_PLYZE;
                                     bc.AbnormalCount = GetRoomTrap(bc.Floor, i).Period;
                                     break;
-                                case 4:		//炎
-                                    bc.Status = 4;
+                                case MainConst.TRAP_SLEEP:		//炎
+                                    bc.Status = MainConst.STS_SLEEP;
                                     bc.AbnormalCount = GetRoomTrap(bc.Floor, i).Period;
                                     break;
-                                case 3:		//麻痺床
-                                    bc.Status = 3;
+                                case MainConst.TRAP_STONE:		//麻痺床
+                                    bc.Status = MainConst.STS_STONE;
                                     bc.AbnormalCount = GetRoomTrap(bc.Floor, i).Period;
                                     break;
                             }
-                            GetRoomTrap(trIdx, i).ResetTime();
+                            GetRoomTrap(trapFloor, i).ResetTime();
                         }
                     }
                 }
@@ -761,7 +755,7 @@ namespace MakeDungeon.Controller
             {
                 if (GetTpIndex(bc) == -1)
                 {
-                    if (GetFloorPart(bc.Floor, bc.X, bc.Y) == 7 || GetFloorPart(bc.Floor, bc.X, bc.Y) == 6)
+                    if (GetFloorPart(bc.Floor, bc.X, bc.Y) == MainConst.B_STAIR_DOWN || GetFloorPart(bc.Floor, bc.X, bc.Y) == MainConst.B_STAIR_UP)
                     {
                         bc.AddTurningPoint();
                         return;
@@ -780,40 +774,40 @@ namespace MakeDungeon.Controller
                     {
                         switch (bc.Direction)
                         {
-                            case 0:
+                            case MainConst.D_NORTH:
                                 if (bc.X - 1 + x < 0 || bc.X - 1 + x >= GetFloorMaxX(bc.Floor) || bc.Y - 1 + y < 0 || bc.Y - 1 + y >= GetFloorMaxY(bc.Floor))
                                 {
-                                    blocks[y][x] = 9;
+                                    blocks[y][x] = MainConst.B_WALL;
                                 }
                                 else
                                 {
                                     blocks[y][x] = GetFloorPart(bc.Floor, bc.X - 1 + x, bc.Y - 1 + y);
                                 }
                                 break;
-                            case 1:
+                            case MainConst.D_EAST:
                                 if (bc.X + 1 - y < 0 || bc.X + 1 - y >= GetFloorMaxX(bc.Floor) || bc.Y - 1 + x < 0 || bc.Y - 1 + x >= GetFloorMaxY(bc.Floor))
                                 {
-                                    blocks[y][x] = 9;
+                                    blocks[y][x] = MainConst.B_WALL;
                                 }
                                 else
                                 {
                                     blocks[y][x] = GetFloorPart(bc.Floor, bc.X + 1 - y, bc.Y - 1 + x);
                                 }
                                 break;
-                            case 2:
+                            case MainConst.D_SOUTH:
                                 if (bc.X + 1 - x < 0 || bc.X + 1 - x >= GetFloorMaxX(bc.Floor) || bc.Y + 1 - y < 0 || bc.Y + 1 - y >= GetFloorMaxY(bc.Floor))
                                 {
-                                    blocks[y][x] = 9;
+                                    blocks[y][x] = MainConst.B_WALL;
                                 }
                                 else
                                 {
                                     blocks[y][x] = GetFloorPart(bc.Floor, bc.X + 1 - x, bc.Y + 1 - y);
                                 }
                                 break;
-                            case 3:
+                            case MainConst.D_WEST:
                                 if (bc.X - 1 + y < 0 || bc.X - 1 + y >= GetFloorMaxX(bc.Floor) || bc.Y + 1 - x < 0 || bc.Y + 1 - x >= GetFloorMaxY(bc.Floor))
                                 {
-                                    blocks[y][x] = 9;
+                                    blocks[y][x] = MainConst.B_WALL;
                                 }
                                 else
                                 {
@@ -825,36 +819,36 @@ namespace MakeDungeon.Controller
                 }
                 int wallCount = 0;			//壁判定の数
                 int n = 0;			//無効な数
-                if (blocks[1][2] == 9 || (bc.IsMonster() && blocks[1][2] == 8))
+                if (blocks[1][2] == MainConst.B_WALL || (bc.IsMonster() && blocks[1][2] == MainConst.B_DOOR))
                 {
                     wallCount++;
                 }
-                if (blocks[1][0] == 9 || (bc.IsMonster() && blocks[1][0] == 8))
+                if (blocks[1][0] == MainConst.B_WALL || (bc.IsMonster() && blocks[1][0] == MainConst.B_DOOR))
                 {
                     wallCount++;
                 }
-                if (blocks[0][1] == 9 || (bc.IsMonster() && blocks[0][1] == 8))
+                if (blocks[0][1] == MainConst.B_WALL || (bc.IsMonster() && blocks[0][1] == MainConst.B_DOOR))
                 {
                     wallCount++;
                 }
-                if (blocks[2][1] == 9 || (bc.IsMonster() && blocks[2][1] == 8))
+                if (blocks[2][1] == MainConst.B_WALL || (bc.IsMonster() && blocks[2][1] == MainConst.B_DOOR))
                 {
                     wallCount++;
                 }
 
-                if (blocks[0][0] == 9)
+                if (blocks[0][0] == MainConst.B_WALL)
                 {
                     n++;
                 }
-                if (blocks[0][2] == 9)
+                if (blocks[0][2] == MainConst.B_WALL)
                 {
                     n++;
                 }
-                if (blocks[2][0] == 9)
+                if (blocks[2][0] == MainConst.B_WALL)
                 {
                     n++;
                 }
-                if (blocks[2][2] == 9)
+                if (blocks[2][2] == MainConst.B_WALL)
                 {
                     n++;
                 }
@@ -864,11 +858,11 @@ namespace MakeDungeon.Controller
                     if (wallCount + n == 3)
                     {
                         //壁３つT字
-                        if ((blocks[0][0] == 9 && blocks[0][1] == 9 && blocks[0][2] == 9) || (blocks[0][0] == 9 && blocks[1][0] == 9 && blocks[2][0] == 9) || (blocks[2][0] == 9 && blocks[2][1] == 9 && blocks[2][2] == 9))
+                        if ((blocks[0][0] == MainConst.B_WALL && blocks[0][1] == MainConst.B_WALL && blocks[0][2] == MainConst.B_WALL) || (blocks[0][0] == MainConst.B_WALL && blocks[1][0] == MainConst.B_WALL && blocks[2][0] == MainConst.B_WALL) || (blocks[2][0] == MainConst.B_WALL && blocks[2][1] == MainConst.B_WALL && blocks[2][2] == MainConst.B_WALL))
                         {
                             return;
                         }
-                        else if (blocks[0][2] == 9 && blocks[1][2] == 9 && blocks[2][2] == 9)
+                        else if (blocks[0][2] == MainConst.B_WALL && blocks[1][2] == MainConst.B_WALL && blocks[2][2] == MainConst.B_WALL)
                         {
                             return;
                         }
@@ -876,11 +870,11 @@ namespace MakeDungeon.Controller
                     if (wallCount + n == 4)
                     {
                         //壁４つ十字
-                        if ((blocks[0][0] == 9 && blocks[0][1] == 9 && blocks[0][2] == 9 && blocks[2][1] == 9) || (blocks[0][0] == 9 && blocks[1][0] == 9 && blocks[2][0] == 9 && blocks[1][2] == 9) || (blocks[2][0] == 9 && blocks[2][1] == 9 && blocks[2][2] == 9 && blocks[0][1] == 9))
+                        if ((blocks[0][0] == MainConst.B_WALL && blocks[0][1] == MainConst.B_WALL && blocks[0][2] == MainConst.B_WALL && blocks[2][1] == MainConst.B_WALL) || (blocks[0][0] == MainConst.B_WALL && blocks[1][0] == MainConst.B_WALL && blocks[2][0] == MainConst.B_WALL && blocks[1][2] == MainConst.B_WALL) || (blocks[2][0] == MainConst.B_WALL && blocks[2][1] == MainConst.B_WALL && blocks[2][2] == MainConst.B_WALL && blocks[0][1] == MainConst.B_WALL))
                         {
                             return;
                         }
-                        else if (blocks[0][2] == 9 && blocks[1][2] == 9 && blocks[2][2] == 9 && blocks[1][0] == 9)
+                        else if (blocks[0][2] == MainConst.B_WALL && blocks[1][2] == MainConst.B_WALL && blocks[2][2] == MainConst.B_WALL && blocks[1][0] == MainConst.B_WALL)
                         {
                             return;
                         }
@@ -891,15 +885,15 @@ namespace MakeDungeon.Controller
                         if (wallCount + n == 3)
                         {
                             //壁３つT字
-                            if (((blocks[0][0] == 9 || blocks[0][0] == 8) && (blocks[0][1] == 9 || blocks[0][1] == 8) && (blocks[0][2] == 9 || blocks[0][2] == 8)) || ((blocks[0][0] == 9 || blocks[0][0] == 8) && (blocks[1][0] == 9 || blocks[1][0] == 8) && (blocks[2][0] == 9 || blocks[2][0] == 8)) || ((blocks[2][0] == 9 || blocks[2][0] == 8) && (blocks[2][1] == 9 || blocks[2][1] == 8) && (blocks[2][2] == 9 || blocks[2][2] == 8)))
+                            if (((blocks[0][0] == MainConst.B_WALL || blocks[0][0] == MainConst.B_DOOR) && (blocks[0][1] == MainConst.B_WALL || blocks[0][1] == MainConst.B_DOOR) && (blocks[0][2] == MainConst.B_WALL || blocks[0][2] == MainConst.B_DOOR)) || ((blocks[0][0] == MainConst.B_WALL || blocks[0][0] == MainConst.B_DOOR) && (blocks[1][0] == MainConst.B_WALL || blocks[1][0] == MainConst.B_DOOR) && (blocks[2][0] == MainConst.B_WALL || blocks[2][0] == MainConst.B_DOOR)) || ((blocks[2][0] == MainConst.B_WALL || blocks[2][0] == MainConst.B_DOOR) && (blocks[2][1] == MainConst.B_WALL || blocks[2][1] == MainConst.B_DOOR) && (blocks[2][2] == MainConst.B_WALL || blocks[2][2] == MainConst.B_DOOR)))
                             {
                                 return;
                             }
-                            else if ((blocks[0][2] == 9 || blocks[0][2] == 8) && (blocks[1][2] == 9 || blocks[1][2] == 8) && (blocks[2][2] == 9))
+                            else if ((blocks[0][2] == MainConst.B_WALL || blocks[0][2] == MainConst.B_DOOR) && (blocks[1][2] == MainConst.B_WALL || blocks[1][2] == MainConst.B_DOOR) && (blocks[2][2] == MainConst.B_WALL))
                             {
                                 return;
                             }
-                            else if ((blocks[0][2] == 9 || blocks[0][2] == 8) && (blocks[1][2] == 9 || blocks[1][2] == 8) && blocks[2][2] == 8)
+                            else if ((blocks[0][2] == MainConst.B_WALL || blocks[0][2] == MainConst.B_DOOR) && (blocks[1][2] == MainConst.B_WALL || blocks[1][2] == MainConst.B_DOOR) && blocks[2][2] == MainConst.B_DOOR)
                             {
                                 return;
                             }
@@ -907,11 +901,11 @@ namespace MakeDungeon.Controller
                         if (wallCount + n == 4)
                         {
                             //壁４つ十字
-                            if (((blocks[0][0] == 9 || blocks[0][0] == 8) && (blocks[0][1] == 9 || blocks[0][1] == 8) && (blocks[0][2] == 9 || blocks[0][2] == 8) && blocks[2][1] == 9) || ((blocks[0][0] == 9 || blocks[0][0] == 8) && (blocks[1][0] == 9 || blocks[1][0] == 8) && (blocks[2][0] == 9 || blocks[2][0] == 8) && blocks[1][2] == 9) || ((blocks[2][0] == 9 || blocks[2][0] == 8) && (blocks[2][1] == 9 || blocks[2][1] == 8) && (blocks[2][2] == 9 || blocks[2][2] == 8) && blocks[0][1] == 9))
+                            if (((blocks[0][0] == MainConst.B_WALL || blocks[0][0] == MainConst.B_DOOR) && (blocks[0][1] == MainConst.B_WALL || blocks[0][1] == MainConst.B_DOOR) && (blocks[0][2] == MainConst.B_WALL || blocks[0][2] == MainConst.B_DOOR) && blocks[2][1] == MainConst.B_WALL) || ((blocks[0][0] == MainConst.B_WALL || blocks[0][0] == MainConst.B_DOOR) && (blocks[1][0] == MainConst.B_WALL || blocks[1][0] == MainConst.B_DOOR) && (blocks[2][0] == MainConst.B_WALL || blocks[2][0] == MainConst.B_DOOR) && blocks[1][2] == MainConst.B_WALL) || ((blocks[2][0] == MainConst.B_WALL || blocks[2][0] == MainConst.B_DOOR) && (blocks[2][1] == MainConst.B_WALL || blocks[2][1] == MainConst.B_DOOR) && (blocks[2][2] == MainConst.B_WALL || blocks[2][2] == MainConst.B_DOOR) && blocks[0][1] == MainConst.B_WALL))
                             {
                                 return;
                             }
-                            else if ((blocks[0][2] == 9 || blocks[0][2] == 8) && (blocks[1][2] == 9 || blocks[1][2] == 8) && (blocks[2][2] == 9 || blocks[2][2] == 8) && blocks[1][0] == 9)
+                            else if ((blocks[0][2] == MainConst.B_WALL || blocks[0][2] == MainConst.B_DOOR) && (blocks[1][2] == MainConst.B_WALL || blocks[1][2] == MainConst.B_DOOR) && (blocks[2][2] == MainConst.B_WALL || blocks[2][2] == MainConst.B_DOOR) && blocks[1][0] == MainConst.B_WALL)
                             {
                                 return;
                             }
@@ -925,7 +919,7 @@ namespace MakeDungeon.Controller
                 else if (wallCount == 1 && n == 2)
                 {
                     //右壁左曲がり角　左壁右曲がり角 or 後ろ壁左右曲がり角　or　前壁左右曲がり角
-                    if ((blocks[0][1] == 9 && (blocks[2][0] == 9 || blocks[2][2] == 9)) || (blocks[1][0] == 9 && (blocks[0][2] == 9 || blocks[2][2] == 9)) || (blocks[1][2] == 9 && (blocks[0][0] == 9 || blocks[2][0] == 9)) || (blocks[2][1] == 9 && (blocks[0][0] == 9 || blocks[0][2] == 9)))
+                    if ((blocks[0][1] == MainConst.B_WALL && (blocks[2][0] == MainConst.B_WALL || blocks[2][2] == MainConst.B_WALL)) || (blocks[1][0] == MainConst.B_WALL && (blocks[0][2] == MainConst.B_WALL || blocks[2][2] == MainConst.B_WALL)) || (blocks[1][2] == MainConst.B_WALL && (blocks[0][0] == MainConst.B_WALL || blocks[2][0] == MainConst.B_WALL)) || (blocks[2][1] == MainConst.B_WALL && (blocks[0][0] == MainConst.B_WALL || blocks[0][2] == MainConst.B_WALL)))
                     {
                         bc.AddTurningPoint();
                     }
@@ -943,7 +937,7 @@ namespace MakeDungeon.Controller
         /// <returns></returns>
         private bool IsApproach(BattleCharacter bc, byte block, int tpIdx, byte d)
         {
-            if (block == 9)
+            if (block == MainConst.B_WALL)
             {
                 //ブロックが壁
                 return false;
@@ -961,7 +955,7 @@ namespace MakeDungeon.Controller
                 return false;
             }
 
-            if (IsExistCharacter(bc, (int)d))
+            if (IsExistCharacter(bc, d))
             {
                 //キャラクタが存在
                 return false;
@@ -1008,7 +1002,7 @@ namespace MakeDungeon.Controller
                 ActionCommand ac = magicIdx != -1 ? ven.GetMagic(magicIdx) : ven.GetItem(itemIdx);
                 switch (kind)
                 {
-                    case 3:
+                    case MainConst.ACTION_HP:
                         //回復
                         ven.Hp += (short)(ac.Power < ac.Power * ven.HpMax / 100 ? ac.Power * ven.HpMax / 100 : ac.Power);
                         if (ven.Hp > ven.HpMax)
@@ -1016,7 +1010,7 @@ namespace MakeDungeon.Controller
                             ven.Hp = ven.HpMax;
                         }
                         break;
-                    case 6:
+                    case MainConst.ACTION_LAST_FLOOR:
                         //転移
                         for (int i = 0; i < ven.GetTurningPointCount(); i++)
                         {
@@ -1031,11 +1025,11 @@ namespace MakeDungeon.Controller
 
                         RemoveVenturer(ven, 0);
                         break;
-                    case 5:
+                    case MainConst.ACTION_RETURN:
                         //帰還
                         ReturnVenturer(ven);
                         break;
-                    case 4:
+                    case MainConst.ACTION_FATIGUE:
                         //疲労回復
                         ven.Fatigue -= (short)(ac.Power < ac.Power * ven.FatigueMax / 100
                             ? ac.Power * ven.FatigueMax / 100
@@ -1046,7 +1040,7 @@ namespace MakeDungeon.Controller
                             ven.Fatigue = 0;
                         }
                         break;
-                    case 7:
+                    case MainConst.ACTION_POIZON:
                         //解除魔法
                         ven.AbnormalCount = 0;
                         break;
@@ -1068,7 +1062,7 @@ namespace MakeDungeon.Controller
         /// <param name="ven">ベンチャー</param>
         private void ReturnVenturer(Venturer ven)
         {
-            ven.Status = 98;
+            ven.Status = MainConst.STS_REST;
             ven.ReturnCount = 0;
             if (ven.IsGoAppropriateFloor)
             {

@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using System.Collections;
+using MakeDungeon.Const;
 
 namespace MakeDungeon.Controller
 {
@@ -18,15 +19,15 @@ namespace MakeDungeon.Controller
 			ArrayList al=new ArrayList();//配列を使うと要素数を確定させなくてはならないのでArrayListを使用する
 			//行動の優先順位を格納する 1:モンスター 2:宝箱 3:上り階段 4:下り階段 5:見渡し 6:すれ違い
 			byte[] priolity=new byte[4];
-			bool flag=false;//モンスターから逃げるかどうかのフラグ
-			bool header=false;//移動できるかどうか
+			bool isFleeing=false;//モンスターから逃げるかどうかのフラグ
+			bool canMove=false;//移動できるかどうか
 
 			int standardView=this.GetFieldView(bc);
 			if(!bc.IsMonster())
 			{
 				switch(((MakeDungeon.Character.Venturer)bc).Kind)
 				{
-					case 2:
+					case MainConst.CK_FOOL:
 						if(((MakeDungeon.Character.Venturer)bc).AppropriateFloor==((MakeDungeon.Character.Venturer)bc).Floor && !((MakeDungeon.Character.Venturer)bc).IsTired())
 						{
 							priolity[0]=1;
@@ -42,10 +43,10 @@ namespace MakeDungeon.Controller
 							priolity[3]=3;
 						}
 						break;
-					case 4:
+					case MainConst.CK_CAREFUL:
 						if(((MakeDungeon.Character.Venturer)bc).IsTired())
 						{
-							flag=true;
+							isFleeing=true;
 							priolity[0]=3;
 							priolity[1]=5;
 							priolity[2]=1;
@@ -57,7 +58,7 @@ namespace MakeDungeon.Controller
 							{
 								if(((MakeDungeon.Character.Venturer)bc).AppropriateFloor==((MakeDungeon.Character.Venturer)bc).Floor)
 								{
-									flag=true;
+									isFleeing=true;
 									priolity[0]=1;
 									priolity[1]=2;
 									priolity[2]=5;
@@ -65,7 +66,7 @@ namespace MakeDungeon.Controller
 								}
 								else
 								{
-									flag=true;
+									isFleeing=true;
 									priolity[0]=1;
 									priolity[1]=2;
 									priolity[2]=4;
@@ -91,10 +92,10 @@ namespace MakeDungeon.Controller
 							}
 						}
 						break;
-					case 6:
+					case MainConst.CK_COMPLETE:
 						if(((MakeDungeon.Character.Venturer)bc).IsTired())
 						{
-							flag=true;
+							isFleeing=true;
 							priolity[0]=2;
 							priolity[1]=3;
 							priolity[2]=5;
@@ -118,10 +119,10 @@ namespace MakeDungeon.Controller
 							}
 						}
 						break;
-					case 3:
+					case MainConst.CK_COOL:
 						if(((MakeDungeon.Character.Venturer)bc).IsTired())
 						{
-							flag=true;
+							isFleeing=true;
 							priolity[0]=3;
 							priolity[1]=5;
 							priolity[2]=1;
@@ -165,10 +166,10 @@ namespace MakeDungeon.Controller
 							}
 						}
 						break;
-					case 1:
+					case MainConst.CK_NORMAL:
 						if(((MakeDungeon.Character.Venturer)bc).IsTired())
 						{
-							flag=true;
+							isFleeing=true;
 							priolity[0]=2;
 							priolity[1]=3;
 							priolity[2]=5;
@@ -192,10 +193,10 @@ namespace MakeDungeon.Controller
 							}
 						}
 						break;
-					case 5:
+					case MainConst.CK_SISSY:
 						if(((MakeDungeon.Character.Venturer)bc).IsTired())
 						{
-							flag=true;
+							isFleeing=true;
 							priolity[0]=3;
 							priolity[1]=5;
 							priolity[2]=1;
@@ -205,7 +206,7 @@ namespace MakeDungeon.Controller
 						{
 							if(bc.Hp<bc.HpMax/2)
 							{
-								flag=true;
+								isFleeing=true;
 								priolity[0]=3;
 								priolity[1]=5;
 								priolity[2]=1;
@@ -254,19 +255,19 @@ namespace MakeDungeon.Controller
 					int fY=0;
 					switch(bc.Direction)
 					{
-						case 0:
+						case MainConst.D_NORTH:
 							fY=bc.Y+b-standardView;
 							fX=bc.X+x-h;
 							break;
-						case 1:
+						case MainConst.D_EAST:
 							fY=bc.Y+x-h;
 							fX=bc.X-b+standardView;
 							break;
-						case 2:
+						case MainConst.D_SOUTH:
 							fY=bc.Y-b+standardView;
 							fX=bc.X-x+h;
 							break;
-						case 3:
+						case MainConst.D_WEST:
 							fY=bc.Y-x+h;
 							fX=bc.X+b-standardView;
 							break;
@@ -279,7 +280,7 @@ namespace MakeDungeon.Controller
 						{
 							case 1://モンスターを発見
 								if(!IsExistMonster(bc.Floor,fX,fY))continue;
-								if(flag)
+								if(isFleeing)
 								{
 									//逃げる場合はモンスターと反対側を目標にする
 									int toX=0;
@@ -322,7 +323,7 @@ namespace MakeDungeon.Controller
 								}
 								break;
 							case 3://上り階段を発見
-								if(blocks[b][x]!=6)continue;
+								if(blocks[b][x]!=MainConst.B_STAIR_UP)continue;
 								//方向転換しないといけない場合はステイタスの判定
 								bool isLastJunction=false;
 								for(int y1=0;y1<bc.GetTurningPointCount();y1++)
@@ -347,13 +348,13 @@ namespace MakeDungeon.Controller
 								}
 								break;
 							case 4://下り階段を発見
-								if(blocks[b][x]!=7)continue;
-								bool fall=false;
+								if(blocks[b][x]!=MainConst.B_STAIR_DOWN)continue;
+								bool isTurningPoint=false;
 								for(int y1=0;y1<bc.GetTurningPointCount();y1++)
 								{
 									if(bc.GetTPX(y1)==fX && bc.GetTPY(y1)==fY && bc.GetTPFloor(y1)==bc.Floor)
 									{
-										fall=true;
+										isTurningPoint=true;
 										if((((MakeDungeon.Character.Venturer)bc).IsTired() && bc.IsStartPoint(y1)) || (!((MakeDungeon.Character.Venturer)bc).IsTired() && !bc.IsStartPoint(y1)))
 										{
 											int[] item={priolity[y],x,b};
@@ -362,7 +363,7 @@ namespace MakeDungeon.Controller
 										}
 									}
 								}
-								if(fall)continue;
+								if(isTurningPoint)continue;
 								else
 								{
 									int[] item={priolity[y],x,b};
@@ -430,7 +431,7 @@ namespace MakeDungeon.Controller
 				if(pointX==bcX && pointY==bcY && !bc.IsMonster())
 				{
 					//下り階段発見後
-					if(blocks[pointY][pointX]==7)
+					if(blocks[pointY][pointX]==MainConst.B_STAIR_DOWN)
 					{
 						//ひとまず地点を正式記録しておく
 						if(GetTpIndex(bc)==-1)bc.AddTurningPoint();
@@ -442,7 +443,7 @@ namespace MakeDungeon.Controller
 						}
 						return true;
 					}
-					else if(blocks[pointY][pointX]==6)//上り階段を発見後
+					else if(blocks[pointY][pointX]==MainConst.B_STAIR_UP)//上り階段を発見後
 					{
 						if(bc.Floor==0)//地上に上がったら終わり
 						{
@@ -478,7 +479,7 @@ namespace MakeDungeon.Controller
 							if(GetRoom(bc.Floor,r).X==bc.X && GetRoom(bc.Floor,r).Y==bc.Y && GetRoom(bc.Floor,r).IsPastTime())
 							{
 								//宝箱の中身を決める
-								ArrayList tge=new ArrayList();
+								ArrayList treasureItems=new ArrayList();
 								for(int s=0;s<this.GetGameEntity().GetItemCount();s++)
 								{
 									MakeDungeon.Entity.ActionCommand ac=this.GetGameEntity().GetItem(s);
@@ -486,18 +487,18 @@ namespace MakeDungeon.Controller
 									int combinedFloor=this.GetRoomTreasure(bc.Floor,r).Rank+(bc.Floor/4);
 									if(bc.Floor>17)combinedFloor++;
 									if(combinedFloor>9)combinedFloor=9;
-									int treasureCoefficient=((ac.Rank>=combinedFloor-2 && ac.Rank<=combinedFloor) || combinedFloor>2 && (ac.Kind==6 || ac.Kind==5))?(10-ac.Rank)*(10-ac.Rank):0;
+									int treasureCoefficient=((ac.Rank>=combinedFloor-2 && ac.Rank<=combinedFloor) || combinedFloor>2 && (ac.Kind==MainConst.ACTION_LAST_FLOOR || ac.Kind==MainConst.ACTION_RETURN))?(10-ac.Rank)*(10-ac.Rank):0;
 									if(treasureCoefficient>0 && treasureCoefficient>=this.GetRandomNumber()%100)
 									{
-										tge.Add(ac);
+										treasureItems.Add(ac);
 									}
 								}
 								// 空の場合は既定のアイテムを入れておく
-								if(tge.Count==0)
-									tge.Add(this.GetGameEntity().GetItem(2));
-								int getIndex=tge.Count==1?0:this.GetRandomNumber()%tge.Count;
-								this.GetGameEntity().Mana-=((MakeDungeon.Entity.ActionCommand)(tge[getIndex])).Rank*100;
-								((MakeDungeon.Character.Venturer)bc).AddItem((MakeDungeon.Entity.ActionCommand)(tge[getIndex]));
+								if(treasureItems.Count==0)
+									treasureItems.Add(this.GetGameEntity().GetItem(2));
+								int getIndex=treasureItems.Count==1?0:this.GetRandomNumber()%treasureItems.Count;
+								this.GetGameEntity().Mana-=((MakeDungeon.Entity.ActionCommand)(treasureItems[getIndex])).Rank*100;
+								((MakeDungeon.Character.Venturer)bc).AddItem((MakeDungeon.Entity.ActionCommand)(treasureItems[getIndex]));
 								GetRoom(bc.Floor,r).ResetTime();
 							}
 						}
@@ -506,7 +507,7 @@ namespace MakeDungeon.Controller
 				}
 			}
 
-			header=true;
+			canMove=true;
 			int[] target=(int[])al[0];
 			int nonScrX=target[1];
 			int nonScrY=target[2];
@@ -519,44 +520,44 @@ namespace MakeDungeon.Controller
 				int moveColumn=blocks[nonScrY].Length/2;//ブロックの中央地点
 
 				//中央からの距離
-				int fX=nonScrX<moveColumn?moveColumn-nonScrX:nonScrX-moveColumn;
+				int centerDistance=nonScrX<moveColumn?moveColumn-nonScrX:nonScrX-moveColumn;
 
 				for(int f=bcY-1;f>=nonScrY;f--)
 				{
 					if(moveColumn==nonScrX)
 					{
 						//中央の列に移動できないブロックがあるか
-						if(blocks[f][blocks[f].Length/2]==9 || blocks[f][blocks[f].Length/2]==8)
+						if(blocks[f][blocks[f].Length/2]==MainConst.B_WALL || blocks[f][blocks[f].Length/2]==MainConst.B_DOOR)
 						{
-							header=false;
+							canMove=false;
 							break;
 						}
 					}
 					else if(nonScrX<moveColumn)
 					{
 						int midLocation=blocks[f].Length/2;
-						for(int d=midLocation-fX;d<=midLocation;d++)
+						for(int d=midLocation-centerDistance;d<=midLocation;d++)
 						{
-							if(blocks[f][d]==9 || blocks[f][d]==8)
+							if(blocks[f][d]==MainConst.B_WALL || blocks[f][d]==MainConst.B_DOOR)
 							{
-								header=false;
+								canMove=false;
 								break;
 							}
 						}
-						if(!header)break;
+						if(!canMove)break;
 					}
 					else
 					{
 						int midLocation=blocks[f].Length/2;
-						for(int d=midLocation;d<midLocation+fX;d++)
+						for(int d=midLocation;d<midLocation+centerDistance;d++)
 						{
-							if(blocks[f][d]==9 || blocks[f][d]==8)
+							if(blocks[f][d]==MainConst.B_WALL || blocks[f][d]==MainConst.B_DOOR)
 							{
-								header=false;
+								canMove=false;
 								break;
 							}
 						}
-						if(!header)break;
+						if(!canMove)break;
 					}
 				}
 			}
@@ -566,43 +567,43 @@ namespace MakeDungeon.Controller
 				{
 					for(int s=bcX-1;s>nonScrX;s--)
 					{
-						if(blocks[nonScrY][s]==9 || blocks[nonScrY][s]==8)
+						if(blocks[nonScrY][s]==MainConst.B_WALL || blocks[nonScrY][s]==MainConst.B_DOOR)
 						{
-							header=false;
+							canMove=false;
 							break;
 						}
 					}
-					if(header)
+					if(canMove)
 						this.TurnLeft(bc);
 				}
 				else if(nonScrX>bcX)
 				{
 					for(int s=bcX+1;s<nonScrX;s++)
 					{
-						if(blocks[nonScrY][s]==9 || blocks[nonScrY][s]==8)
+						if(blocks[nonScrY][s]==MainConst.B_WALL || blocks[nonScrY][s]==MainConst.B_DOOR)
 						{
-							header=false;
+							canMove=false;
 							break;
 						}
 					}
-					if(header)
+					if(canMove)
 						this.TurnRight(bc);
 				}
 			}
 			else if(nonScrX==0)
 			{
 				//通路があるか
-				if(blocks[nonScrY][1]!=9 && blocks[nonScrY][1]!=8)
+				if(blocks[nonScrY][1]!=MainConst.B_WALL && blocks[nonScrY][1]!=MainConst.B_DOOR)
 				{
 					this.TurnBack(bc);
 				}
-				else if(blocks[nonScrY-1][bcX-1]!=9 && blocks[nonScrY-1][bcX-1]!=8)
+				else if(blocks[nonScrY-1][bcX-1]!=MainConst.B_WALL && blocks[nonScrY-1][bcX-1]!=MainConst.B_DOOR)
 				{
 					this.TurnLeft(bc);
 				}
 				else
 				{
-					header=false;
+					canMove=false;
 				}
 			}
 			else if(nonScrX==1)
@@ -612,22 +613,22 @@ namespace MakeDungeon.Controller
 			else
 			{
 				//通路があるか
-				if(blocks[nonScrY][1]!=9 && blocks[nonScrY][1]!=8)
+				if(blocks[nonScrY][1]!=MainConst.B_WALL && blocks[nonScrY][1]!=MainConst.B_DOOR)
 				{
 					this.TurnBack(bc);
 				}
-				else if(blocks[nonScrY-1][bcX+1]!=9 && blocks[nonScrY-1][bcX+1]!=8)
+				else if(blocks[nonScrY-1][bcX+1]!=MainConst.B_WALL && blocks[nonScrY-1][bcX+1]!=MainConst.B_DOOR)
 				{
 					this.TurnRight(bc);
 				}
 				else
 				{
-					header=false;//通路がない
+					canMove=false;//通路がない
 				}
 			}
 
 			//移動できる場合
-			if(header)
+			if(canMove)
 			{
 				//ボスのいる階で前方にボスがいる場合、モンスターは移動しない
 				if(bc.IsMonster() && bc.Floor%4==3 && this.IsExistFrontBoss(bc))return false;
@@ -639,12 +640,12 @@ namespace MakeDungeon.Controller
 					{
 						if(GetTpIndex(bc)!=-1)bc.UpdateLastSelect(GetTpIndex(bc));
 						this.Progress(bc);
-						return header;
+						return canMove;
 					}
 				}
 				bc.WaitCount++;
 			}
-			return header;
+			return canMove;
 		}
 	}
 }
