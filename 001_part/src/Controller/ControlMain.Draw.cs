@@ -82,33 +82,33 @@ namespace MakeDungeon.Controller
                         int md = 0;
                         int mol = 0;
                         int mor = 0;
-                        if (bIndex >= 0 && GetModeSub2nd() == 2)
+                        if (bIndex >= 0 && GetModeSub2nd() == S2_CMD_MONSTER)
                         {
                             switch (GetModeSub3rd())
                             {
                                 //ボス建築
-                                case 2:
+                                case S3_MNS_BOSS:
                                     mw = GetSelectingRoomBoss().Width / 2;
                                     md = GetSelectingRoomBoss().Depth / 2;
                                     mol = mw - (GetSelectingRoomBoss().Width % 2 == 0 ? 1 : 0);
                                     mor = md - (GetSelectingRoomBoss().Depth % 2 == 0 ? 1 : 0);
                                     break;
                                 //巣建築
-                                case 1:
+                                case S3_MNS_SET:
                                     mw = GetSelectingRoomNest().Width / 2;
                                     md = GetSelectingRoomNest().Depth / 2;
                                     mol = mw - (GetSelectingRoomNest().Width % 2 == 0 ? 1 : 0);
                                     mor = md - (GetSelectingRoomNest().Depth % 2 == 0 ? 1 : 0);
                                     break;
                                 //トラップ建築
-                                case 3:
+                                case S3_MNS_TRAP:
                                     mw = GetSelectingRoomTrap().Width / 2;
                                     md = GetSelectingRoomTrap().Depth / 2;
                                     mol = mw - (GetSelectingRoomTrap().Width % 2 == 0 ? 1 : 0);
                                     mor = md - (GetSelectingRoomTrap().Depth % 2 == 0 ? 1 : 0);
                                     break;
                                 //宝物庫建築
-                                case 4:
+                                case S3_MNS_TREASURE:
                                     mw = GetSelectingRoomTreasure().Width / 2;
                                     md = GetSelectingRoomTreasure().Depth / 2;
                                     mol = mw - (GetSelectingRoomTreasure().Width % 2 == 0 ? 1 : 0);
@@ -131,7 +131,7 @@ namespace MakeDungeon.Controller
                     else
                     {
                         //イベント中の強調表示
-                        if ((eId >= 37 && eId <= 39) &&
+                        if ((eId >= E_LAST_FLOOR_1 && eId <= E_LAST_FLOOR_3) &&
                             (k > 7 && k < 11 && j > 14 && j < 18))
                         {
                             SetColorRed();
@@ -147,17 +147,17 @@ namespace MakeDungeon.Controller
                     switch (part)
                     {
                         //道描画
-                        case 1:
+                        case MainConst.B_CORRIDOR:
                             DrawPart(map, floor, k - j - 1, k + j);
                             break;
 
                         //扉描画
-                        case 8:
+                        case MainConst.B_DOOR:
                             DrawPart(map, floor, k - j - 1, k + j);
                             //枠画像切り替え
-                            if (k == 0 || k == GetFloorMaxX() - 1 || j > 0 && GetFloorPart(k, j - 1) != 8
-                                && GetFloorPart(k, j - 1) != 9 || j == 0 && GetFloorPart(k, j + 1) != 8
-                                && GetFloorPart(k, j + 1) != 9)
+                            if (k == 0 || k == GetFloorMaxX() - 1 || j > 0 && GetFloorPart(k, j - 1) != MainConst.B_DOOR
+                                && GetFloorPart(k, j - 1) != MainConst.B_WALL || j == 0 && GetFloorPart(k, j + 1) != MainConst.B_DOOR
+                                && GetFloorPart(k, j + 1) != MainConst.B_WALL)
                             {
                                 //上下開き
                                 DrawPart(map, door1, k - j - 1, k + j, mSize / 2);
@@ -170,7 +170,7 @@ namespace MakeDungeon.Controller
                             break;
 
                         //階段上がり
-                        case 6:
+                        case MainConst.B_STAIR_UP:
                             DrawPart(map, floor, k - j - 1, k + j);
                             string stairU = stairU1;
 
@@ -179,63 +179,63 @@ namespace MakeDungeon.Controller
                             {
                                 if (j == 0)
                                 {
-                                    if (GetFloorPart(k + 1, j) != 9) { stairU = stairU2; }
+                                    if (GetFloorPart(k + 1, j) != MainConst.B_WALL) { stairU = stairU2; }
                                 }
                                 else if (j == GetFloorMaxY() - 1)
                                 {
-                                    stairU = (GetFloorPart(k + 1, j) == 9 ? stairU3 : stairU2);
+                                    stairU = (GetFloorPart(k + 1, j) == MainConst.B_WALL ? stairU3 : stairU2);
                                 }
-                                else if (GetFloorPart(k + 1, j) != 9) { stairU = stairU2; }
-                                else if (GetFloorPart(k, j - 1) != 9) { stairU = stairU3; }
+                                else if (GetFloorPart(k + 1, j) != MainConst.B_WALL) { stairU = stairU2; }
+                                else if (GetFloorPart(k, j - 1) != MainConst.B_WALL) { stairU = stairU3; }
                             }
                             //右端
                             else if (k == GetFloorMaxX() - 1)
                             {
                                 if (j == 0)
                                 {
-                                    if (GetFloorPart(k - 1, j) != 9) { stairU = stairU4; }
+                                    if (GetFloorPart(k - 1, j) != MainConst.B_WALL) { stairU = stairU4; }
                                 }
                                 else if (j == GetFloorMaxY() - 1)
                                 {
-                                    stairU = (GetFloorPart(k - 1, j) == 9 ? stairU3 : stairU4);
+                                    stairU = (GetFloorPart(k - 1, j) == MainConst.B_WALL ? stairU3 : stairU4);
                                 }
-                                else if (GetFloorPart(k - 1, j) != 9) { stairU = stairU4; }
-                                else if (GetFloorPart(k, j - 1) != 9) { stairU = stairU3; }
+                                else if (GetFloorPart(k - 1, j) != MainConst.B_WALL) { stairU = stairU4; }
+                                else if (GetFloorPart(k, j - 1) != MainConst.B_WALL) { stairU = stairU3; }
                             }
                             //中央
                             else
                             {
                                 if (j == 0)
                                 {
-                                    if (GetFloorPart(k, j + 1) == 9)
+                                    if (GetFloorPart(k, j + 1) == MainConst.B_WALL)
                                     {
-                                        if (GetFloorPart(k + 1, j) != 9) { stairU = stairU2; }
+                                        if (GetFloorPart(k + 1, j) != MainConst.B_WALL) { stairU = stairU2; }
                                         else { stairU = stairU4; }
                                     }
                                 }
                                 else if (j == GetFloorMaxY() - 1)
                                 {
-                                    if (GetFloorPart(k, j - 1) != 9) { stairU = stairU3; }
-                                    else if (GetFloorPart(k + 1, j) != 9) { stairU = stairU2; }
+                                    if (GetFloorPart(k, j - 1) != MainConst.B_WALL) { stairU = stairU3; }
+                                    else if (GetFloorPart(k + 1, j) != MainConst.B_WALL) { stairU = stairU2; }
                                     else { stairU = stairU3; }
                                 }
-                                else if (GetFloorPart(k - 1, j) == 9 && GetFloorPart(k + 1, j) != 9) { stairU = stairU2; }
-                                else if (GetFloorPart(k, j - 1) == 9 && GetFloorPart(k, j + 1) != 9) { stairU = stairU1; }
-                                else if (GetFloorPart(k + 1, j) == 9 && GetFloorPart(k - 1, j) != 9) { stairU = stairU4; }
-                                else if (GetFloorPart(k, j + 1) == 9 && GetFloorPart(k, j - 1) != 9) { stairU = stairU3; }
+                                else if (GetFloorPart(k - 1, j) == MainConst.B_WALL && GetFloorPart(k + 1, j) != MainConst.B_WALL) { stairU = stairU2; }
+                                else if (GetFloorPart(k, j - 1) == MainConst.B_WALL && GetFloorPart(k, j + 1) != MainConst.B_WALL) { stairU = stairU1; }
+                                else if (GetFloorPart(k + 1, j) == MainConst.B_WALL && GetFloorPart(k - 1, j) != MainConst.B_WALL) { stairU = stairU4; }
+                                else if (GetFloorPart(k, j + 1) == MainConst.B_WALL && GetFloorPart(k, j - 1) != MainConst.B_WALL) { stairU = stairU3; }
                             }
                             //枠描画
                             DrawPart(map, stairU, k - j - 1, k + j, mSize / 2);
                             break;
 
                         //階段下り
-                        case 7:
+                        case MainConst.B_STAIR_DOWN:
                             DrawPart(map, floor, k - j - 1, k + j);
                             DrawPart(map, stairD, k - j - 1, k + j);
                             break;
 
                         //壁描画
-                        case 9:
+                        case MainConst.B_WALL:
                             DrawPart(map, ((k + j) % 2 == 0 ? wall1 : wall2), k - j - 1, k + j, mSize / 2);
                             break;
                     }
@@ -250,8 +250,8 @@ namespace MakeDungeon.Controller
                             {
                                 //扉の向きを確定
                                 int door = 1;
-                                if (k > 0 && GetFloorPart(k - 1, j) != 9
-                                    || k < GetFloorMaxX() - 1 && GetFloorPart(k + 1, j) != 9)
+                                if (k > 0 && GetFloorPart(k - 1, j) != MainConst.B_WALL
+                                    || k < GetFloorMaxX() - 1 && GetFloorPart(k + 1, j) != MainConst.B_WALL)
                                 {
                                     door = 2;
                                 }
@@ -259,7 +259,7 @@ namespace MakeDungeon.Controller
                             }
                             //トラップ
                             else if (this.IsRoomTrap(i) 
-                                && this.GetRoomTrap(i).TrapKind != 4)
+                                && this.GetRoomTrap(i).TrapKind != MainConst.TRAP_SLEEP)
                             {
                                 DrawPart("part", GetRoom(i).ImageName, k - j - 1, k + j);
                             }
@@ -343,7 +343,7 @@ namespace MakeDungeon.Controller
         //部品描画
         private void DrawPart(String map, String name, int val0, int val1, int val2)
         {
-            DrawImage(LoadImageEx(map, name), (float)(mapStartX + mSize * val0), (float)(mapStartY - val2 + mSize / 2 * val1), (float)(mSize * 2), (float)(mSize + val2));
+            DrawImage(LoadImageEx(map, name), mapStartX + mSize * val0, mapStartY - val2 + mSize / 2 * val1, mSize * 2, mSize + val2);
         }
         //部品描画
         private void DrawPart(String map, String name, int val0, int val1)
@@ -373,7 +373,7 @@ namespace MakeDungeon.Controller
                         SetColorWhite();
                         break;
                 }
-                DrawImage(LoadImageEx(category, bc.ImageName), (float)(mapStartX + mSize * (x - y - 1)), (float)(mapStartY - mSize + mSize / 2 * (x + y)), (float)(mSize * 2), (float)(mSize * 2), 0, bc.Direction * 60, 60, 60);
+                DrawImage(LoadImageEx(category, bc.ImageName), mapStartX + mSize * (x - y - 1), mapStartY - mSize + mSize / 2 * (x + y), mSize * 2, mSize * 2, 0, bc.Direction * 60, 60, 60);
                 if (bc.IsBattle)
                 {
                     SetColorWhite();
@@ -384,19 +384,19 @@ namespace MakeDungeon.Controller
         //ボス描画
         private void DrawBoss(String category, String name, int val0, int val1, int val2)
         {
-            DrawImage(LoadImageEx(category, name), (float)(mapStartX + mSize * val0), (float)(mapStartY - val2 + mSize / 2 * val1), (float)(mSize * 6), (float)(mSize + val2));
+            DrawImage(LoadImageEx(category, name), mapStartX + mSize * val0, mapStartY - val2 + mSize / 2 * val1, mSize * 6, mSize + val2);
         }
         private void DrawPartCommon(String name, int val0, int val1, int val2)
         {
-            DrawImage(LoadImageCommon(name), (float)(mapStartX + mSize * val0), (float)(mapStartY - val2 + mSize / 2 * val1), (float)(mSize * 2), (float)(mSize + val2));
+            DrawImage(LoadImageCommon(name), mapStartX + mSize * val0, mapStartY - val2 + mSize / 2 * val1, mSize * 2, mSize + val2);
         }
 
         //描画
         public override void DrawEffect(GameTime gameTime)
         {
-            DrawPolygon(0);
+            DrawPolygon(COLOR_BOX__GLAY);
             SetColorWhite();
-            if (GetModeSub1st() != 3)
+            if (GetModeSub1st() != S1_GAMEOVER)
             {
                 //共通描画
                 DrawCommon(gameTime);
@@ -404,19 +404,19 @@ namespace MakeDungeon.Controller
             switch (GetModeSub1st())
             {
                 //メイン描画
-                case 1:
+                case S1_MAIN:
                     DrawEffectMain(gameTime);
                     break;
                 //コマンド描画
-                case 2:
+                case S1_COMMAND:
                     DrawEffectCommand(gameTime);
                     break;
                 //コマンド決定描画
-                case 4:
+                case S1_EVENT:
                     DrawEffectCommand(gameTime);
                     break;
                 //ゲームオーバー
-                case 3:
+                case S1_GAMEOVER:
                     DrawEffectGameOver();
                     break;
             }
@@ -512,19 +512,19 @@ namespace MakeDungeon.Controller
             switch (GetModeSub2nd())
             {
                 //建築
-                case 1:
+                case S2_CMD_BUILD:
                     DrawEffectBuild();
                     break;
                 //モンスター配置
-                case 2:
+                case S2_CMD_MONSTER:
                     DrawEffectMonster();
                     break;
                 //情報
-                case 3:
+                case S2_CMD_INFO:
                     DrawEffectInformation();
                     break;
                 //オプション
-                case 4:
+                case S2_CMD_OPTION:
                     DrawEffectOption();
                     break;
             }
@@ -543,12 +543,12 @@ namespace MakeDungeon.Controller
                 SetColorWhite();
                 DrawStringRight("" + GetGameEntity().Mana, 790, 89);
             }
-            else if (GetFloorNumber() == 1 && GetModeSub3rd() == 6)
+            else if (GetFloorNumber() == 1 && GetModeSub3rd() == MainConst.B_STAIR_UP)
             {
                 SetColorRed();
                 DrawString("CAN'T SET", 660, 89);
             }
-            else if (GetFloorNumber() == GetFloorCount() && GetModeSub3rd() == 7)
+            else if (GetFloorNumber() == GetFloorCount() && GetModeSub3rd() == MainConst.B_STAIR_DOWN)
             {
                 long m = GetGameEntity().Mana - 500 * (GetFloorCount() + 1);
                 if (m < 0)
@@ -578,7 +578,7 @@ namespace MakeDungeon.Controller
                 switch (GetModeSub3rd())
                 {
                     //Nestルーム描画
-                    case 1:
+                    case S3_MNS_SET:
                         this.DrawString("NAME", 190, MNS_START_Y + 2);
                         this.DrawString("COST", 370, MNS_START_Y + 2);
                         this.DrawString("MANA", 480, MNS_START_Y + 2);
@@ -600,14 +600,14 @@ namespace MakeDungeon.Controller
                         }
                         break;
                     //Bossルーム描画
-                    case 2:
+                    case S3_MNS_BOSS:
                         this.DrawString("NAME", 200, MNS_START_Y + 2);
                         this.DrawString("COST", 380, MNS_START_Y + 2);
                         this.DrawString("MANA", 530, MNS_START_Y + 2);
                         for (int i = 0; i < 4; ++i)
                         {
                             RoomBoss rb = this.GetSelectingRoomBoss(i);
-                            int ym = 120 + i * this.MNS_LIST_H;
+                            int ym = this.MNS_LIST_Y + i * this.MNS_LIST_H;
                             int mana = this.GetRoomBossMana();
                             SetColorWhite();
                             DrawBossForList("boss", rb.GetBossData().ImageName, this.MNS_LIST_X + 3, ym - 25);
@@ -617,7 +617,7 @@ namespace MakeDungeon.Controller
                         }
                         break;
                     //Trapボード描画
-                    case 3:
+                    case S3_MNS_TRAP:
                         this.DrawString("NAME", 200, this.MNS_START_Y + 2);
                         this.DrawString("COST", 350, this.MNS_START_Y + 2);
                         this.DrawString("MANA", 445, this.MNS_START_Y + 2);
@@ -626,14 +626,14 @@ namespace MakeDungeon.Controller
                             int ym = this.MNS_LIST_Y + i * this.MNS_LIST_H;
                             RoomTrap rt = this.GetSelectingRoomTrap(i);
                             SetColorWhite();
-                            DrawPartForList("part", rt.ImageName, this.MNS_LIST_X + 3, (rt.TrapKind != 4) ? ym - 10 : ym - 18);
+                            DrawPartForList("part", rt.ImageName, this.MNS_LIST_X + 3, (rt.TrapKind != MainConst.TRAP_SLEEP) ? ym - 10 : ym - 18);
                             this.DrawString(rt.Name, 200, ym);
                             this.DrawString(rt.Cost.ToString(), 363, ym);
                             this.DrawStringRight((rt.Mana * GetFloorNumber()).ToString(), 495, ym);
                         }
                         break;
                     //Treasureルーム作成
-                    case 4:
+                    case S3_MNS_TREASURE:
                         this.DrawString("NAME", 200, this.MNS_START_Y + 2);
                         this.DrawString("COST", 350, this.MNS_START_Y + 2);
                         this.DrawString("MANA", 445, this.MNS_START_Y + 2);
@@ -661,7 +661,7 @@ namespace MakeDungeon.Controller
                     switch (GetModeSub3rd())
                     {
                         //Nestルーム作成
-                        case 1:
+                        case S3_MNS_SET:
                             RoomNest rn = GetSelectingRoomNest();
                             if (x != -1 && y != -1)
                             {
@@ -671,7 +671,7 @@ namespace MakeDungeon.Controller
                             DrawRoomUpdateData(rn);
                             break;
                         //Bossルーム作成
-                        case 2:
+                        case S3_MNS_BOSS:
                             RoomBoss rb = GetSelectingRoomBoss();
                             if (x != -1 && y != -1)
                             {
@@ -681,12 +681,12 @@ namespace MakeDungeon.Controller
                             DrawRoomUpdateData(rb);
                             break;
                         //Trapルーム作成
-                        case 3:
+                        case S3_MNS_TRAP:
                             RoomTrap rt = GetSelectingRoomTrap();
                             if (x != -1 && y != -1)
                             {
                                 SetColor(Color.Coral);
-                                if (rt.TrapKind == 4)
+                                if (rt.TrapKind == MainConst.TRAP_SLEEP)
                                 {
                                     DrawPart("part", rt.ImageName, x - y - 1, x + y, mSize / 2);
                                 }
@@ -698,7 +698,7 @@ namespace MakeDungeon.Controller
                             DrawRoomUpdateData(rt);
                             break;
                         //Treasureルーム作成
-                        case 4:
+                        case S3_MNS_TREASURE:
                             RoomTreasure rtr = GetSelectingRoomTreasure();
                             if (x != -1 && y != -1)
                             {
@@ -716,7 +716,7 @@ namespace MakeDungeon.Controller
         // フロアのコストと所持マナを表示する
         private void DrawRoomUpdateData(RoomBase rb)
         {
-            if (GetModeSub1st() == 2 || GetModeSub1st() == 4 && eId == 9)
+            if (GetModeSub1st() == S1_COMMAND || GetModeSub1st() == S1_EVENT && eId == E_SET_MONSTER)
             {
                 this.SetColorWhite();
                 this.DrawString(rb.Name, 10, 84);

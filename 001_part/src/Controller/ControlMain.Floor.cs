@@ -20,16 +20,16 @@ namespace MakeDungeon.Controller {
 				return;
 			}
 			//info階層宝箱出力
-			if (this.GetModeSub3rd() == 1) {
+			if (this.GetModeSub3rd() == S3_INF_FLOOR) {
 				this.DrawString("地下" + (infoFloor + 1) + "階", 118, 91);
 				this.DrawString("COST", 670, 96);
 				this.DrawStringRight(GetFloorCost(infoFloor) + "/" + GetFloorCostMax(infoFloor), 790, 96);
 				//部屋情報とトラップと宝箱とキャラクター
 				int mCnt = 0;
-				int t1Cnt = 0;
-				int t2Cnt = 0;
-				int t3Cnt = 0;
-				int t4Cnt = 0;
+				int rare4Cnt = 0;
+				int rare1Cnt = 0;
+				int rare2Cnt = 0;
+				int rare3Cnt = 0;
 				int tr1 = 0;
 				int tr2 = 0;
 				int tr3 = 0;
@@ -69,13 +69,13 @@ namespace MakeDungeon.Controller {
 					} else if (GetRoom(infoFloor, i).IsTreasure()) {
 						byte rank = GetRoomTreasure(infoFloor, i).Rank;
 						if (rank == RoomTreasure.RARE4) {
-							t1Cnt++;
+							rare4Cnt++;
 						} else if (rank == RoomTreasure.RARE3) {
-							t4Cnt++;
+							rare3Cnt++;
 						} else if (rank == RoomTreasure.RARE2) {
-							t3Cnt++;
+							rare2Cnt++;
 						} else if (rank == RoomTreasure.RARE1) {
-							t2Cnt++;
+							rare1Cnt++;
 						}
 					}
 				}
@@ -116,16 +116,16 @@ namespace MakeDungeon.Controller {
 					int count = 0;
 					switch (rtr.Rank) {
 					case RoomTreasure.RARE4:
-						count = t1Cnt;
+						count = rare4Cnt;
 						break;
 					case RoomTreasure.RARE3:
-						count = t4Cnt;
+						count = rare3Cnt;
 						break;
 					case RoomTreasure.RARE2:
-						count = t3Cnt;
+						count = rare2Cnt;
 						break;
 					case RoomTreasure.RARE1:
-						count = t2Cnt;
+						count = rare1Cnt;
 						break;
 					}
 					this.DrawString(" × " + count, (i % 2 == 0 ? 625 : 730), (i > 1 ? 315 : 270));
@@ -146,16 +146,16 @@ namespace MakeDungeon.Controller {
                 this.DrawString("STATUS", 530, 86);
                 this.DrawString("ARRIVAL", 670, 86);
 
-                if (GetGameEntity().GetVenturerCount() > 8) {
+                if (GetGameEntity().GetVenturerCount() > DISP_COUNT_VENTURER) {
                     int height = 520;
                     //ページ移動
                     this.SetColorWhite();
                     this.DrawStringRight((bPage + 1).ToString(), 400, height);
                     DrawString("/", 405, height);
-                    this.DrawStringRight((GetLastPage(GetGameEntity().GetVenturerCount(), 8) + 1).ToString(), 435, height);
+                    this.DrawStringRight((GetLastPage(GetGameEntity().GetVenturerCount(), DISP_COUNT_VENTURER) + 1).ToString(), 435, height);
                 }
 
-                for (int i = 0, j = bPage * 8; i < 8 && j < GetGameEntity().GetVenturerCount(); ++i, ++j) {
+                for (int i = 0, j = bPage * DISP_COUNT_VENTURER; i < DISP_COUNT_VENTURER && j < GetGameEntity().GetVenturerCount(); ++i, ++j) {
 
                     int y = 115 + i * 50;
 
@@ -196,7 +196,6 @@ namespace MakeDungeon.Controller {
 				this.DrawString("Max", 490, 210);
 			}
 			else if (this.GetModeSub3rd() == S3_OPT_LOAD || this.GetModeSub3rd() == S3_OPT_SAVE) {
-				int svCnt = this.GetSaveDataNumber();
 				for (int i = 0, svDataCnt = 0; i < 10; ++i) {
 					this.SetColorWhite();
 					this.DrawStringRight((i + 1) + ":", 159, 98 + i * 45);
@@ -628,16 +627,16 @@ namespace MakeDungeon.Controller {
 			return GetListNumber(10, GetGameEntity().GetRoomTrapCount());
 		}
 
-		private int GetListNumber(int num, int max) {
-			int count = -1;
-			for (int i = 0, j = bPage * num; i < 10 && j < max; ++i, j++) {
+		private int GetListNumber(int size, int max) {
+			int index = -1;
+			for (int i = 0, j = bPage * size; i < 10 && j < max; ++i, j++) {
 				if (this.GetMouseX() > 150 && this.GetMouseX() < 795 &&
 					this.GetMouseY() > 90 + i * 50 && this.GetMouseY() < 90 + (i + 1) * 50) {
-					count = j;
+					index = j;
 					break;
 				}
 			}
-			return count;
+			return index;
 		}
 		/*
 		 * 以上は登録数ごとに変動するボタン

@@ -59,16 +59,16 @@ namespace MakeDungeon.Controller
 
             switch (GetModeSub3rd())
             {
-                case 2:
+                case S3_MNS_BOSS:
                     index = GetBossIndex();
                     break;
-                case 1:
+                case S3_MNS_SET:
                     index = GetMonsterIndex();
                     break;
-                case 3:
+                case S3_MNS_TRAP:
                     index = GetTrapIndex();
                     break;
-                case 4:
+                case S3_MNS_TREASURE:
                     index = GetTreasureIndex();
                     break;
             }
@@ -134,50 +134,50 @@ namespace MakeDungeon.Controller
             bool isUpd = id > 0;
             switch (id)
             {
-                case 4:
+                case C_DOWN_1:
                     PlaySEClick();
                     FloorDown();
 
                     UpdatePolygon();
                     break;
-                case 5:
+                case C_DOWN_5:
                     PlaySEClick();
                     FloorDown5();
 
                     UpdatePolygon();
                     break;
-                case 6:
+                case C_DOWN_MAX:
                     PlaySEClick();
                     FloorReset();
 
                     UpdatePolygon();
                     break;
-                case 1:
+                case C_UP_1:
                     PlaySEClick();
                     FloorUp();
 
                     UpdatePolygon();
                     break;
-                case 2:
+                case C_UP_5:
                     PlaySEClick();
                     FloorUp5();
 
                     UpdatePolygon();
                     break;
-                case 3:
+                case C_UP_MAX:
                     PlaySEClick();
                     FloorLast();
 
                     UpdatePolygon();
                     break;
-                case 7:
+                case C_EXPANSION:
                     if (mSize < 30)
                     {
                         PlaySEClick();
                         mSize += 2;
                     }
                     break;
-                case 8:
+                case C_REDUCTION:
                     if (mSize > 10)
                     {
                         PlaySEClick();
@@ -559,13 +559,13 @@ namespace MakeDungeon.Controller
                         int lvof = 0;
                         for (int i = 0; i < GetGameEntity().GetRoomNestCount(); i++)
                         {
-                            RoomNest k = GetSelectingRoomNest(i);
-                            if (k.GetMaxCount(GetFloorNumber()) > 0)
+                            RoomNest rn = GetSelectingRoomNest(i);
+                            if (rn.GetMaxCount(GetFloorNumber()) > 0)
                             {
                                 int y = MNS_LIST_Y + lvof * MNS_LIST_H;
                                 if (GetMouseX() > MNS_LIST_X && GetMouseX() < MNS_LIST_X2 && GetMouseY() >= (y - 17) && GetMouseY() < (y + 33))
                                 {
-                                    if (GetGameEntity().Mana - k.Mana < 0 || k.Cost + GetFloorCost() > GetFloorCostMax() || k.GetMaxCount(GetFloorNumber()) < 1)
+                                    if (GetGameEntity().Mana - rn.Mana < 0 || rn.Cost + GetFloorCost() > GetFloorCostMax() || rn.GetMaxCount(GetFloorNumber()) < 1)
                                     {
                                         // mana不足
                                         SetColorGray();
@@ -585,13 +585,12 @@ namespace MakeDungeon.Controller
                         SetBox(MNS_START_X, MNS_START_Y, MNS_START_W, 235, COLOR_BOX__GLAY);
                         for (int i = 0; i < 4; i++)
                         {
-                            RoomBoss boss = GetSelectingRoomBoss(i);
-                            int y = 120 + i * MNS_LIST_H;
-                            int man = GetRoomBossMana();
+                            int y = MNS_LIST_Y + i * MNS_LIST_H;
+                            int mana = GetRoomBossMana();
 
                             if (GetMouseX() > MNS_LIST_X && GetMouseX() < MNS_LIST_X2 && GetMouseY() >= (y - 17) && GetMouseY() < (y + 33))
                             {
-                                if (GetGameEntity().Mana - man < 0 || GetFloorCost() + GetFloorCostMax() > GetFloorCostMax())
+                                if (GetGameEntity().Mana - mana < 0 || GetFloorCost() + GetFloorCostMax() > GetFloorCostMax())
                                 {
                                     SetColorGray();
                                 }
@@ -651,7 +650,7 @@ namespace MakeDungeon.Controller
             {
                 int moox = GetMouseOverMeasureX();
                 int mooy = GetMouseOverMeasureY();
-                if (moox != -1 && mooy != -1 && GetModeSub3rd() != 5)
+                if (moox != -1 && mooy != -1 && GetModeSub3rd() != S3_MNS_DELETE)
                 {
                     SetBox(5, 81, 150, 150, COLOR_BOX__GLAY);
                 }
@@ -700,7 +699,7 @@ namespace MakeDungeon.Controller
             else if (GetModeSub3rd() == S3_INF_VENTURER)
             {
                 SetBox(110, 81, 685, 465, COLOR_BOX__GLAY);
-                if (GetGameEntity().GetVenturerCount() > 8)
+                if (GetGameEntity().GetVenturerCount() > DISP_COUNT_VENTURER)
                 {
                     SetPolygonButton(blLpg, COLOR_BOX__GLAY);
                 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using MakeDungeon;
+using MakeDungeon.Const;
 using GameCommon.Entity;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -22,18 +23,18 @@ namespace MakeDungeon.Controller
 			if (blMns == null)
 			{
 				blMns = new ButtonList(90, 35);
-				blMns.SetButton(1, "召喚", 5, 85);
-				blMns.SetButton(3, "罠", 5, 125);
-				blMns.SetButton(4, "宝箱", 5, 165);
+				blMns.SetButton(S3_MNS_SET, "召喚", 5, 85);
+				blMns.SetButton(S3_MNS_TRAP, "罠", 5, 125);
+				blMns.SetButton(S3_MNS_TREASURE, "宝箱", 5, 165);
 				if (GetFloorNumber() % 4 == 0)
 				{
-					blMns.SetButton(2, "ボス", 5, 205);
-					blMns.SetButton(5, "削除", 5, 245);
+					blMns.SetButton(S3_MNS_BOSS, "ボス", 5, 205);
+					blMns.SetButton(S3_MNS_DELETE, "削除", 5, 245);
 					blMns.SetButton(0, "戻る", 5, 285);
 				}
 				else 
 				{
-					blMns.SetButton(5, "削除", 5, 205);
+					blMns.SetButton(S3_MNS_DELETE, "削除", 5, 205);
 					blMns.SetButton(0, "戻る", 5, 245);
 				}
 				UpdatePolygon();
@@ -50,7 +51,7 @@ namespace MakeDungeon.Controller
 					blMns = null;
 				}
 
-				if (GetModeSub3rd() == 5)
+				if (GetModeSub3rd() == S3_MNS_DELETE)
 				{
 					SelectModeSub4th();
 				}
@@ -82,7 +83,7 @@ namespace MakeDungeon.Controller
 					{
 						switch (GetModeSub3rd())
 						{
-							case 2:
+							case S3_MNS_BOSS:
 								// ボス
 								bIndex = GetBossIndex();
 								if (bIndex == -1) 
@@ -91,8 +92,7 @@ namespace MakeDungeon.Controller
 								}
 								
 								// マナチェック
-								Int32 bossCost = GetRoomBossMana();
-								if (GetGameEntity().Mana - bossCost < 0)
+								if (GetGameEntity().Mana - GetRoomBossMana() < 0)
 								{
 									SetErrorMessage("マナが不足しています。");
 									return;
@@ -106,7 +106,7 @@ namespace MakeDungeon.Controller
 								SelectModeSub4th();
 								UpdatePolygon();
 								break;
-							case 1:
+							case S3_MNS_SET:
 								// 召喚(モンスター)
 								if (UpdateMonsterList())
 								{
@@ -147,7 +147,7 @@ namespace MakeDungeon.Controller
 								SelectModeSub4th();
 								UpdatePolygon();
 								break;
-							case 3:
+							case S3_MNS_TRAP:
 								// 罠
 								bIndex = GetTrapIndex();
 								if (bIndex == -1)
@@ -169,7 +169,7 @@ namespace MakeDungeon.Controller
 								SelectModeSub4th();
 								UpdatePolygon();
 								break;
-							case 4:
+							case S3_MNS_TREASURE:
 								// 宝箱
 								bIndex = GetTreasureIndex();
 								if (bIndex == -1)
@@ -205,7 +205,7 @@ namespace MakeDungeon.Controller
 							{
 								ClearModeSub2nd();
 							}
-							else if (GetModeSub3rd() == 5)
+							else if (GetModeSub3rd() == S3_MNS_DELETE)
 							{
 								SelectModeSub4th();
 							}
@@ -243,7 +243,7 @@ namespace MakeDungeon.Controller
 					Int32 mouseY = GetMouseOverMeasureY();
 					if (mouseX != -1 && mouseY != -1)
 					{
-						if (GetModeSub3rd() == 5)
+						if (GetModeSub3rd() == S3_MNS_DELETE)
 						{
 							for (int i = 0; i < GetRoomCount(); i++)
 							{
@@ -264,7 +264,7 @@ namespace MakeDungeon.Controller
 								}
 							}
 						}
-						else if (GetFloorPart(mouseX, mouseY) == 1)
+						else if (GetFloorPart(mouseX, mouseY) == MainConst.B_CORRIDOR)
 						{
 							// 中央の座標計算
 							Int32 centerWidth = 0;
@@ -276,28 +276,28 @@ namespace MakeDungeon.Controller
 							switch (GetModeSub3rd())
 							{
 								// ボスの場合
-								case 2:
+								case S3_MNS_BOSS:
 									centerWidth = GetSelectingRoomBoss().Width / 2;
 									centerDepth = GetSelectingRoomBoss().Depth / 2;
 									startX = centerWidth - (GetSelectingRoomBoss().Width % 2 != 0 ? 0 : 1);
 									startY = centerDepth - (GetSelectingRoomBoss().Depth % 2 != 0 ? 0 : 1);
 									break;
 								// 召喚の場合
-								case 1:
+								case S3_MNS_SET:
 									centerWidth = GetSelectingRoomNest().Width / 2;
 									centerDepth = GetSelectingRoomNest().Depth / 2;
 									startX = centerWidth - (GetSelectingRoomNest().Width % 2 != 0 ? 0 : 1);
 									startY = centerDepth - (GetSelectingRoomNest().Depth % 2 != 0 ? 0 : 1);
 									break;
 								// 罠
-								case 3:
+								case S3_MNS_TRAP:
 									centerWidth = GetSelectingRoomTrap().Width / 2;
 									centerDepth = GetSelectingRoomTrap().Depth / 2;
 									startX = centerWidth - (GetSelectingRoomTrap().Width % 2 != 0 ? 0 : 1);
 									startY = centerDepth - (GetSelectingRoomTrap().Depth % 2 != 0 ? 0 : 1);
 									break;
 								// 宝箱
-								case 4:
+								case S3_MNS_TREASURE:
 									centerWidth = GetSelectingRoomTreasure().Width / 2;
 									centerDepth = GetSelectingRoomTreasure().Depth / 2;
 									startX = centerWidth - (GetSelectingRoomTreasure().Width % 2 != 0 ? 0 : 1);
@@ -310,7 +310,7 @@ namespace MakeDungeon.Controller
 							{
 								for (Int32 j = mouseY - startY; j <= mouseY + centerDepth; j++)
 								{
-									if (i < 0 || j < 0 || i >= GetFloorMaxX() || j >= GetFloorMaxY() || GetFloorPart(i, j) != 1
+									if (i < 0 || j < 0 || i >= GetFloorMaxX() || j >= GetFloorMaxY() || GetFloorPart(i, j) != MainConst.B_CORRIDOR
 											|| IsExistRoom(i, j))
 									{
 										SetErrorMessage("配置出来ません。");
@@ -330,7 +330,7 @@ namespace MakeDungeon.Controller
 								switch (GetModeSub3rd())
 								{
 									// ボスの場合
-									case 2:
+									case S3_MNS_BOSS:
 										Int32 bCost = GetRoomBossMana();
 										if (GetGameEntity().Mana - bCost >= 0 && GetFloorCost() + GetFloorCostMax() <= GetFloorCostMax())
 										{
@@ -347,7 +347,7 @@ namespace MakeDungeon.Controller
 										}
 										break;
 									// 召喚の場合
-									case 1:
+									case S3_MNS_SET:
 										if (GetGameEntity().Mana - GetSelectingRoomNest().Mana >= 0 && GetFloorCost() + GetSelectingRoomNest().Cost <= GetFloorCostMax())
 										{
 											// フロア面積チェック
@@ -356,7 +356,7 @@ namespace MakeDungeon.Controller
 											{
 												for (int j = 0; j < GetFloorMaxY(); j++)
 												{
-													if (GetFloorPart(i, j) != 9)
+													if (GetFloorPart(i, j) != MainConst.B_WALL)
 													{
 														freeFloorCount++;
 													}
@@ -382,22 +382,22 @@ namespace MakeDungeon.Controller
 										}
 										break;
 									// 罠の場合
-									case 3:
+									case S3_MNS_TRAP:
 										if (GetGameEntity().Mana - GetSelectingRoomTrap().Mana * GetFloorNumber() >= 0 && GetFloorCost() + GetSelectingRoomTrap().Cost <= GetFloorCostMax())
 										{
 											// 階下り罠の場合階段チェック
 											bool isError = false;
-											if (GetSelectingRoomTrap().TrapKind == 5)
+											if (GetSelectingRoomTrap().TrapKind == MainConst.TRAP_PIT)
 											{
 												if (GetFloorNumber() == GetFloorCount()
-														|| (GetFloorNumber() == 19 && GetFloorPart(GetFloorNumber(), mouseX, mouseY) != 1))
+														|| (GetFloorNumber() == 19 && GetFloorPart(GetFloorNumber(), mouseX, mouseY) != MainConst.B_CORRIDOR))
 												{
 													SetErrorMessage("配置出来ません。");
 													isError = true;
 												}
 												else
 												{
-													SetFloorPart(GetFloorNumber(), mouseX, mouseY, 1);
+													SetFloorPart(GetFloorNumber(), mouseX, mouseY, MainConst.B_CORRIDOR);
 												}
 											}
 											if (isError)
@@ -418,7 +418,7 @@ namespace MakeDungeon.Controller
 										}
 										break;
 									// 宝箱の場合
-									case 4:
+									case S3_MNS_TREASURE:
 										if (GetGameEntity().Mana - GetSelectingRoomTreasure().Mana >= 0)
 										{
 											// マナ減らす
@@ -472,7 +472,7 @@ namespace MakeDungeon.Controller
 		/// <returns>リスト内のインデックス移動した場合はtrue、そうでない場合はfalse</returns>
 		private Boolean UpdateBossList()
 		{
-			return ControlPage(GetGameEntity().GetRoomBossCount(), 8);
+			return ControlPage(GetGameEntity().GetRoomBossCount(), DISP_COUNT_BOSS);
 		}
 
 		/// <summary>
@@ -481,7 +481,7 @@ namespace MakeDungeon.Controller
 		/// <returns>リスト内のインデックス移動した場合はtrue、そうでない場合はfalse</returns>
 		private Boolean UpdateMonsterList()
 		{
-			return ControlPage(GetGameEntity().GetRoomNestCount(), 8);
+			return ControlPage(GetGameEntity().GetRoomNestCount(), DISP_COUNT_MONSTER);
 		}
 
 		/// <summary>
@@ -500,25 +500,25 @@ namespace MakeDungeon.Controller
 				switch (bId)
 				{
 					// ラスト
-					case 4:
+					case P_END:
 						bPage = lastPage;
 						break;
 					// ネクスト
-					case 2:
+					case P_NEXT:
 						if (bPage < lastPage)
 						{
 							bPage++;
 						}
 						break;
 					// バック
-					case 1:
+					case P_PREV:
 						if (bPage > 0)
 						{
 							bPage--;
 						}
 						break;
 					// ファースト
-					case 3:
+					case P_START:
 						bPage = 0;
 						break;
 					// リターン
@@ -539,8 +539,8 @@ namespace MakeDungeon.Controller
 			if (blInf == null)
 			{
 				blInf = new ButtonList(90, 35);
-				blInf.SetButton(1, "フロア", 5, 85);
-				blInf.SetButton(2, "冒険者", 5, 125);
+				blInf.SetButton(S3_INF_FLOOR, "フロア", 5, 85);
+				blInf.SetButton(S3_INF_VENTURER, "冒険者", 5, 125);
 				blInf.SetButton(0, "戻る", 5, 165);
 				UpdatePolygon();
 			}
@@ -549,13 +549,13 @@ namespace MakeDungeon.Controller
 			if (IsDefaultModeSub3rd())
 			{
 				UpdateSelect3rd(blInf);
-				if (GetModeSub3rd() == 1)
+				if (GetModeSub3rd() == S3_INF_FLOOR)
 				{
 					// 選択したらフロア数を現在のフロアに
 					infoFloor = (byte)(GetFloor().GetFloorNumber() - 1);
 					return;
 				}
-				else if (GetModeSub3rd() == 2)
+				else if (GetModeSub3rd() == S3_INF_VENTURER)
 				{
 					bPage = 0;
 					return;
@@ -583,11 +583,11 @@ namespace MakeDungeon.Controller
 
 					switch (GetModeSub3rd())
 					{
-						case 1:
+						case S3_INF_FLOOR:
 							switch (GetButtonId(blFlrInf))
 							{
 								// 一個減らす
-								case 4:
+								case C_DOWN_1:
 									PlaySEClick();
 									
 									if (infoFloor <= 0)
@@ -598,21 +598,21 @@ namespace MakeDungeon.Controller
 									UpdatePolygon();
 									break;
 								// 5個減らす
-								case 5:
+								case C_DOWN_5:
 									PlaySEClick();
 									
 									infoFloor = (byte)(infoFloor < 5 ? 0 : infoFloor - 5);
 									UpdatePolygon();
 									break;
 								// 1Fに
-								case 6:
+								case C_DOWN_MAX:
 									PlaySEClick();
 									
 									infoFloor = 0;
 									UpdatePolygon();
 									break;
 								// 一個増やす
-								case 1:
+								case C_UP_1:
 									PlaySEClick();
 									
 									if (infoFloor >= GetFloorCount() - 1)
@@ -623,13 +623,13 @@ namespace MakeDungeon.Controller
 									UpdatePolygon();
 									break;
 								// 5個増やす
-								case 2:
+								case C_UP_5:
 									PlaySEClick();
 									infoFloor = (byte)(infoFloor + 5 > GetFloorCount() - 1 ? GetFloorCount() - 1: infoFloor + 5);
 									UpdatePolygon();
 									break;
 								// 最上階へ
-								case 3:
+								case C_UP_MAX:
 									PlaySEClick();
 									infoFloor = (byte)(GetFloorCount() - 1);
 									UpdatePolygon();
@@ -644,7 +644,7 @@ namespace MakeDungeon.Controller
 							}
 							break;
 						// 冒険者
-						case 2:
+						case S3_INF_VENTURER:
 							if (ClickButton3rd(blInf))
 							{
 								bPage = 0;
@@ -659,7 +659,7 @@ namespace MakeDungeon.Controller
 							else
 							{
 								// ページング処理
-								if (ControlPage(GetGameEntity().GetVenturerCount(), 8)
+								if (ControlPage(GetGameEntity().GetVenturerCount(), DISP_COUNT_VENTURER)
 										|| GetButtonId(blLpg) != 0)
 								{
 									break;
@@ -675,7 +675,7 @@ namespace MakeDungeon.Controller
 				else
 				{
 					ChangeSelectBLCmd();
-					if (GetModeSub3rd() == 1)
+					if (GetModeSub3rd() == S3_INF_FLOOR)
 					{
 						ChangeSelectBLFlrInf();
 					}
@@ -698,10 +698,10 @@ namespace MakeDungeon.Controller
 			if (blOpt == null)
 			{
 				blOpt = new ButtonList(90, 35);
-				blOpt.SetButton(1, "セーブ", 5, 85);
-				blOpt.SetButton(2, "ロード", 5, 125);
-				blOpt.SetButton(3, "タイトルへ", 5, 165);
-				blOpt.SetButton(4, "環境設定", 5, 205);
+				blOpt.SetButton(S3_OPT_SAVE, "セーブ", 5, 85);
+				blOpt.SetButton(S3_OPT_LOAD, "ロード", 5, 125);
+				blOpt.SetButton(S3_OPT_TITLE, "タイトルへ", 5, 165);
+				blOpt.SetButton(S3_OPT_ALL, "環境設定", 5, 205);
 				blOpt.SetButton(0, "戻る", 5, 245);
 				UpdatePolygon();
 			}
@@ -748,7 +748,7 @@ namespace MakeDungeon.Controller
 						return;
 					}
 
-					if (GetModeSub3rd() == 4)
+					if (GetModeSub3rd() == S3_OPT_ALL)
 					{
 						for (int i = 0; i < 10; i++)
 						{
@@ -793,7 +793,7 @@ namespace MakeDungeon.Controller
 					switch (GetModeSub3rd())
 					{
 						// セーブ
-						case 1:
+						case S3_OPT_SAVE:
 							if (isExist)
 							{
 								confirmMsg.Add((sIndex + 1) + "番のデータに上書きします。");
@@ -808,7 +808,7 @@ namespace MakeDungeon.Controller
 							UpdatePolygon();
 							break;
 						// ロード
-						case 2:
+						case S3_OPT_LOAD:
 							if (isExist)
 							{
 								confirmMsg.Add((sIndex + 1) + "番のデータを読込みます。");
@@ -838,7 +838,7 @@ namespace MakeDungeon.Controller
 				if (IsClickRB() || (IsClickLB() && GetButtonId(blCfm) == 2))
 				{
 					confirmMsg = new ArrayList();
-					if (GetModeSub3rd() == 3)
+					if (GetModeSub3rd() == S3_OPT_TITLE)
 					{
 						ClearModeSub3rd();
 					}
@@ -854,12 +854,12 @@ namespace MakeDungeon.Controller
 					switch (GetModeSub3rd())
 					{
 						// タイトルへ
-						case 3:
+						case S3_OPT_TITLE:
 							InitCtrlTitle();
 							ModeTitle();
 							break;
 						// セーブ
-						case 1:
+						case S3_OPT_SAVE:
 							Save(sIndex);
 							
 							SetErrorMessage("セーブが完了しました");
@@ -869,7 +869,7 @@ namespace MakeDungeon.Controller
 							sIndex = -1;
 							break;
 						// ロード
-						case 2:
+						case S3_OPT_LOAD:
 							Load(sIndex);
 
 							SetErrorMessage("ロードが完了しました");
@@ -890,12 +890,12 @@ namespace MakeDungeon.Controller
 		/// </summary>
 		private void Select3rdOption()
 		{
-			if (GetModeSub3rd() == 2 || GetModeSub3rd() == 1)
+			if (GetModeSub3rd() == S3_OPT_LOAD || GetModeSub3rd() == S3_OPT_SAVE)
 			{
 				GetGameEntity().RemoveSaveData();
 				GetSaveList();
 			}
-			else if (GetModeSub3rd() == 3)
+			else if (GetModeSub3rd() == S3_OPT_TITLE)
 			{
 				confirmMsg.Add("タイトルへ戻ります。");
 				confirmMsg.Add("よろしいですか？");
@@ -940,10 +940,10 @@ namespace MakeDungeon.Controller
 			{
 				blCmd = new ButtonList(90, 35);
 				blCmd.SetButton(0, "進行", 5, 40);
-				blCmd.SetButton(1, "建築", 100, 40);
-				blCmd.SetButton(2, "施設", 195, 40);
-				blCmd.SetButton(3, "情報", 290, 40);
-				blCmd.SetButton(4, "設定", 385, 40);
+				blCmd.SetButton(S2_CMD_BUILD, "建築", 100, 40);
+				blCmd.SetButton(S2_CMD_MONSTER, "施設", 195, 40);
+				blCmd.SetButton(S2_CMD_INFO, "情報", 290, 40);
+				blCmd.SetButton(S2_CMD_OPTION, "設定", 385, 40);
 				UpdatePolygon();
 			}
 			
@@ -968,7 +968,7 @@ namespace MakeDungeon.Controller
 					case 8:
 						break;
 					// チュートリアルダンジョンコマンド
-					case 3:
+					case E_SELECT_BUILD:
 						if (IsDefaultModeSub2nd())
 						{
 							if (IsClickLB())
@@ -977,19 +977,19 @@ namespace MakeDungeon.Controller
 								if (GetButtonId(blCmd) != -1)
 								{
 									// 建築クリック
-									if (GetButtonId(blCmd) == 1)
+									if (GetButtonId(blCmd) == S2_CMD_BUILD)
 									{
 										// 建築コマンドボタンの作成
 										PlaySEClick();
 
 										blBld = new ButtonList(75, 35);
-										blBld.SetButton(1, "通路", 5, 85);
-										blBld.SetButton(9, "壁", 5, 125);
-										blBld.SetButton(8, "扉", 5, 165);
-										blBld.SetButton(7, "下り階段", 5, 205);
-										blBld.SetButton(6, "上り階段", 5, 245);
+										blBld.SetButton(MainConst.B_CORRIDOR, "通路", 5, 85);
+										blBld.SetButton(MainConst.B_WALL, "壁", 5, 125);
+										blBld.SetButton(MainConst.B_DOOR, "扉", 5, 165);
+										blBld.SetButton(MainConst.B_STAIR_DOWN, "下り階段", 5, 205);
+										blBld.SetButton(MainConst.B_STAIR_UP, "上り階段", 5, 245);
 										blBld.SetButton(0, "戻る", 5, 285);
-										SetModeSub2nd(1);
+										SetModeSub2nd(S2_CMD_BUILD);
 										UpdatePolygon();
 									}
 									// 建築以外
@@ -1011,9 +1011,9 @@ namespace MakeDungeon.Controller
 								if (GetButtonId(blBld) != -1)
 								{
 									PlaySEClick();
-									if (GetButtonId(blBld) == 1)
+									if (GetButtonId(blBld) == MainConst.B_CORRIDOR)
 									{
-										SetModeSub3rd(1);
+										SetModeSub3rd(MainConst.B_CORRIDOR);
 										UpdatePolygon();
 										InitEventData(eId + 1);
 									}
@@ -1030,18 +1030,18 @@ namespace MakeDungeon.Controller
 						}
 						break;
 					// チュートリアル通路作成
-					case 5:
+					case E_SELECT_WALL:
 						if (IsClickLB())
 						{
 							// 配置情報取得
 							Int32 mouseX = GetMouseOverMeasureX();
 							Int32 mouseY = GetMouseOverMeasureY();
 
-							if (mouseX != -1 && mouseY != -1 && GetFloorPart(mouseX, mouseY) == 9)
+							if (mouseX != -1 && mouseY != -1 && GetFloorPart(mouseX, mouseY) == MainConst.B_WALL)
 							{
 								// ダンジョンの作成
 								GetGameEntity().Mana -= 1;
-								SetFloorPart(mouseX, mouseY, 1);
+								SetFloorPart(mouseX, mouseY, MainConst.B_CORRIDOR);
 								ClearModeSub2nd();
 								ClearModeSub3rd();
 								blBld = null;
@@ -1051,24 +1051,24 @@ namespace MakeDungeon.Controller
 						}
 						break;
 					// チュートリアル召喚コマンド
-					case 7:
+					case E_SELECT_MONSTER:
 						if (IsDefaultModeSub2nd())
 						{
 							if (IsClickLB())
 							{
 								// 「施設」を選択したら次へ
-								if (GetButtonId(blCmd) == 2)
+								if (GetButtonId(blCmd) == S2_CMD_MONSTER)
 								{
 									// 施設コマンドボタンの作成
 									PlaySEClick();
 
 									blMns = new ButtonList(90, 35);
-									blMns.SetButton(1, "召喚", 5, 85);
-									blMns.SetButton(3, "罠", 5, 125);
-									blMns.SetButton(4, "宝箱", 5, 165);
-									blMns.SetButton(5, "削除", 5, 205);
+									blMns.SetButton(S3_MNS_SET, "召喚", 5, 85);
+									blMns.SetButton(S3_MNS_TRAP, "罠", 5, 125);
+									blMns.SetButton(S3_MNS_TREASURE, "宝箱", 5, 165);
+									blMns.SetButton(S3_MNS_DELETE, "削除", 5, 205);
 									blMns.SetButton(0, "戻る", 5, 245);
-									SetModeSub2nd(2);
+									SetModeSub2nd(S2_CMD_MONSTER);
 									UpdatePolygon();
 								}
 								// 施設以外
@@ -1089,9 +1089,9 @@ namespace MakeDungeon.Controller
 								// 召喚ボタンを選択したら次へ
 								if (GetButtonId(blMns) != -1)
 								{
-									if (GetButtonId(blMns) == 1)
+									if (GetButtonId(blMns) == S3_MNS_SET)
 									{
-										SetModeSub3rd(1);
+										SetModeSub3rd(S3_MNS_SET);
 										UpdatePolygon();
 									}
 									else
@@ -1131,14 +1131,14 @@ namespace MakeDungeon.Controller
 						}
 						break;
 					// チュートリアル部屋作成
-					case 9:
+					case E_SET_MONSTER:
 						if (IsClickLB())
 						{
 							// 配置情報取得
 							Int32 mouseX = GetMouseOverMeasureX();
 							Int32 mouseY = GetMouseOverMeasureY();
 
-							if (mouseX != -1 && mouseY != -1 && GetFloorPart(mouseX, mouseY) == 1)
+							if (mouseX != -1 && mouseY != -1 && GetFloorPart(mouseX, mouseY) == MainConst.B_CORRIDOR)
 							{
 								GetGameEntity().Mana -= 100;
 								AddRoomNest(0, (byte)mouseX, (byte)mouseY);
@@ -1156,7 +1156,7 @@ namespace MakeDungeon.Controller
 						}
 						break;
 					// チュートリアルバトル開始前
-					case 12:
+					case E_PAST_TIME:
 						if (IsDefaultModeSub2nd())
 						{
 							// 進行を選択したら次へ
@@ -1198,7 +1198,7 @@ namespace MakeDungeon.Controller
 						}
 						break;
 					// チュートリアルバトル開始前
-					case 38:
+					case E_LAST_FLOOR_2:
 						mapStartX = 619;
 						mapStartY = -99;
 						if (IsClickLB())
@@ -1263,7 +1263,7 @@ namespace MakeDungeon.Controller
 									{
 										if (i > 2 || j > 2)
 										{
-											SetFloorPart(i, j, 9);
+											SetFloorPart(i, j, MainConst.B_WALL);
 										}
 									}
 								}
@@ -1277,7 +1277,7 @@ namespace MakeDungeon.Controller
 
 							// ゲームに戻る
 							InitEventData(-1);
-							SetModeSub1st(2);
+							SetModeSub1st(S1_COMMAND);
 							UpdatePolygon();
 						}
 					}

@@ -9,6 +9,7 @@ using GameCommon.Entity;
 
 using MakeDungeon.Entity;
 using MakeDungeon.Character;
+using MakeDungeon.Const;
 
 /// <summary>
 ///●メインコントローラークラスです。
@@ -188,29 +189,29 @@ namespace MakeDungeon.Controller
       this.InitController();
 
       blFlr = new ButtonList(65, 25);
-      blFlr.SetButton(6, "最上階", 240, 569);
-      blFlr.SetButton(5, "5階上", 308, 569);
-      blFlr.SetButton(4, "上階", 376, 569);
-      blFlr.SetButton(1, "下階", 444, 569);
-      blFlr.SetButton(2, "5階下", 512, 569);
-      blFlr.SetButton(3, "最下階", 580, 569);
-      blFlr.SetButton(7, "拡大", 661, 569);
-      blFlr.SetButton(8, "縮小", 729, 569);
+      blFlr.SetButton(C_DOWN_MAX, "最上階", 240, 569);
+      blFlr.SetButton(C_DOWN_5, "5階上", 308, 569);
+      blFlr.SetButton(C_DOWN_1, "上階", 376, 569);
+      blFlr.SetButton(C_UP_1, "下階", 444, 569);
+      blFlr.SetButton(C_UP_5, "5階下", 512, 569);
+      blFlr.SetButton(C_UP_MAX, "最下階", 580, 569);
+      blFlr.SetButton(C_EXPANSION, "拡大", 661, 569);
+      blFlr.SetButton(C_REDUCTION, "縮小", 729, 569);
 
       blFlrInf = new ButtonList(99, 27);
-      blFlrInf.SetButton(6, "最上階", 5, 85);
-      blFlrInf.SetButton(5, "5階上", 5, 115);
-      blFlrInf.SetButton(4, "上階", 5, 145);
-      blFlrInf.SetButton(1, "下階", 5, 175);
-      blFlrInf.SetButton(2, "5階下", 5, 205);
-      blFlrInf.SetButton(3, "最下階", 5, 235);
+      blFlrInf.SetButton(C_DOWN_MAX, "最上階", 5, 85);
+      blFlrInf.SetButton(C_DOWN_5, "5階上", 5, 115);
+      blFlrInf.SetButton(C_DOWN_1, "上階", 5, 145);
+      blFlrInf.SetButton(C_UP_1, "下階", 5, 175);
+      blFlrInf.SetButton(C_UP_5, "5階下", 5, 205);
+      blFlrInf.SetButton(C_UP_MAX, "最下階", 5, 235);
       blFlrInf.SetButton(0, "戻る", 5, 265);
 
       blLpg = new ButtonList(45, 25);
-      blLpg.SetButton(3, "<<", 480, 515);
-      blLpg.SetButton(1, "<", 530, 515);
-      blLpg.SetButton(2, ">", 580, 515);
-      blLpg.SetButton(4, ">>", 630, 515);
+      blLpg.SetButton(P_START, "<<", 480, 515);
+      blLpg.SetButton(P_PREV, "<", 530, 515);
+      blLpg.SetButton(P_NEXT, ">", 580, 515);
+      blLpg.SetButton(P_END, ">>", 630, 515);
       blLpg.SetButton(0, "戻る", 700, 515);
 
       blCfm = new ButtonList(60, 35);
@@ -352,7 +353,7 @@ namespace MakeDungeon.Controller
           {
             if(!this.UpdateFloor () && !this.UpdateFloorMove ())
             {
-              this.IsClickList ();
+              this.ClickList ();
             }
           }
           else
@@ -393,7 +394,7 @@ namespace MakeDungeon.Controller
     /// <summary>
     /// ●リストのクリックチェック(1.02)
     /// </summary>
-    private void IsClickList()
+    private void ClickList()
     {
       if (this.GetMouseY () >= 5 && this.GetMouseY () <= 30)
       {
@@ -425,9 +426,9 @@ namespace MakeDungeon.Controller
         {
           Venturer ven = this.GetGameEntity ().GetVenturer (loop);
           if (ven.Hp == ven.HpMax && ven.Fatigue == 0 && ven.Mp == ven.MpMax &&
-            ven.Status == 98)
+            ven.Status == MainConst.STS_REST)
           {
-            ven.Status = 99;
+            ven.Status = MainConst.STS_WAIT;
           }
         }
 
@@ -472,7 +473,7 @@ namespace MakeDungeon.Controller
 
             string imageName = vj.ImageName+kind+"1";
             this.GetGameEntity ().AddVenturer(name,imageName,1,(this.GetRandomNumber ()%6+1),(this.GetRandomNumber ()%5+1)
-              ,hp,mp,agi,0,0,99,at,de,360,0, this.GetGameEntity ().GetVenturerJob (job));
+              ,hp,mp,agi,0,0,MainConst.STS_WAIT,at,de,360,0, this.GetGameEntity ().GetVenturerJob (job));
 
             if (vj.Id == 1)
             {
@@ -517,7 +518,7 @@ namespace MakeDungeon.Controller
       for (int loop = 0; loop < this.GetGameEntity ().GetVenturerCount (); loop++)
       {
         Venturer v = this.GetGameEntity ().GetVenturer (loop);
-        if (v.Status == 98 &&
+        if (v.Status == MainConst.STS_REST &&
           this.GetGameEntity ().GetMinute () % 15 == 0)
         {
           if (v.TentExp != 0)
@@ -542,7 +543,7 @@ namespace MakeDungeon.Controller
           v.Mp = (short)((v.Mp < v.MpMax) ? v.Mp + 1 : v.MpMax);
         }
 
-        if (v.Status == 99 &&
+        if (v.Status == MainConst.STS_WAIT &&
           this.GetGameEntity ().GetMinute () == 0 &&
           this.GetGameEntity ().GetHour () % 6 == 0)
         {
@@ -566,7 +567,7 @@ namespace MakeDungeon.Controller
         for(int loop = 0; loop < max; loop++)
         {
           Venturer v = this.GetGameEntity ().GetVenturer (indxs [this.GetRandomNumber () % count]);
-          if (v.Status == 99)
+          if (v.Status == MainConst.STS_WAIT)
           {
             v.ClearTurningPointHistory ();
             v.IsGoAppropriateFloor = false;
@@ -602,8 +603,8 @@ namespace MakeDungeon.Controller
 
             for(int loop2 = v.GetItemCount () - 1; loop2 >= 0; loop2--)
             {
-              if(v.GetItem(loop2).Kind == 1 ||
-                v.GetItem(loop2).Kind == 2 ||
+              if(v.GetItem(loop2).Kind == MainConst.ACTION_ARM ||
+                v.GetItem(loop2).Kind == MainConst.ACTION_ARMER ||
                 v.GetItemCount() >= 10)
               {
                 v.Money += v.GetItem (loop2).Price / 2;
@@ -618,9 +619,9 @@ namespace MakeDungeon.Controller
             {
               if(this.GetGameEntity().GetItem(loop2).Price < v.Money)
               {
-                if ((this.GetGameEntity ().GetItem (loop2).Kind == 1 &&
+                if ((this.GetGameEntity ().GetItem (loop2).Kind == MainConst.ACTION_ARM &&
                   this.GetGameEntity ().GetItem (loop2).Power > v.GetArmsPower ()) ||
-                  (this.GetGameEntity ().GetItem (loop2).Kind == 2 &&
+                  (this.GetGameEntity ().GetItem (loop2).Kind == MainConst.ACTION_ARMER &&
                   this.GetGameEntity ().GetItem (loop2).Power > v.GetArmerPower ()))
                 {
                   isSet = true;
@@ -632,8 +633,8 @@ namespace MakeDungeon.Controller
             {
               for (int loop2 = v.GetItemCount () - 1; loop2 >= 0; loop2--)
               {
-                if (v.GetItem (loop2).Kind == 1 ||
-                  v.GetItem (loop2).Kind == 2)
+                if (v.GetItem (loop2).Kind == MainConst.ACTION_ARM ||
+                  v.GetItem (loop2).Kind == MainConst.ACTION_ARMER)
                 {
                   v.Money += v.GetItem (loop2).Price;
                   v.RemoveItem (loop2);
@@ -654,7 +655,7 @@ namespace MakeDungeon.Controller
                 this.BuyItem (v, 5);
               }
 
-              if (v.GetItemIndex (7) == -1)
+              if (v.GetItemIndex (MainConst.ACTION_POIZON) == -1)
               {
                 this.BuyItem (v, 7);
               }
@@ -733,8 +734,8 @@ namespace MakeDungeon.Controller
     private bool BuyItem (Venturer ven, int id)
     {
       if(ven.GetItemCount () >= 10 &&
-        this.GetGameEntity().GetItem(id).Kind != 1 && 
-        this.GetGameEntity().GetItem(id).Kind != 2)
+        this.GetGameEntity().GetItem(id).Kind != MainConst.ACTION_ARM && 
+        this.GetGameEntity().GetItem(id).Kind != MainConst.ACTION_ARMER)
       {
         return false;
       }
@@ -807,9 +808,9 @@ namespace MakeDungeon.Controller
     /// <param name="dfc">守備者</param>
     private void Attack (BattleCharacter atk, BattleCharacter dfc)
     {
-      if (atk.Status == 4 ||
-        atk.Status == 2 ||
-        atk.Status == 3 ||
+      if (atk.Status == MainConst.STS_SLEEP ||
+        atk.Status == MainConst.STS_PLYZE ||
+        atk.Status == MainConst.STS_STONE ||
         atk.Hp <= 0)
       {
         return;
@@ -836,14 +837,14 @@ namespace MakeDungeon.Controller
             vent.Mp -= (short)atc.Price;
           }
 
-          if (atc.Kind == 20 ||
-            atc.Kind == 21 ||
-            atc.Kind == 22)
+          if (atc.Kind == MainConst.ACTION_FIRE ||
+            atc.Kind == MainConst.ACTION_COLD ||
+            atc.Kind == MainConst.ACTION_THUNDER)
           {
             atkP = atc.Power;
             break;
           }
-          else if (atc.Kind == 23 &&
+          else if (atc.Kind == MainConst.ACTION_DEATH &&
             atc.Power > this.GetRandomNumber () % 100)
           {
             if ((dfc.IsMonster () &&
@@ -858,13 +859,13 @@ namespace MakeDungeon.Controller
       }
 
       short dam = (short)(atkP - dfc.Deffence);
-      if (dfc.Status == 4)
+      if (dfc.Status == MainConst.STS_SLEEP)
       {
         dam = atk.Attack;
-        dfc.Status = 0;
+        dfc.Status = MainConst.STS_NORMAL;
       }
-      else if (dfc.Status == 2 ||
-        dfc.Status == 3)
+      else if (dfc.Status == MainConst.STS_PLYZE ||
+        dfc.Status == MainConst.STS_STONE)
       {
         dam = atk.Attack;
       }
@@ -886,7 +887,7 @@ namespace MakeDungeon.Controller
       bool isAction = false;
       if (mon.Hp < mon.HpMax / 5)
       {
-        int idx = mon.GetMagicIndex (3);
+        int idx = mon.GetMagicIndex (MainConst.ACTION_HP);
         if (idx != -1)
         {
           mon.Hp += (short)((mon.GetMagic (idx).Power * mon.HpMax) / 100);
@@ -919,14 +920,14 @@ namespace MakeDungeon.Controller
       bool isAction = false;
       if (ven.Hp < ven.HpMax / 5)
       {
-        if (this.UseActionCommand (ven, 3))
+        if (this.UseActionCommand (ven, MainConst.ACTION_HP))
         {
           isAction = true;
         }
       }
-      else if (ven.Status == 1)
+      else if (ven.Status == MainConst.STS_POISON)
       {
-        if (this.UseActionCommand (ven, 7))
+        if (this.UseActionCommand (ven, MainConst.ACTION_POIZON))
         {
           isAction = true;
         }

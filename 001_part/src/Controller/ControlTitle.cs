@@ -180,7 +180,7 @@ namespace MakeDungeon.Controller
                     //ロードした時に、エラーメッセージを消してメインモードに遷移する。
                     ModeMain();
                 }
-                if (GetModeSub2nd() == 2 && IsDefaultModeSub3rd())
+                if (GetModeSub2nd() == S2_LOAD && IsDefaultModeSub3rd())
                 {
                     IsUpdate = true;
                 }
@@ -244,8 +244,7 @@ namespace MakeDungeon.Controller
                             {
                                 PlaySEClick();
                                 sIndex = num;
-                                bool isExist = IsExistSaveNumber(sIndex);
-                                if (isExist)
+                                if (IsExistSaveNumber(sIndex))
                                 {
                                     confirmMsg.Add((sIndex + 1).ToString() + "番のデータを読込みます。");
                                     confirmMsg.Add("よろしいですか？");
@@ -337,7 +336,7 @@ namespace MakeDungeon.Controller
         /// </summary>
         protected override void SetPolygon()
         {
-            if (GetModeSub2nd() == 2)
+            if (GetModeSub2nd() == S2_LOAD)
             {
                 int num = GetSaveDataNumber();
                 SetPolygonButton(blLrd, 0);
@@ -411,7 +410,7 @@ namespace MakeDungeon.Controller
                 }
                 DrawStringMiddle("©夜更け工房 2012", 405, 580);
             }
-            else if (IsSelectedModeSub1st() && GetModeSub2nd() == 2)
+            else if (IsSelectedModeSub1st() && GetModeSub2nd() == S2_LOAD)
             {
                 int num = GetSaveDataNumber();
                 int sNum = 0;
@@ -429,15 +428,15 @@ namespace MakeDungeon.Controller
                         }
                     }
                     SetColorWhite();
-                    DrawStringRight((n + 1).ToString() + ":", 84, 43 + n * 45);
+                    DrawStringRight((n + 1).ToString() + ":", 84, START_STR_Y + n * START_H);
                     if(n == GetGameEntity().GetSaveDataNumber(sNum))
                     {
-                        DrawString(GetGameEntity().GetSaveDataGameTime(sNum) + " / Mana " + GetGameEntity().GetSaveDataMana(sNum) + " / 最下階 " + GetGameEntity().GetSaveDataFloorCount(sNum) + "階",88,43+n*45);
+                        DrawString(GetGameEntity().GetSaveDataGameTime(sNum) + " / Mana " + GetGameEntity().GetSaveDataMana(sNum) + " / 最下階 " + GetGameEntity().GetSaveDataFloorCount(sNum) + "階",88,START_STR_Y+n*START_H);
                         ++sNum;
                     }
                     else
                     {
-                        DrawString("セーブデータがありません", 88, 43 + n * 45);
+                        DrawString("セーブデータがありません", 88, START_STR_Y + n * START_H);
                     }
                 }
             }
