@@ -1,3 +1,5 @@
+using GameCommonXna.Entity.Controller;
+using MakeDungeon.Const;
 using MakeDungeon.Controller;
 using MakeDungeon.Entity;
 using Xunit;
@@ -121,6 +123,13 @@ namespace MakeDungeon.Tests
 				Cell(p, 5, 5);
 				Assert.Equal("体験版では、これ以上設置出来ません", p.Message);
 				Assert.Equal(3, f.GetCount());
+
+				// 下の端の中ほどの上り階段は、左だけが開いていれば左開きの枠 (4 枚目) で描く
+				ImageControl images = Play.Get<ImageControl>(p.Game, "imgCtrl");
+				Assert.False(images.IsExist("stairu14"));
+				f.SetFloorPart(4, 9, 1);
+				f.SetFloorPart(5, 9, 6);
+				p.WaitUntil(() => images.IsExist("stairu14"), "left-open stair frame", 2000);
 			}
 		}
 
@@ -138,6 +147,10 @@ namespace MakeDungeon.Tests
 				ControlMain m = p.Main;
 				Dig(f);
 				p.Tap(240, 57);
+				p.Tap(50, 102);
+				// 召喚の一覧はページ送りの「戻る」で閉じる
+				p.Tap(720, 527);
+				Assert.True(m.IsDefaultModeSub3rd());
 				p.Tap(50, 102);
 				p.Tap(300, 127);
 				Cell(p, 5, 4);
@@ -169,6 +182,26 @@ namespace MakeDungeon.Tests
 				{
 					f.AddFloor(10, 10, 1, 1, (short)(n + 1));
 				}
+
+				// 落とし穴は下の階の下り階段の上には置けない (階段を通路にしない)
+				int pit = 0;
+				while (ge.GetRoomTrap(pit).TrapKind != MainConst.TRAP_PIT)
+				{
+					pit++;
+				}
+				f.Up();
+				f.SetFloorPart(7, 4, 1, 1);
+				f.SetFloorPart(7, 4, 7, 2);
+				p.Tap(240, 57);
+				p.Tap(50, 142);
+				p.Tap(300, 115 + pit * 50);
+				Cell(p, 7, 4);
+				Assert.Equal("配置出来ません。", p.Message);
+				Assert.Equal(7, f.GetFloorPart(7, 4, 2));
+				p.Tap(400, 400);
+				p.Tap(400, 400, 3);
+				p.Tap(400, 400, 3);
+
 				f.LastFloor();
 				ge.EventExec(34);
 				Dig(f);
@@ -180,6 +213,21 @@ namespace MakeDungeon.Tests
 				Assert.True(f.GetRoom(0).IsBoss());
 				Assert.Equal(10000, ge.Mana);
 				p.Wait(300);
+
+				// ボスの能力はデータに階の割合を一度掛けたもの (16 階は体力 350 %)、20 階はそれより高い
+				for (int n = 5; n <= 20; n++)
+				{
+					f.AddFloor(10, 10, 1, 1, (short)(n + 1));
+				}
+				f.LastFloor();
+				f.AddRoomBoss(ge.GetRoomBoss(4), 9, 2, 0);
+				for (int n = 0; n < 4; n++)
+				{
+					f.Down();
+				}
+				f.AddRoomBoss(ge.GetRoomBoss(4), 9, 2, 0);
+				Assert.Equal(ge.GetRoomBoss(4).GetBossData().Hp * 350 / 100, f.GetRoomBoss(15, 0).GetBossData().Hp);
+				Assert.True(f.GetRoomBoss(19, 0).GetBossData().Hp > f.GetRoomBoss(15, 0).GetBossData().Hp);
 			}
 		}
 

@@ -260,6 +260,10 @@ namespace MakeDungeon.Tests
 			rn.Exp = 777;
 			rn.BreedTime = 42;
 			rn.GetMonsterData().Lv = 3;
+			rn.GetMonsterData().HpMax = 45;
+			rn.GetMonsterData().Agi = 12;
+			rn.GetMonsterData().Attack = 34;
+			rn.GetMonsterData().Deffence = 56;
 			rn.IncreaseMonster(0, 3);
 			rn.IncreaseMonster(0, 5);
 			Monster m = rn.GetMonster(1);
@@ -273,8 +277,12 @@ namespace MakeDungeon.Tests
 			f.AddRoomTrap(ge.GetRoomTrap(2), 3, 1);
 			f.AddRoomTreasure(ge.GetRoomTreasure(1), 6, 1);
 			f.LastFloor();
-			f.AddRoomBoss(ge.GetRoomBoss(0), 4, 4, (short)f.GetCostMax());
+			f.AddRoomBoss(ge.GetRoomBoss(2), 4, 4, (short)f.GetCostMax());
 			f.GetRoomBoss(0).GetBossData().Lv = 2;
+			f.GetRoomBoss(0).GetBossData().HpMax = 789;
+			f.GetRoomBoss(0).GetBossData().Agi = 23;
+			f.GetRoomBoss(0).GetBossData().Attack = 45;
+			f.GetRoomBoss(0).GetBossData().Deffence = 67;
 			f.GetRoomBoss(0).Appear();
 			f.GetRoomBoss(0).GetBoss().Hp = 9;
 			f.Reset();
@@ -313,6 +321,25 @@ namespace MakeDungeon.Tests
 			new DataUtil(loaded).LoadData(7);
 
 			Assert.Equal(Describe(ge), Describe(loaded));
+			// 巣とボスのレベルで上がった能力はセーブしたとおりに戻る
+			Monster nest = loaded.Floor.GetRoomNest(0, 0).GetMonsterData();
+			Monster boss = loaded.Floor.GetRoomBoss(3, 0).GetBossData();
+			Assert.Equal(new short[] { 45, 12, 34, 56, 789, 23, 45, 67 }, new short[] { nest.HpMax, nest.Agi, nest.Attack, nest.Deffence, boss.HpMax, boss.Agi, boss.Attack, boss.Deffence });
+			// 出現中のボスの魔法はボスのデータと同じだけ
+			RoomBoss lb = loaded.Floor.GetRoomBoss(3, 0);
+			Assert.Equal(5, lb.GetBossData().GetMagicCount());
+			Assert.Equal(5, lb.GetBoss().GetMagicCount());
+
+			// セーブの一覧は 32 ビットを超えるマナも読む
+			ge.Mana = 123456789012;
+			new DataUtil(ge).SaveData(7);
+			new DataUtil(loaded).GetSaveList();
+			int slot = 0;
+			while (loaded.GetSaveDataNumber(slot) != 7)
+			{
+				slot++;
+			}
+			Assert.Equal(123456789012, loaded.GetSaveDataMana(slot));
 		}
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 
 using MakeDungeon.Character;
+using MakeDungeon.Const;
 using MakeDungeon.Controller;
 using MakeDungeon.Entity;
 using MakeDungeon.Entity.Room;
@@ -81,6 +82,80 @@ namespace MakeDungeon.Tests
 					Assert.Equal(0, ge.Floor.GetVenturerCount(0));
 					Assert.Equal(98, v.Status);
 					Assert.Equal(1, ge.DeadCount);
+
+					// 魔法が一つだけの者も唱える (炎は攻撃力の代わりに魔法の威力)
+					ActionCommand fire = null;
+					for (int i = 0; fire == null; i++)
+					{
+						fire = ge.GetMagic(i).Kind == MainConst.ACTION_FIRE ? ge.GetMagic(i) : null;
+					}
+					Monster caster = new Monster(ge.GetRoomNest(0).GetMonsterData(), 1, 2, 1);
+					caster.AddMagic(fire);
+					caster.Attack = 1;
+					v.Deffence = 0;
+					bool cast = false;
+					for (int i = 0; i < 30 && !cast; i++)
+					{
+						v.Hp = 1000;
+						Play.Call(cm, "Attack", caster, v);
+						cast = v.Hp == 1000 - fire.Power;
+					}
+					Assert.True(cast);
+
+					// 戦闘中に毒を消せば毒の状態も消える (毒消しを使い続けない)
+					for (int i = 0; v.GetItemCount() == 0; i++)
+					{
+						if (ge.GetItem(i).Kind == MainConst.ACTION_POIZON)
+						{
+							v.AddItem(ge.GetItem(i));
+						}
+					}
+					v.Status = MainConst.STS_POISON;
+					v.AbnormalCount = 5;
+					cm.AttackVenturer(v, caster);
+					Assert.Equal(0, v.GetItemCount());
+					Assert.Equal(MainConst.STS_NORMAL, v.Status);
+
+					// 戦闘が一つ終わっても、その後の戦闘は同じ時に進む
+					ge.InitBattleAction();
+					ge.AddVenturer("ベル", "ven_f11", 1, 1, 1, 40, 0, 30, 3, 1, 0, 10, 3, 360, 0, ge.GetVenturerJob(0));
+					ge.AddVenturer("クロ", "ven_f11", 1, 1, 1, 40, 0, 30, 3, 5, 0, 10, 3, 360, 0, ge.GetVenturerJob(0));
+					ge.GetVenturer(1).Hp = 0;
+					ge.BattleAction.Add(new Monster(ge.GetRoomNest(0).GetMonsterData(), 2, 1, 1), ge.GetVenturer(1));
+					ge.BattleAction.Add(new Monster(ge.GetRoomNest(0).GetMonsterData(), 2, 5, 1), ge.GetVenturer(2));
+					Play.Call(cm, "Battle");
+					Assert.Equal(1, ge.GetBattleActionCount());
+					Assert.Equal(1, ge.BattleAction.GetBattleCount(0));
+
+					// ボスは隣の冒険者と一度だけ戦いを始める
+					ge.InitBattleAction();
+					for (int n = 2; n <= 4; n++)
+					{
+						ge.Floor.AddFloor(10, 10, 1, 1, (short)(n + 1));
+					}
+					ge.Floor.LastFloor();
+					ge.Floor.AddRoomBoss(ge.GetRoomBoss(0), 4, 4, 0);
+					RoomBoss rb = ge.Floor.GetRoomBoss(3, 0);
+					rb.Appear();
+					Venturer near = ge.GetVenturer(2);
+					near.X = 5;
+					near.Y = 4;
+					near.Floor = 3;
+					near.IsBattle = false;
+					near.Status = MainConst.STS_STONE;
+					near.AbnormalCount = 100;
+					ge.Floor.AddVenturer(near, 3);
+					Play.Call(cm, "Move");
+					Play.Call(cm, "Move");
+					Assert.Equal(1, ge.GetBattleActionCount());
+
+					// 倒れたボスは消え、その時に隣の冒険者と戦わない
+					ge.InitBattleAction();
+					near.IsBattle = false;
+					rb.GetBoss().Hp = 0;
+					Play.Call(cm, "Move");
+					Assert.False(rb.IsAppear());
+					Assert.Equal(0, ge.GetBattleActionCount());
 				});
 			}
 		}
@@ -128,6 +203,15 @@ namespace MakeDungeon.Tests
 					ge.GameTime = 2880;
 					Play.Call(cm, "ApproachVenturer");
 					Assert.Equal(1, ge.GetVenturerCount());
+
+					// レベルが上がっても、覚えた魔法は重ねて覚えない
+					ge.AddVenturer("ミラ", "ven_f11", 10000, 1, 1, 40, 10, 30, 1, 1, 0, 10, 3, 360, 0, ge.GetVenturerJob(1));
+					Venturer mage = ge.GetVenturer(1);
+					Play.Call(cm, "VenturerLvUp", mage);
+					int learnt = mage.GetMagicCount();
+					Play.Call(cm, "VenturerLvUp", mage);
+					Assert.True(learnt > 0);
+					Assert.Equal(learnt, mage.GetMagicCount());
 				});
 			}
 		}
@@ -211,6 +295,82 @@ namespace MakeDungeon.Tests
 					Play.Call(cm, "MoveCharacter", v);
 					Assert.Equal(3, v.Direction);
 					Assert.Equal(4, v.X);
+
+					// 決めた進路 (東、その先は階の端) のある曲がり角で 15 回より長く待つと右へ曲がる
+					byte[][] corner = { new byte[] { 9 }, new byte[] { 9, 1, 1 }, new byte[] { 1, 9, 1 } };
+					ge.AddVenturer("ダン", "ven_f11", 1, 2, 1, 40, 0, 30, 9, 1, 0, 10, 3, 360, 0, ge.GetVenturerJob(0));
+					v = ge.GetVenturer(2);
+					v.AppropriateFloor = 1;
+					v.AddTurningPoint(0, 9, 1, MainConst.D_SOUTH, MainConst.D_EAST, false);
+					v.Direction = MainConst.D_NORTH;
+					v.WaitCount = 16;
+					Play.Call(cm, "Move", v, corner, 1, 1, 0);
+					Assert.Equal(MainConst.D_EAST, v.Direction);
+
+					// 右前のモンスターへは、途中の行のモンスターの列に壁があれば進めない (左と同じ)
+					ge.AddVenturer("エド", "ven_f11", 1, 2, 1, 40, 0, 30, 6, 8, 0, 10, 3, 360, 0, ge.GetVenturerJob(0));
+					v = ge.GetVenturer(3);
+					v.Direction = MainConst.D_NORTH;
+					v.FieldView = 4;
+					f.AddRoomNest(ge.GetRoomNest(0), 8, 6);
+					f.GetRoomNest(0, 1).IncreaseMonster(0, 0);
+					int view = (int)Play.Call(cm, "GetFieldView", v);
+					byte[][] field = new byte[view + 2][];
+					for (int b = 0; b < field.Length; b++)
+					{
+						field[b] = new byte[b == field.Length - 1 ? 3 : b * 2 + 1];
+						Array.Fill(field[b], (byte)1);
+					}
+					field[view - 1][view + 1] = 9;
+					Assert.False((bool)Play.Call(cm, "Search", v, field, view, view));
+
+					// 弱った慎重な冒険者は、斜め後ろのモンスターから反対の斜め前へ逃げる
+					ge.AddVenturer("リク", "ven_f11", 1, MainConst.CK_CAREFUL, 1, 40, 0, 30, 5, 5, 0, 10, 3, 360, 0, ge.GetVenturerJob(0));
+					v = ge.GetVenturer(4);
+					v.Hp = 5;
+					v.Direction = MainConst.D_NORTH;
+					v.MoveCount = 3;
+					foreach (int[] c in new[] { new[] { 5, 4 }, new[] { 6, 4 }, new[] { 5, 5 }, new[] { 4, 6 } })
+					{
+						f.SetFloorPart(c[0], c[1], 1);
+					}
+					f.AddRoomNest(ge.GetRoomNest(0), 4, 6);
+					f.GetRoomNest(0, 2).IncreaseMonster(0, 0);
+					Play.Call(cm, "MoveCharacter", v);
+					Assert.Equal(4, v.Y);
+
+					// 落とし穴で下の階に落ちた歩みでは、下の階の同じマスの罠に掛からない
+					RoomTrap pit = null, poison = null;
+					for (int i = 0; i < ge.GetRoomTrapCount(); i++)
+					{
+						pit = ge.GetRoomTrap(i).TrapKind == MainConst.TRAP_PIT ? ge.GetRoomTrap(i) : pit;
+						poison = ge.GetRoomTrap(i).TrapKind == MainConst.TRAP_POIZON ? ge.GetRoomTrap(i) : poison;
+					}
+					int rooms = f.GetRoomCount(0);
+					f.AddFloor(10, 10, 1, 1, 3);
+					f.Up();
+					for (int i = 0; i <= rooms; i++)
+					{
+						f.AddRoomTrap(poison, (byte)i, 0);
+					}
+					f.AddRoomTrap(poison, 8, 9);
+					f.Reset();
+					f.AddRoomTrap(pit, 8, 9);
+					foreach (RoomTrap rt in new[] { f.GetRoomTrap(0, rooms), f.GetRoomTrap(1, rooms + 1) })
+					{
+						rt.BreedTime = 1000;
+						Play.Set(rt, "motion", (short)100);
+					}
+					f.SetFloorPart(7, 9, 1);
+					f.SetFloorPart(8, 9, 1);
+					ge.AddVenturer("フウ", "ven_f11", 1, 2, 1, 400, 0, 30, 7, 9, 0, 10, 3, 360, 0, ge.GetVenturerJob(0));
+					v = ge.GetVenturer(5);
+					v.AppropriateFloor = 2;
+					v.Direction = MainConst.D_EAST;
+					byte[][] open = { new byte[] { 1 }, new byte[] { 1, 1, 1 }, new byte[] { 1, 1, 1 } };
+					Play.Call(cm, "Move", v, open, 1, 1, 0);
+					Assert.Equal(1, v.Floor);
+					Assert.Equal(MainConst.STS_NORMAL, v.Status);
 				});
 			}
 		}

@@ -217,7 +217,7 @@ namespace MakeDungeon.Controller
                                 {
                                     if (GetFloorPart(k, j - 1) != MainConst.B_WALL) { stairU = stairU3; }
                                     else if (GetFloorPart(k + 1, j) != MainConst.B_WALL) { stairU = stairU2; }
-                                    else { stairU = stairU3; }
+                                    else { stairU = stairU4; }
                                 }
                                 else if (GetFloorPart(k - 1, j) == MainConst.B_WALL && GetFloorPart(k + 1, j) != MainConst.B_WALL) { stairU = stairU2; }
                                 else if (GetFloorPart(k, j - 1) == MainConst.B_WALL && GetFloorPart(k, j + 1) != MainConst.B_WALL) { stairU = stairU1; }

@@ -267,6 +267,7 @@ namespace MakeDungeon.Controller
                             if (boss.Hp <= 0)
                             {
                                 this.GetRoomBoss(i, l).Remove();
+                                continue;
                             }
 
                             //EXP
@@ -300,7 +301,7 @@ namespace MakeDungeon.Controller
                             //ボスの周りにいる冒険者を探して発見する
                             for (int j = 0; j < this.GetVenturerCount(i); j++)
                             {
-                                if (this.IsBossAround(boss, this.GetVenturer(i, j)) && GetVenturer(i, j).Hp > 0)
+                                if (this.IsBossAround(boss, this.GetVenturer(i, j)) && GetVenturer(i, j).Hp > 0 && !GetVenturer(i, j).IsBattle)
                                 {
                                     this.GetGameEntity().BattleAction.Add(boss, this.GetVenturer(i, j));
                                     break;

@@ -59,13 +59,13 @@ namespace MakeDungeon.Controller
                             {
                                 if (ven.WaitCount > 5)
                                 {
-                                    if (ven.WaitCount > 10)
-                                    {
-                                        TurnLeft(bc);
-                                    }
-                                    else if (ven.WaitCount > 15)
+                                    if (ven.WaitCount > 15)
                                     {
                                         TurnRight(bc);
+                                    }
+                                    else if (ven.WaitCount > 10)
+                                    {
+                                        TurnLeft(bc);
                                     }
                                     else
                                     {
@@ -404,15 +404,15 @@ namespace MakeDungeon.Controller
                         && !IsExistFrontBoss(bc, bc.Direction)
                         && blocks[bcY - 1][frntX] != MainConst.B_DOOR;
 
-                    bool isRight = blocks[bcY][frntX + 1] != MainConst.B_WALL
+                    bool isRight = blocks[bcY][bcX + 1] != MainConst.B_WALL
                         && !IsExistCharacter(bc, right)
                         && !IsExistFrontBoss(bc, right)
-                        && blocks[bcY][frntX + 1] != MainConst.B_DOOR;
+                        && blocks[bcY][bcX + 1] != MainConst.B_DOOR;
 
-                    bool isLeft = blocks[bcY][frntX - 1] != MainConst.B_WALL
+                    bool isLeft = blocks[bcY][bcX - 1] != MainConst.B_WALL
                         && !IsExistCharacter(bc, left)
                         && !IsExistFrontBoss(bc, left)
-                        && blocks[bcY][frntX - 1] != MainConst.B_DOOR;
+                        && blocks[bcY][bcX - 1] != MainConst.B_DOOR;
 
                     bool isBack = blocks[bcY + 1][1] != MainConst.B_WALL
                         && !IsExistCharacter(bc, back)
@@ -730,6 +730,11 @@ namespace MakeDungeon.Controller
                                     break;
                             }
                             GetRoomTrap(trapFloor, i).ResetTime();
+                            //落とし穴で落ちた先の階の部屋は調べない
+                            if (trapFloor != bc.Floor)
+                            {
+                                break;
+                            }
                         }
                     }
                 }
@@ -1043,6 +1048,7 @@ namespace MakeDungeon.Controller
                     case MainConst.ACTION_POIZON:
                         //解除魔法
                         ven.AbnormalCount = 0;
+                        ven.Status = MainConst.STS_NORMAL;
                         break;
                 }
 

@@ -297,13 +297,13 @@ namespace MakeDungeon.Controller
 									}
 									else if(b==blocks.Length-1)
 									{
-										toY=bcY-1;
+										toY=bcY-1;//一つ前の行の中央は bcX-1
 										if(x==0)
-											toX=bcX+1;
-										else if(x==1)
 											toX=bcX;
-										else
+										else if(x==1)
 											toX=bcX-1;
+										else
+											toX=bcX-2;
 									}
 									else
 									{
@@ -549,7 +549,7 @@ namespace MakeDungeon.Controller
 					else
 					{
 						int midLocation=blocks[f].Length/2;
-						for(int d=midLocation;d<midLocation+centerDistance;d++)
+						for(int d=midLocation;d<=midLocation+centerDistance;d++)
 						{
 							if(blocks[f][d]==MainConst.B_WALL || blocks[f][d]==MainConst.B_DOOR)
 							{

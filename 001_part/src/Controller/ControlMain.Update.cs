@@ -108,7 +108,7 @@ namespace MakeDungeon.Controller
 								break;
 							case S3_MNS_SET:
 								// 召喚(モンスター)
-								if (UpdateMonsterList())
+								if (UpdateMonsterList() || GetButtonId(blLpg) == 0)
 								{
 									if (GetButtonId(blLpg) == 0)
 									{
@@ -390,7 +390,8 @@ namespace MakeDungeon.Controller
 											if (GetSelectingRoomTrap().TrapKind == MainConst.TRAP_PIT)
 											{
 												if (GetFloorNumber() == GetFloorCount()
-														|| (GetFloorNumber() == 19 && GetFloorPart(GetFloorNumber(), mouseX, mouseY) != MainConst.B_CORRIDOR))
+														|| (GetFloorNumber() == 19 && GetFloorPart(GetFloorNumber(), mouseX, mouseY) != MainConst.B_CORRIDOR)
+														|| GetFloorPart(GetFloorNumber(), mouseX, mouseY) == MainConst.B_STAIR_DOWN)
 												{
 													SetErrorMessage("配置出来ません。");
 													isError = true;

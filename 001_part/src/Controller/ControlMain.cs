@@ -705,11 +705,11 @@ namespace MakeDungeon.Controller
         ven.MpMax =  (short)(ven.MpMax + (this.GetRandomNumber () % ven.Job.Mp) + 1);
         for (int loop = 0; loop < this.GetGameEntity ().GetMagicCount (); loop++)
         {
-          if (((ven.Job.Id == 1 || ven.Job.Id == 5) &&
+          if ((((ven.Job.Id == 1 || ven.Job.Id == 5) &&
             this.GetGameEntity ().GetMagic (loop).Id / 20 == 1) ||
             ((ven.Job.Id == 3 || ven.Job.Id == 5) &&
-            this.GetGameEntity ().GetMagic (loop).Id / 20 == 0 &&
-            !ven.IsExistMagic (this.GetGameEntity ().GetMagic (loop))))
+            this.GetGameEntity ().GetMagic (loop).Id / 20 == 0)) &&
+            !ven.IsExistMagic (this.GetGameEntity ().GetMagic (loop)))
           {
             if (this.GetGameEntity ().GetMagic (loop).Rank * this.GetGameEntity ().GetMagic (loop).Price <= ven.Lv)
             {
@@ -765,6 +765,7 @@ namespace MakeDungeon.Controller
         if (this.IsEndBattle (mon, ven))
         {
           this.GetGameEntity ().RemoveBattle (loop);
+          loop--;
         }
         else
         {
@@ -821,7 +822,7 @@ namespace MakeDungeon.Controller
       {
         for (int loopB = 0; loopB < 3; loopB++)
         {
-          int index = (this.GetRandomNumber () % atk.GetMagicCount ()) + 1;
+          int index = this.GetRandomNumber () % (atk.GetMagicCount () + 1);
           if (index == atk.GetMagicCount ())
           {
             break;

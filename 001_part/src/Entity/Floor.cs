@@ -370,7 +370,7 @@ namespace MakeDungeon.Entity
                     exp = 500;
                     break;
                 case 20:
-                    mhp = 150;
+                    mhp = 500;
                     mag = 150;
                     matk = 150;
                     mdef = 150;

@@ -922,7 +922,6 @@ namespace MakeDungeon.Entity
                                     // 出現している場合、実際に設定します
                                     if (floor.GetRoomBoss(i, j).IsAppear())
                                     {
-                                        mr.AddMagic(GetMagic(i < 10 ? 15 : 16));
                                         mr.AddMagic(GetMagic(i == 3 ? 2 : 3));
                                         mr.AddMagic(GetMagic(i < 10 ? 6 : 7));
                                         mr.AddMagic(GetMagic(i < 10 ? 9 : 10));

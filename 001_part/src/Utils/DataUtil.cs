@@ -62,7 +62,7 @@ namespace MakeDungeon.Utils {
             for (int i = 0; i < 10; i++) {
                 if (File.Exists(SAVE_FILE_PATH + i)) {
                     string saveData = GetComposedString(iou.GetFirstLineString(SAVE_FILE_PATH + i));
-                    ge.AddSaveData(i, GetLong(saveData, 0, 12), GetInt(saveData, 12, 12), GetInt(saveData, 24, 3));
+                    ge.AddSaveData(i, GetLong(saveData, 0, 12), GetLong(saveData, 12, 12), GetInt(saveData, 24, 3));
                 }
             }
         }
@@ -379,12 +379,10 @@ namespace MakeDungeon.Utils {
                 case HEAD_BOSS_MST:
                     Monster bmn = ge.Floor.GetRoomBoss(nowRoom).GetBossData();
                     bmn.Lv = GetShort(text, 0, 3);
-                    for (int j = 1; j < GetShort(text, 0, 3); j++) {
-                        bmn.HpMax += (short)(RandomUtil.GetRandomNumber(num++) % 15);
-                        bmn.Agi += (short)(RandomUtil.GetRandomNumber(num++) % 5);
-                        bmn.Attack += (short)(RandomUtil.GetRandomNumber(num++) % 5);
-                        bmn.Deffence += (short)(RandomUtil.GetRandomNumber(num++) % 5);
-                    }
+                    bmn.HpMax = GetShort(text, 3, 5);
+                    bmn.Agi = GetShort(text, 8, 3);
+                    bmn.Attack = GetShort(text, 11, 3);
+                    bmn.Deffence = GetShort(text, 14, 3);
                     break;
                 case HEAD_NEST_MON:
                     ge.Floor.GetRoomNest(nowRoom).IncreaseMonster(floorIndex, GetInt(text, 54, 3));
@@ -404,12 +402,10 @@ namespace MakeDungeon.Utils {
                 case HEAD_NEST_MST:
                     Monster nmmn = ge.Floor.GetRoomNest(nowRoom).GetMonsterData();
                     nmmn.Lv = GetShort(text, 0, 3);
-                    for (int j = 1; j < GetShort(text, 0, 3); j++) {
-                        nmmn.HpMax += (short)(RandomUtil.GetRandomNumber(num++) % 3);
-                        nmmn.Agi += (short)(RandomUtil.GetRandomNumber(num++) % 2);
-                        nmmn.Attack += (short)(RandomUtil.GetRandomNumber(num++) % 2);
-                        nmmn.Deffence += (short)(RandomUtil.GetRandomNumber(num++) % 2);
-                    }
+                    nmmn.HpMax = GetShort(text, 3, 5);
+                    nmmn.Agi = GetShort(text, 8, 3);
+                    nmmn.Attack = GetShort(text, 11, 3);
+                    nmmn.Deffence = GetShort(text, 14, 3);
                     break;
                 case HEAD_VENT:
                     ge.AddVenturer(GetEncodeString(text, 0, 80),

@@ -52,9 +52,9 @@ namespace MakeDungeon.Entity.Room
         /// </summary>
         /// <param name="rb">ボスのクラス。</param>
         /// <param name="hp">HP。</param>
-        /// <param name="agi">素早さの割合。</param>
-        /// <param name="atk">攻撃力の割合。</param>
-        /// <param name="def">防御力の割合。</param>
+        /// <param name="agi">素早さ。</param>
+        /// <param name="atk">攻撃力。</param>
+        /// <param name="def">防御力。</param>
         /// <param name="exp">経験値。</param>
         /// <param name="x">X座標。</param>
         /// <param name="y">Y座標。</param>
@@ -64,10 +64,10 @@ namespace MakeDungeon.Entity.Room
         {
             Init(new Monster(rb.GetBossData().Id,rb.GetBossData().Name,
                                     rb.GetBossData().ImageName,
-                                    rb.GetBossData().Hp * hp / 100,
-                                    rb.GetBossData().Agi * agi / 100,
-                                    rb.GetBossData().Attack * atk / 100,
-                                    rb.GetBossData().Deffence * def / 100,
+                                    hp,
+                                    agi,
+                                    atk,
+                                    def,
                                     exp,
                                     rb.GetBossData().Mf,true));
             baseBc.X = x;
