@@ -323,11 +323,11 @@ namespace MakeDungeon.Tests
 			Assert.Equal(Describe(ge), Describe(loaded));
 			// 巣とボスのレベルで上がった能力はセーブしたとおりに戻る
 			Monster nest = loaded.Floor.GetRoomNest(0, 0).GetMonsterData();
-			Monster boss = loaded.Floor.GetRoomBoss(3, 0).GetBossData();
+			RoomBoss lb = loaded.Floor.GetRoomBoss(3, 0);
+			Monster boss = lb.GetBossData();
 			Assert.Equal(new short[] { 45, 12, 34, 56, 789, 23, 45, 67 }, new short[] { nest.HpMax, nest.Agi, nest.Attack, nest.Deffence, boss.HpMax, boss.Agi, boss.Attack, boss.Deffence });
 			// 出現中のボスの魔法はボスのデータと同じだけ
-			RoomBoss lb = loaded.Floor.GetRoomBoss(3, 0);
-			Assert.Equal(5, lb.GetBossData().GetMagicCount());
+			Assert.Equal(5, boss.GetMagicCount());
 			Assert.Equal(5, lb.GetBoss().GetMagicCount());
 
 			// セーブの一覧は 32 ビットを超えるマナも読む
